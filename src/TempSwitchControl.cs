@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class TempSwitchControl : MonoBehaviour
+{
+	void Start()
+	{
+	}
+	
+	public void Switch()
+	{
+	}		
+	
+	private void UpdateSprite()
+	{
+	}
+}
