@@ -13,7 +13,7 @@ public class GameState_Results : GameStateBase
     base.Begin();
  
     // Show results screen!
-    MenuScene.Instance.CreateMenu("Menus/ResultsScreen" );
+    MenuScene.Instance.CreateMenu("Menus/ResultsScreen", false);
   }
 
   // Is this state complete

@@ -17,7 +17,7 @@ public class HelpButton : MonoBehaviour {
             m_instance = this;
         }
         else {
-            Log.DebugAndrew("Extranous HelpButtons in scene!");
+            Log.DebugOut("Extranous HelpButtons in scene!");
             Destroy(this.gameObject);
         }
     }

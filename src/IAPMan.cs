@@ -289,7 +289,7 @@ public class IAPMan : MonoBehaviour
 				// check if the item is already added. Do not add multiple times.
 				if (ShopData.GetShopItemIndex(productID) == -1)
 				{
-					ShopData.AddItem(new ShopData.ShopItemInformation(productID, productTitle, productDetails, string.Empty, details.m_PrefabName, ShopData.ShopItemInformation.ShopItemCurrency.kSIC_Real, details.m_DefaultWool));
+					ShopData.AddItem(new ShopData.ShopItemInformation(productID, productTitle, productDetails, string.Empty, details.m_PrefabName, ShopData.ShopItemInformation.ShopItemCurrency.kSIC_Real, details.m_DefaultWool, string.Empty, string.Empty));
 				}
 				else
 				{

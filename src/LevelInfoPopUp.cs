@@ -163,7 +163,7 @@ public class LevelInfoPopUp : MonoBehaviour, MenuScene.IBackButton
                 {
                     // Show the hint.
                     ShowPrelevelTutorialHint(hintName);
-                    Log.DebugAndrew("Showing PrelevelHint - " + hintName.ToString());
+                    Log.DebugOut("Showing PrelevelHint - " + hintName.ToString());
 
                     // Store that we have shown this hint
                     SaveData.SetInt("PrelevelTutorialHint_" + m_LevelNumber.ToString() + "_Shown", 1, true);
@@ -521,7 +521,7 @@ public class LevelInfoPopUp : MonoBehaviour, MenuScene.IBackButton
             GenericPopupScript.PopupStyle.YesNo,
             AttemptPurchaseHint,
             null,
-            GenericPopupScript.CloseFlags.CloseOnYes | GenericPopupScript.CloseFlags.CloseOnNo);
+            GenericPopupScript.CloseFlags.YesButton | GenericPopupScript.CloseFlags.NoButton);
     }
 
     public void AttemptPurchaseHint()
@@ -585,7 +585,7 @@ public class LevelInfoPopUp : MonoBehaviour, MenuScene.IBackButton
             bool hintConsumed = InventoryMan.instance.ConsumeItem(m_HintItemID);
             if (hintConsumed)
             {
-                ServerMan.instance.ConsumeLevelHint(m_LevelNumber, LevelMan.IsBossLevel(m_LevelNumber));
+                ServerMan.instance.ConsumeLevelHint(m_LevelNumber, LevelMan.IsBossLevel(m_LevelNumber), false, null);
                 SaveData.SetInt("HintsActive", 1);
 
                 int totalHintsUsed = 0;
@@ -664,7 +664,7 @@ public class LevelInfoPopUp : MonoBehaviour, MenuScene.IBackButton
             GenericPopupScript.PopupStyle.YesNo,
             AttemptPurchaseSkip,
             null,
-            GenericPopupScript.CloseFlags.CloseOnYes | GenericPopupScript.CloseFlags.CloseOnNo);
+            GenericPopupScript.CloseFlags.YesButton | GenericPopupScript.CloseFlags.NoButton);
     }
 
     public void AttemptPurchaseSkip() 
@@ -803,7 +803,7 @@ public class LevelInfoPopUp : MonoBehaviour, MenuScene.IBackButton
             GenericPopupScript.PopupStyle.YesNo,
             AttemptPurchaseBoss,
             null,
-            GenericPopupScript.CloseFlags.CloseOnYes | GenericPopupScript.CloseFlags.CloseOnNo);
+            GenericPopupScript.CloseFlags.YesButton | GenericPopupScript.CloseFlags.NoButton);
     }
 
     public void AttemptPurchaseBoss()
@@ -888,7 +888,7 @@ public class LevelInfoPopUp : MonoBehaviour, MenuScene.IBackButton
             bool bossConsumed = InventoryMan.instance.ConsumeItem("unlock_boss_" + bossCount);
             if (bossConsumed)
             {
-                ServerMan.instance.ConsumeUnlockBoss(m_LevelNumber, bossCount, false);
+                ServerMan.instance.ConsumeUnlockBoss(m_LevelNumber, bossCount, false, null);
 
                 PlayerProgressMan.Instance.GetLevelData(m_LevelNumber).m_Unlocked = true;
             }
@@ -928,7 +928,7 @@ public class LevelInfoPopUp : MonoBehaviour, MenuScene.IBackButton
             GenericPopupScript.PopupStyle.Okay,
             null,
             null,
-            GenericPopupScript.CloseFlags.CloseOnYes | GenericPopupScript.CloseFlags.CloseOnNo);
+            GenericPopupScript.CloseFlags.YesButton | GenericPopupScript.CloseFlags.NoButton);
     }
 
 

@@ -32,7 +32,7 @@ public class MapLevelStar : MapNodeAward
 		
 		// Stars already earned on load count as unlocked and shown, so only stars earned later get
 		// the show effects.
-		m_AwardStatus.SetFlag((uint)AwardStatus.IsUnlocked,myLevelData.HasAchievedStar(m_TypeOfStar));
+		m_AwardStatus.SetFlag((uint)AwardFlags.Awarded,myLevelData.HasAchievedStar(m_TypeOfStar));
 		
 		ShowStartingState();
 	}
@@ -41,17 +41,17 @@ public class MapLevelStar : MapNodeAward
 	public override float ShowChanges()
 	{
 		//Check to see if we've been shown. 
-		if(m_AwardStatus.IsFlagSet((uint)AwardStatus.HasBeenShown)) return 0;
+		if(m_AwardStatus.IsFlagSet((uint)AwardFlags.Shown)) return 0;
 		
 		//Check to see if we are unlocked? 
-		if(!m_AwardStatus.IsFlagSet((uint)AwardStatus.IsUnlocked) )
+		if(!m_AwardStatus.IsFlagSet((uint)AwardFlags.Awarded) )
 		{
 			//Check to see if it's just unlocked. 
 			//If so shown an extra star. 
 			PlayerProgressMan.LevelData myLevelData = PlayerProgressMan.Instance.GetLevelData(m_MyLevelNumber);
 			if(myLevelData.HasAchievedStar(m_TypeOfStar))
 			{
-				m_AwardStatus.SetFlag((uint)AwardStatus.IsUnlocked);
+				m_AwardStatus.SetFlag((uint)AwardFlags.Awarded);
 			}
 			else
 			{
@@ -71,12 +71,12 @@ public class MapLevelStar : MapNodeAward
 	
 	public override void ShowStartingState()
 	{
-		if(m_AwardStatus.IsFlagSet((uint)AwardStatus.IsUnlocked))
+		if(m_AwardStatus.IsFlagSet((uint)AwardFlags.Awarded))
 		{
 			m_On.SetActive(true);
 			m_Off.SetActive(false);
 			
-			m_AwardStatus.SetFlag((uint)AwardStatus.HasBeenShown);
+			m_AwardStatus.SetFlag((uint)AwardFlags.Shown);
 		}
 		else
 		{
@@ -91,6 +91,6 @@ public class MapLevelStar : MapNodeAward
 		// unlocked as shown again.
 		m_AwardStatus.ResetFlags();		
 		PlayerProgressMan.LevelData myLevelData = PlayerProgressMan.Instance.GetLevelData(m_MyLevelNumber);
-		m_AwardStatus.SetFlag((uint)AwardStatus.IsUnlocked,myLevelData.HasAchievedStar(m_TypeOfStar));
+		m_AwardStatus.SetFlag((uint)AwardFlags.Awarded,myLevelData.HasAchievedStar(m_TypeOfStar));
 	}
 }

@@ -670,8 +670,8 @@ public class MenuScene : MonoBehaviour {
                             if(GameStateMan.instance != null)
                             {
                                 // Pausing is allowed only once gameplay has begun, relying on the
-                                // order of the StateType values.
-                                if(GameStateMan.instance.GetCurrentStateType() >= GameStateMan.StateType.Gameplay_Start)
+                                // order of the GameStateTypesEnum values.
+                                if(GameStateMan.instance.GetCurrentStateType() >= GameStateMan.GameStateTypesEnum.InGame)
                                 {
                                     if(m_PauseMenuName.Length != 0)
                                     {

@@ -214,7 +214,7 @@ public class OnlineAccountMan : MonoBehaviour
             {
                 if (MenuScene.Instance != null)
                 {
-                    MenuScene.Instance.CreateGenericPopup(TextMan.Instance.GetText("FE.Popup.PurchaseFailedTitle"), TextMan.Instance.GetText("FEText.Failed.FacebookError"), GenericPopupScript.PopupStyle.Okay, null, null, GenericPopupScript.CloseFlags.CLOSE_ON_ESCAPE | GenericPopupScript.CloseFlags.CLOSE_ON_TAP_BEHIND);
+                    MenuScene.Instance.CreateGenericPopup(TextMan.Instance.GetText("FE.Popup.PurchaseFailedTitle"), TextMan.Instance.GetText("FEText.Failed.FacebookError"), GenericPopupScript.PopupStyle.Okay, null, null, GenericPopupScript.CloseFlags.YesButton);
                 }
                 
                 SaveData.SetInt("facebook", 0);

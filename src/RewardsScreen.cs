@@ -168,7 +168,7 @@ public class RewardsScreen : ShopScreen
 		if (m_SelectedSheepTexture != currentSheepStyle) 
 		{
 			SaveData.SetString("ActiveSheepTexture", m_SelectedSheepTexture, false);
-			ServerMan.instance.SaveValue<string>("ActiveSheepTexture", m_SelectedSheepTexture);
+			ServerMan.instance.SaveValue<string>("ActiveSheepTexture", m_SelectedSheepTexture, OnlineDefs.ValueMergeBehaviour.Replace);
 		}
 
 		EventMan.m_InventoryUpdatedEvent -= OnInventoryUpdated;

@@ -446,7 +446,7 @@ public class ShopData
       if(GetSheepTextureFromItem(i) == texture)
         return m_ShopItems[i].ItemID;
     }
-    Log.DebugAndrew("Item ID of sheep texture " + texture + " not found!");
+    Log.DebugOut("Item ID of sheep texture " + texture + " not found!");
     return string.Empty;
   }
 

@@ -87,22 +87,22 @@ public class ShopScreen : MonoBehaviour
 				case 503:
 					// Unlike the other error popups, this one passes its callback in the first
 					// callback slot.
-					MenuScene.Instance.CreateGenericPopup( TextMan.Instance.GetText( "FE.Popup.PurchaseFailed.Generic" ), TextMan.Instance.GetText( "FE.Popop.PurchaseRetryLater" ), GenericPopupScript.PopupStyle.Okay, new GenericPopupScript.ButtonCallback( OnDismissRetryLaterPopup ), null, GenericPopupScript.CloseFlags.GoForwardInQueue | GenericPopupScript.CloseFlags.CaptureInput );
+					MenuScene.Instance.CreateGenericPopup( TextMan.Instance.GetText( "FE.Popup.PurchaseFailed.Generic" ), TextMan.Instance.GetText( "FE.Popop.PurchaseRetryLater" ), GenericPopupScript.PopupStyle.Okay, new GenericPopupScript.ButtonCallback( OnDismissRetryLaterPopup ), null, GenericPopupScript.CloseFlags.YesButton );
 					m_State = State.DisplayingRetryLaterPopup;
 					break;
 				
 				case 500:
-					MenuScene.Instance.CreateGenericPopup( TextMan.Instance.GetText( "FE.Popup.PurchaseFailedTitle" ), TextMan.Instance.GetText( "FE.Popup.PurchaseFailed.Generic" ), GenericPopupScript.PopupStyle.Okay, null, new GenericPopupScript.ButtonCallback( OnDismissPurchaseErrorPopup ), GenericPopupScript.CloseFlags.GoForwardInQueue | GenericPopupScript.CloseFlags.CaptureInput );
+					MenuScene.Instance.CreateGenericPopup( TextMan.Instance.GetText( "FE.Popup.PurchaseFailedTitle" ), TextMan.Instance.GetText( "FE.Popup.PurchaseFailed.Generic" ), GenericPopupScript.PopupStyle.Okay, null, new GenericPopupScript.ButtonCallback( OnDismissPurchaseErrorPopup ), GenericPopupScript.CloseFlags.YesButton );
 					m_State = State.DisplayingPurchaseErrorPopup;
 					break;
 					
 				case 400:
-					MenuScene.Instance.CreateGenericPopup( TextMan.Instance.GetText( "FE.Popup.PurchaseFailedTitle" ), TextMan.Instance.GetText( "FE.Popup.PurchaseFailed.BadRequest" ), GenericPopupScript.PopupStyle.Okay, null, new GenericPopupScript.ButtonCallback( OnDismissPurchaseErrorPopup ), GenericPopupScript.CloseFlags.GoForwardInQueue | GenericPopupScript.CloseFlags.CaptureInput );
+					MenuScene.Instance.CreateGenericPopup( TextMan.Instance.GetText( "FE.Popup.PurchaseFailedTitle" ), TextMan.Instance.GetText( "FE.Popup.PurchaseFailed.BadRequest" ), GenericPopupScript.PopupStyle.Okay, null, new GenericPopupScript.ButtonCallback( OnDismissPurchaseErrorPopup ), GenericPopupScript.CloseFlags.YesButton );
 					m_State = State.DisplayingPurchaseErrorPopup;
 					break;
 							
 				case 10000:
-					MenuScene.Instance.CreateGenericPopup( TextMan.Instance.GetText( "FE.Popup.PurchaseFailedTitle" ), TextMan.Instance.GetText( "FE.Popup.PurchaseFailed.PurchaseError" ), GenericPopupScript.PopupStyle.Okay, null, new GenericPopupScript.ButtonCallback( OnDismissPurchaseErrorPopup ), GenericPopupScript.CloseFlags.GoForwardInQueue | GenericPopupScript.CloseFlags.CaptureInput );
+					MenuScene.Instance.CreateGenericPopup( TextMan.Instance.GetText( "FE.Popup.PurchaseFailedTitle" ), TextMan.Instance.GetText( "FE.Popup.PurchaseFailed.PurchaseError" ), GenericPopupScript.PopupStyle.Okay, null, new GenericPopupScript.ButtonCallback( OnDismissPurchaseErrorPopup ), GenericPopupScript.CloseFlags.YesButton );
 					m_State = State.DisplayingPurchaseErrorPopup;
 					break;
 					
@@ -426,7 +426,7 @@ public class ShopScreen : MonoBehaviour
 		ShopData.ShopItemInformation item = ShopData.GetShopItem( index );
 		// Only real-money items start a purchase. The connecting state is entered only if IAPMan
 		// accepts the request.
-		if ( item != null && item.ItemCurrencyType == ShopData.ShopItemInformation.ShopItemCurrency.RealMoney && IAPMan.Instance.PurchaseProduct( item.ItemID ) == true )
+		if ( item != null && item.ItemCurrencyType == ShopData.ShopItemInformation.ShopItemCurrency.kSIC_Real && IAPMan.Instance.PurchaseProduct( item.ItemID ) == true )
 		{
 			m_ConnectingPopupId = MenuScene.Instance.CreatePopup( "Popups/ConnectingToServerPopUp", false );
 

@@ -102,7 +102,7 @@ public class T17AnalyticsMan : MonoBehaviour
 	{
 		while(true)
 		{
-			Log.DebugChris("T17AnalyticsMan::SendBufferedEvents - waiting " + _sendInterval + " seconds");
+			Log.DebugOut("T17AnalyticsMan::SendBufferedEvents - waiting " + _sendInterval + " seconds");
 
 			// wait for the send interval
 			yield return new WaitForSeconds(_sendInterval);
@@ -148,7 +148,7 @@ public class T17AnalyticsMan : MonoBehaviour
 				headers["Api-Transaction"] = request.m_TransactionID;
 				headers["Api-Signature"]   = signature;
 
-				Log.DebugChris("T17AnalyticsMan::SendBufferedEvents - sending " + _sendBuffer.Count + " events");
+				Log.DebugOut("T17AnalyticsMan::SendBufferedEvents - sending " + _sendBuffer.Count + " events");
 
 				// start a web request
 				WWW www = new WWW(uri.AbsoluteUri, postData, headers);
@@ -157,14 +157,14 @@ public class T17AnalyticsMan : MonoBehaviour
 				// check the result
 				if(string.IsNullOrEmpty(www.error))
 				{
-					Log.DebugChris("T17AnalyticsMan::SendBufferedEvents - successful");
+					Log.DebugOut("T17AnalyticsMan::SendBufferedEvents - successful");
 				}
 				else
 				{
 					// On failure the unsent events are appended after any registered meanwhile, so
 					// they are retried on the next interval.
 					_eventsBuffer.AddRange(_sendBuffer); // include any newly added events since we started a web request
-					Log.DebugChris("T17AnalyticsMan::SendBufferedEvents - failed, error = " + www.error);
+					Log.DebugOut("T17AnalyticsMan::SendBufferedEvents - failed, error = " + www.error);
 				}
 
 				// empty the send buffer
@@ -203,7 +203,7 @@ public class T17AnalyticsMan : MonoBehaviour
 
 	private void NewSessionStartedEvent()
 	{
-		Log.DebugChris("T17AnalyticsMan::NewSessionStartedEvent");
+		Log.DebugOut("T17AnalyticsMan::NewSessionStartedEvent");
 		// Events already buffered keep the old ID, because it was copied into them when they were
 		// registered.
 		_sessionID = CalculateUniqueID();
