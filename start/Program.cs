@@ -110,19 +110,12 @@ public static class Program
         return true;
     }
 
-    // A tap on a named active object: pressed, released and clicked, as the UI's events go.
+    // A tap on a named active object, through the UI toolkit's camera as a finger's would go.
     private static bool Tap(string name)
     {
         GameObject target = GameObject.Find(name);
-        if (target == null)
-        {
-            Console.WriteLine("Start: nothing active is named " + name);
-            return true;
-        }
-        target.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
-        RunFrames(1);
-        target.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-        target.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+        if (target == null || !UICamera.Tap(target))
+            Console.WriteLine("Start: nothing active named " + name + " can be touched");
         RunFrames(1);
         return true;
     }

@@ -3,6 +3,32 @@ using LitJson;
 namespace OnlineDefs
 {
     /// <summary>
+    /// Called when a server request finishes: the status code (see RequestStatus), the reply's
+    /// text or an error text, and the reply's body parsed as JSON (null when there is none).
+    /// </summary>
+    public delegate void OnlineRequestCallback(int statusCode, string message, JsonData data);
+
+    /// <summary>
+    /// One request queue per type; ServerMan indexes its queues with these values.
+    /// </summary>
+    public enum RequestType
+    {
+        General = 0,
+        Progress = 1,
+        Rewards = 2
+    }
+
+    /// <summary>
+    /// How the server merges a saved value with the one it already holds.
+    /// </summary>
+    public enum ValueMergeBehaviour
+    {
+        Replace,
+        KeepHigh,
+        KeepLow
+    }
+
+    /// <summary>
     /// The status codes follow HTTP. Callers compare ResponseCode against these values.
     /// </summary>
     public class RequestStatus

@@ -1,7 +1,8 @@
 // Stand-in for the engine's Application: the data folder, level loads over the scenes that the
-// start supplies (the build settings), and quitting.
+// start supplies (the build settings), the device's language, opening links, and quitting.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 
 namespace UnityEngine
@@ -26,6 +27,35 @@ namespace UnityEngine
         static Application()
         {
             persistentDataPath = Path.Combine(Directory.GetCurrentDirectory(), "run");
+            systemLanguage = Language(CultureInfo.CurrentUICulture);
+        }
+
+        // -1 is the platform's own rate.
+        public static int targetFrameRate = -1;
+
+        // The language of this machine's user interface (English when none is set); the start
+        // and the tests may set another.
+        public static SystemLanguage systemLanguage { get; internal set; }
+
+        private static SystemLanguage Language(CultureInfo culture)
+        {
+            switch (culture.TwoLetterISOLanguageName)
+            {
+                case "en":
+                case "iv": return SystemLanguage.English;
+                case "fr": return SystemLanguage.French;
+                case "de": return SystemLanguage.German;
+                case "pl": return SystemLanguage.Polish;
+                case "ru": return SystemLanguage.Russian;
+                case "es": return SystemLanguage.Spanish;
+                default: return SystemLanguage.Unknown;
+            }
+        }
+
+        // No browser or store here: the link is logged.
+        public static void OpenURL(string url)
+        {
+            Debug.Log("Application.OpenURL: " + url);
         }
 
         public static bool isLoadingLevel
@@ -46,6 +76,7 @@ namespace UnityEngine
             m_Quit = false;
             loadedLevel = 0;
             loadedLevelName = null;
+            targetFrameRate = -1;
         }
 
         public static void LoadLevel(int index)

@@ -34,6 +34,42 @@ namespace UnityEngine
             return m_GameObject.CompareTag(other);
         }
 
+        // The engine's old shortcuts to the object's components.
+        public AudioSource audio
+        {
+            get { return GetComponent<AudioSource>(); }
+        }
+
+        public Animation animation
+        {
+            get { return GetComponent<Animation>(); }
+        }
+
+        public Renderer renderer
+        {
+            get { return GetComponent<Renderer>(); }
+        }
+
+        public Camera camera
+        {
+            get { return GetComponent<Camera>(); }
+        }
+
+        public Collider2D collider2D
+        {
+            get { return GetComponent<Collider2D>(); }
+        }
+
+        public Rigidbody2D rigidbody2D
+        {
+            get { return GetComponent<Rigidbody2D>(); }
+        }
+
+        public ParticleSystem particleSystem
+        {
+            get { return GetComponent<ParticleSystem>(); }
+        }
+
         public Component GetComponent(Type type)
         {
             return m_GameObject.GetComponent(type);

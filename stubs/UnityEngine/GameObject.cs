@@ -62,6 +62,22 @@ namespace UnityEngine
             }
         }
 
+        // The engine's old shortcuts to the object's components.
+        public Animation animation
+        {
+            get { return GetComponent<Animation>(); }
+        }
+
+        public Renderer renderer
+        {
+            get { return GetComponent<Renderer>(); }
+        }
+
+        public Rigidbody2D rigidbody2D
+        {
+            get { return GetComponent<Rigidbody2D>(); }
+        }
+
         public bool CompareTag(string other)
         {
             return tag == other;
@@ -90,6 +106,18 @@ namespace UnityEngine
             if (!m_IsAsset)
                 PlayerLoop.ComponentAdded(c);
             return c;
+        }
+
+        // The engine's old form: the component type by its name.
+        public Component AddComponent(string className)
+        {
+            Type type = Resources.FindType(className);
+            if (type == null)
+            {
+                Debug.LogError("AddComponent asking for invalid class name '" + className + "'");
+                return null;
+            }
+            return AddComponent(type);
         }
 
         public Component GetComponent(Type type)

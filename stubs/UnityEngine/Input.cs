@@ -1,4 +1,5 @@
-// Stand-in for the engine's Input: keys and the mouse, as the start feeds them frame by frame.
+// Stand-in for the engine's Input: keys, the mouse and touches, as the start feeds them frame by
+// frame. As on a phone, the first touch also works the mouse (button 0 and its position).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -9,6 +10,7 @@ namespace UnityEngine
         private static readonly HashSet<KeyCode> s_Down = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> s_Up = new HashSet<KeyCode>();
         private static float s_Scroll;
+        private static readonly List<Touch> s_Touches = new List<Touch>();
 
         public static Vector3 mousePosition { get; private set; }
 
@@ -48,6 +50,16 @@ namespace UnityEngine
             return axisName == "Mouse ScrollWheel" ? s_Scroll : 0f;
         }
 
+        public static int touchCount
+        {
+            get { return s_Touches.Count; }
+        }
+
+        public static Touch GetTouch(int index)
+        {
+            return s_Touches[index];
+        }
+
         // Fed by the start before a frame runs.
         internal static void Press(KeyCode key)
         {
@@ -71,8 +83,54 @@ namespace UnityEngine
             s_Scroll = amount;
         }
 
+        internal static void BeginTouch(int fingerId, Vector2 position, int tapCount = 1)
+        {
+            if (s_Touches.Count == 0)
+            {
+                MoveMouse(position);
+                Press(KeyCode.Mouse0);
+            }
+            s_Touches.Add(new Touch { fingerId = fingerId, position = position, phase = TouchPhase.Began, tapCount = tapCount });
+        }
+
+        internal static void MoveTouch(int fingerId, Vector2 position)
+        {
+            int i = s_Touches.FindIndex(t => t.fingerId == fingerId);
+            if (i < 0)
+                return;
+            Touch touch = s_Touches[i];
+            touch.deltaPosition += position - touch.position;
+            touch.position = position;
+            if (touch.phase == TouchPhase.Stationary)
+                touch.phase = TouchPhase.Moved;
+            s_Touches[i] = touch;
+            if (i == 0)
+                MoveMouse(position);
+        }
+
+        internal static void EndTouch(int fingerId, bool canceled = false)
+        {
+            int i = s_Touches.FindIndex(t => t.fingerId == fingerId);
+            if (i < 0)
+                return;
+            Touch touch = s_Touches[i];
+            touch.phase = canceled ? TouchPhase.Canceled : TouchPhase.Ended;
+            s_Touches[i] = touch;
+            if (i == 0)
+                Release(KeyCode.Mouse0);
+        }
+
+        // Ended touches go; the others stand still until moved again.
         internal static void EndFrame()
         {
+            s_Touches.RemoveAll(t => t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled);
+            for (int i = 0; i < s_Touches.Count; i++)
+            {
+                Touch touch = s_Touches[i];
+                touch.phase = TouchPhase.Stationary;
+                touch.deltaPosition = Vector2.zero;
+                s_Touches[i] = touch;
+            }
             s_Down.Clear();
             s_Up.Clear();
             s_Scroll = 0f;
@@ -81,9 +139,29 @@ namespace UnityEngine
         internal static void Reset()
         {
             s_Held.Clear();
+            s_Touches.Clear();
             EndFrame();
             mousePosition = Vector3.zero;
         }
+    }
+
+    public struct Touch
+    {
+        internal int fingerId;
+        public Vector2 position;
+        // The move since the last frame.
+        public Vector2 deltaPosition;
+        public TouchPhase phase;
+        public int tapCount;
+    }
+
+    public enum TouchPhase
+    {
+        Began,
+        Moved,
+        Stationary,
+        Ended,
+        Canceled
     }
 
     public enum KeyCode

@@ -34,6 +34,11 @@ namespace UnityEngine
             return (float)Math.Cos(f);
         }
 
+        public static float Sin(float f)
+        {
+            return (float)Math.Sin(f);
+        }
+
         public static float Floor(float f)
         {
             return (float)Math.Floor(f);

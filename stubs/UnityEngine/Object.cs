@@ -57,6 +57,12 @@ namespace UnityEngine
                 PlayerLoop.QueueDestroy(obj, t);
         }
 
+        // The engine's old name for Destroy.
+        public static void DestroyObject(Object obj, float t = 0f)
+        {
+            Destroy(obj, t);
+        }
+
         public static void DestroyImmediate(Object obj)
         {
             if (obj != null)
@@ -99,6 +105,11 @@ namespace UnityEngine
         public static T FindObjectOfType<T>() where T : Object
         {
             return (T)FindObjectOfType(typeof(T));
+        }
+
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            return Array.ConvertAll(FindObjectsOfType(typeof(T)), o => (T)o);
         }
 
         public static Object[] FindObjectsOfType(Type type)

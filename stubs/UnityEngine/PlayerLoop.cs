@@ -1,6 +1,7 @@
 // The engine's player loop, as the engine orders it: Awake and OnEnable when an object first
 // becomes active, Start before the first update, FixedUpdate, Update, coroutines and delayed
-// calls, LateUpdate, then destruction and level loads at the end of the frame. The start runs it.
+// calls, the engine's animations and particles, LateUpdate, then destruction and level loads at
+// the end of the frame. The start runs it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -221,6 +222,7 @@ namespace UnityEngine
             Each("Update");
             RunInvokes();
             ResumeCoroutines(null);
+            AdvanceAnimation(Time.deltaTime);
             Each("LateUpdate");
             ResumeCoroutines(typeof(WaitForEndOfFrame));
             for (int i = 0; i < s_Destroys.Count; i++)
@@ -233,6 +235,27 @@ namespace UnityEngine
             }
             Application.EndFrame();
             Input.EndFrame();
+        }
+
+        // The enabled animations and the particle systems of active objects run on by dt.
+        private static void AdvanceAnimation(float dt)
+        {
+            foreach (GameObject go in s_Objects.ToArray())
+            {
+                if (!go.activeInHierarchy)
+                    continue;
+                foreach (Component c in go.m_Components.ToArray())
+                {
+                    if (c.m_Destroyed)
+                        continue;
+                    Animation animation = c as Animation;
+                    if (animation != null && animation.m_Enabled)
+                        animation.Advance(dt);
+                    ParticleSystem particles = c as ParticleSystem;
+                    if (particles != null)
+                        particles.Advance(dt);
+                }
+            }
         }
 
         private static List<MonoBehaviour> Running()

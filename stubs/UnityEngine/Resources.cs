@@ -7,7 +7,11 @@
 //     <GameObject name="Child" />
 //   </GameObject>
 // A field holds text, ref="path" to an object inside the view ("." for its root, ":Type" after
-// the path for a component), asset="path" to another view, or <item> elements for a list.
+// the path for a component), asset="path" to another view or asset, or <item> elements for a
+// list. An asset that is not a view (a sprite, texture, sound...) is a blank placeholder, there
+// when a file of its path with any extension is in the folder (a text asset holds the file's
+// text); or a view gives one inline, named, with its fields:
+//   <m_Clip name="Pop"><m_Length>0.4</m_Length></m_Clip>
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -39,6 +43,8 @@ namespace UnityEngine
 
         public static Object Load(string path, Type systemTypeInstance)
         {
+            if (IsPlaceholder(systemTypeInstance))
+                return LoadPlaceholder(path, systemTypeInstance);
             Object asset;
             if (!s_Loaded.TryGetValue(path, out asset))
             {
@@ -47,6 +53,51 @@ namespace UnityEngine
                     asset = s_Loaded[path] = ReadView(file);
             }
             return asset != null && systemTypeInstance.IsInstanceOfType(asset) ? asset : null;
+        }
+
+        private static bool IsPlaceholder(Type type)
+        {
+            return typeof(Object).IsAssignableFrom(type) && type != typeof(Object) && type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type);
+        }
+
+        private static Object LoadPlaceholder(string path, Type type)
+        {
+            string key = path + ":" + type.Name;
+            Object asset;
+            if (s_Loaded.TryGetValue(key, out asset))
+                return asset;
+            string folder = Path.GetDirectoryName(Path.Combine(Folder, path));
+            string name = Path.GetFileName(path);
+            string[] files = Directory.Exists(folder) ? Array.FindAll(Directory.GetFiles(folder, name + ".*"), f => !f.EndsWith(".prefab")) : new string[0];
+            if (files.Length == 0)
+                return null;
+            asset = s_Loaded[key] = Placeholder(type, name);
+            if (asset is TextAsset)
+                ((TextAsset)asset).m_Text = File.ReadAllText(files[0]);
+            return asset;
+        }
+
+        // A blank asset of the type (a texture asked for is a 2D one).
+        private static Object Placeholder(Type type, string name)
+        {
+            if (type == typeof(Texture))
+                type = typeof(Texture2D);
+            Object asset = (Object)Activator.CreateInstance(type, true);
+            asset.name = name;
+            return asset;
+        }
+
+        // The asset is dropped; a later load gives a fresh one.
+        public static void UnloadAsset(Object assetToUnload)
+        {
+            if (assetToUnload is GameObject || assetToUnload is Component)
+            {
+                Debug.LogError("UnloadAsset may only be used on individual assets and can not be used on GameObject's / Components or AssetBundles");
+                return;
+            }
+            foreach (KeyValuePair<string, Object> pair in new List<KeyValuePair<string, Object>>(s_Loaded))
+                if (ReferenceEquals(pair.Value, assetToUnload))
+                    s_Loaded.Remove(pair.Key);
         }
 
         public static T Load<T>(string path) where T : Object
@@ -150,6 +201,12 @@ namespace UnityEngine
             {
                 string path = e.GetAttribute("asset");
                 links.Add(root => set(Load(path, type)));
+            }
+            else if (IsPlaceholder(type))
+            {
+                Object asset = Placeholder(type, e.GetAttribute("name"));
+                ReadFields(e, asset, links);
+                set(asset);
             }
             else if (type.IsArray || typeof(IList).IsAssignableFrom(type))
             {

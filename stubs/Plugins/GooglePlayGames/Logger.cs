@@ -1,0 +1,13 @@
+// Stands in for Google Play Games' GooglePlayGames.OurUtils namespace (imported by
+// src/GooglePlayGames/BasicApi/MultiplayerEvent.cs): the plugin's log, which PlayGamesPlatform
+// writes to.
+namespace GooglePlayGames.OurUtils
+{
+    public static class Logger
+    {
+        public static void Info(string message)
+        {
+            UnityEngine.Debug.Log("[Play Games] " + message);
+        }
+    }
+}
