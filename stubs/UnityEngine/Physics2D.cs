@@ -1,7 +1,7 @@
-// Stand-in for the engine's 2D physics: bodies, colliders, collisions and the queries. For now
-// the queries test rays and areas against the box colliders of active objects (as world boxes,
-// without rotation); there is no simulation step, so bodies keep their velocity and nothing
-// collides.
+// Stand-in for the engine's 2D physics: bodies, colliders, collisions and the queries. The
+// queries test rays and areas against the box colliders of active objects (as world boxes,
+// without rotation); the step that moves the bodies and sends the contact messages is in
+// Physics2DStep.cs.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -20,9 +20,14 @@ namespace UnityEngine
         }
     }
 
+    // A body: its object and the children's colliders move together. A kinematic body moves only
+    // by its velocity; a dynamic one also falls with gravity times its gravityScale and is pushed
+    // by what it touches.
     public class Rigidbody2D : Component
     {
         public Vector2 velocity;
+        public float gravityScale = 1f;
+        public bool isKinematic;
 
         private float Angle
         {
@@ -47,6 +52,22 @@ namespace UnityEngine
     public class Collider2D : Behaviour
     {
         public bool isTrigger;
+
+        // The body it belongs to: the Rigidbody2D of its object or of the nearest parent; none for
+        // a static collider.
+        internal Rigidbody2D Body
+        {
+            get
+            {
+                for (Transform t = transform; t != null; t = t.m_Parent)
+                {
+                    Rigidbody2D body = t.m_GameObject.GetComponent<Rigidbody2D>();
+                    if (body != null)
+                        return body;
+                }
+                return null;
+            }
+        }
     }
 
     public class BoxCollider2D : Collider2D
@@ -144,7 +165,7 @@ namespace UnityEngine
         }
     }
 
-    public static class Physics2D
+    public static partial class Physics2D
     {
         public const int IgnoreRaycastLayer = 1 << 2;
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;

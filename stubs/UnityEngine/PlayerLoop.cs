@@ -1,7 +1,7 @@
 // The engine's player loop, as the engine orders it: Awake and OnEnable when an object first
-// becomes active, Start before the first update, FixedUpdate, Update, coroutines and delayed
-// calls, the engine's animations and particles, LateUpdate, then destruction and level loads at
-// the end of the frame. The start runs it.
+// becomes active, Start before the first update, FixedUpdate and the physics step, Update,
+// coroutines and delayed calls, the engine's animations and particles, LateUpdate, then
+// destruction and level loads at the end of the frame. The start runs it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -26,9 +26,6 @@ namespace UnityEngine
         private static readonly Dictionary<string, MethodInfo> s_Methods = new Dictionary<string, MethodInfo>();
         private static readonly HashSet<MonoBehaviour> s_EnabledState = new HashSet<MonoBehaviour>();
         private static List<MonoBehaviour> s_Deferred;
-
-        // Called after each fixed step's FixedUpdate: the physics step.
-        internal static Action FixedStep;
 
         // Destroys the whole scene and clears the clock, for a new run.
         internal static void Reset()
@@ -213,8 +210,7 @@ namespace UnityEngine
                 Time.deltaTime = Time.fixedDeltaTime;
                 RunStarts();
                 Each("FixedUpdate");
-                if (FixedStep != null)
-                    FixedStep();
+                Physics2D.Step(Time.fixedDeltaTime);
                 ResumeCoroutines(typeof(WaitForFixedUpdate));
                 Time.deltaTime = frameDelta;
             }

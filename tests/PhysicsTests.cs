@@ -1,0 +1,151 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// Sheep from the level's sheep view on the engine stand-in's 2D physics, in small layouts built
+// from the game's classes: a floor of level boxes from x -10 to 10 with its top at y 0, and the
+// level's managers that the sheep call on.
+public class PhysicsTests
+{
+    private static void Layout(System.Action build)
+    {
+        PlayerLoop.Reset();
+        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "physics-tests");
+        PlayerLoop.Build(() =>
+        {
+            new GameObject("SheepMan").AddComponent<SheepMan>();
+            new GameObject("SheepAudio").AddComponent<SheepAudio>();
+            new GameObject("ParticlesMan").AddComponent<ParticlesMan>();
+            Block("Floor", new Vector2(0f, -1f), new Vector2(20f, 2f));
+            build();
+        });
+    }
+
+    private static GameObject Block(string name, Vector2 centre, Vector2 size)
+    {
+        GameObject block = new GameObject(name);
+        block.tag = "WallFloor";
+        block.transform.position = centre;
+        block.AddComponent<BoxCollider2D>().size = size;
+        return block;
+    }
+
+    private static Sheep NewSheep(float x, float y, Sheep.FacingDirection facing)
+    {
+        GameObject view = Resources.Load("Prefabs/Sheep", typeof(GameObject)) as GameObject;
+        Sheep sheep = ((GameObject)Object.Instantiate(view, new Vector3(x, y, 0f), Quaternion.identity)).GetComponent<Sheep>();
+        sheep.m_InitialFacingDirection = facing;
+        return sheep;
+    }
+
+    private static void Seconds(float seconds)
+    {
+        for (int i = 0; i < (int)System.Math.Ceiling(seconds / Program.FrameTime); i++)
+            PlayerLoop.RunFrame(Program.FrameTime);
+    }
+
+    [Fact]
+    public void ASheepWalksThroughAWalkingSheepAndTurnsAtAWall()
+    {
+        Sheep sheep = null, other = null;
+        Layout(() =>
+        {
+            Block("Wall", new Vector2(4.5f, 2f), new Vector2(1f, 4f));
+            sheep = NewSheep(0f, 0.6f, Sheep.FacingDirection.Right);
+            other = NewSheep(2f, 0.6f, Sheep.FacingDirection.Left);
+        });
+
+        Seconds(1f);
+        Assert.Equal(Sheep.State.Walking, sheep.GetState());
+        Assert.InRange(sheep.transform.position.x, 2.3f, 2.6f);
+        Assert.InRange(other.transform.position.x, -0.6f, -0.3f);
+        Assert.Equal(0.6f, sheep.transform.position.y, 2);
+
+        // It walks on until its side meets the wall's at x 4, then walks back.
+        float furthest = 0f;
+        for (int i = 0; i < 30; i++)
+        {
+            Seconds(Program.FrameTime);
+            furthest = Mathf.Max(furthest, sheep.transform.position.x);
+        }
+        Assert.Equal(3.4f, furthest, 1);
+        Assert.InRange(sheep.rigidbody2D.velocity.x, -2.5f, -2.3f);
+        Assert.InRange(sheep.transform.position.x, 1.8f, 2.6f);
+        Assert.Equal(Sheep.State.Walking, sheep.GetState());
+    }
+
+    [Fact]
+    public void ASheepLandsFromAShortFallAndDiesFromOneOverSevenUnits()
+    {
+        Sheep low = null, high = null;
+        Layout(() =>
+        {
+            low = NewSheep(-4f, 4f, Sheep.FacingDirection.Right);
+            high = NewSheep(4f, 8.5f, Sheep.FacingDirection.Right);
+        });
+
+        Seconds(0.5f);
+        Assert.Equal(Sheep.State.Falling, high.GetState());
+        Seconds(1f);
+        Assert.Equal(Sheep.State.Walking, low.GetState());
+        Assert.Equal(0.6f, low.transform.position.y, 2);
+        Assert.Equal(Sheep.State.Dead, high.GetState());
+        Assert.False(high.gameObject.activeSelf);
+        Assert.Equal(1, SheepMan.Instance.GetNumInPlaySheep());
+    }
+
+    [Fact]
+    public void ATriggerSwitchPressedByASheepMovesItsMotorStateThenPausesIt()
+    {
+        MotorState lift = null;
+        Layout(() =>
+        {
+            GameObject platform = Block("Lift", new Vector2(-6f, 2f), new Vector2(2f, 0.5f));
+            platform.tag = "Floor";
+            platform.AddComponent<Rigidbody2D>().isKinematic = true;
+            lift = platform.AddComponent<MotorState>();
+            lift.m_States = new[]
+            {
+                new MotorState.NamedState { m_Name = "Down", m_Position = new Vector3(-6f, 2f, 0f) },
+                new MotorState.NamedState { m_Name = "Up", m_Position = new Vector3(-6f, 5f, 0f) },
+            };
+
+            GameObject button = new GameObject("Switch");
+            button.transform.position = new Vector3(2f, 0.25f, 0f);
+            BoxCollider2D box = button.AddComponent<BoxCollider2D>();
+            box.size = new Vector2(1f, 0.5f);
+            box.isTrigger = true;
+            TriggerSwitch press = button.AddComponent<TriggerSwitch>();
+            press.m_type = TriggerSwitch.SwitchType.Constant;
+            press.m_destinationObjects = new[]
+            {
+                new TriggerSwitch.DestinationObject
+                {
+                    m_objectToTrigger = platform,
+                    m_triggerOnType = TriggerSwitch.DestinationTriggerType.TriggerState,
+                    m_triggerOnStateName = "Up",
+                    m_triggerOffType = TriggerSwitch.DestinationTriggerType.Pause,
+                },
+            };
+
+            NewSheep(0f, 0.6f, Sheep.FacingDirection.Right);
+        });
+
+        // The sheep is on the switch from about 0.4 s to 1.3 s: the lift rises at 2 units a second
+        // while it is, and stops where it is when the switch goes off.
+        Seconds(1f);
+        Assert.InRange(lift.transform.position.y, 2.8f, 3.4f);
+        Assert.Equal(2f, lift.rigidbody2D.velocity.y, 3);
+        Seconds(1f);
+        float paused = lift.transform.position.y;
+        Assert.InRange(paused, 3.5f, 4f);
+        Assert.Equal(0f, lift.rigidbody2D.velocity.y);
+        Seconds(1f);
+        Assert.Equal(paused, lift.transform.position.y);
+
+        lift.Resume(null);
+        Seconds(1f);
+        Assert.Equal(5f, lift.transform.position.y, 3);
+        Assert.Equal(0f, lift.rigidbody2D.velocity.y);
+    }
+}
