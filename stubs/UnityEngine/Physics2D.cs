@@ -103,7 +103,8 @@ namespace UnityEngine
         }
     }
 
-    // What a collision message carries: the other collider and the points of contact.
+    // What a collision message carries: the other collider and the points of contact. Its object
+    // is that of the other collider's body, if it has one, as in the engine.
     public class Collision2D
     {
         internal Collider2D m_Collider;
@@ -116,12 +117,16 @@ namespace UnityEngine
 
         public GameObject gameObject
         {
-            get { return m_Collider.gameObject; }
+            get { return transform.gameObject; }
         }
 
         public Transform transform
         {
-            get { return m_Collider.transform; }
+            get
+            {
+                Rigidbody2D body = m_Collider.Body;
+                return body != null ? body.transform : m_Collider.transform;
+            }
         }
 
         public ContactPoint2D[] contacts

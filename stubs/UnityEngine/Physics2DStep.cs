@@ -1,14 +1,14 @@
 // Stand-in for the engine's 2D physics step, which the player loop runs after each FixedUpdate.
-// Bodies fall with gravity times their gravityScale (dynamic ones) and move by their velocity;
-// solid boxes then push dynamic bodies out of what they overlap, along the axis of least overlap
-// (boxes stay axis-aligned), taking away the velocity into each other (no bounce, friction 0.4).
-// Two dynamic bodies share the push. Then the contact messages go out: OnCollisionEnter2D on the
-// step two solid boxes begin to touch, OnCollisionStay2D on each later step, OnCollisionExit2D
-// when they part, each with the other collider and the points of contact whose normals point at
-// the receiver; the same as OnTrigger...2D, with the other collider, where one box is a trigger.
-// A message goes to the collider's object and, when the collider's body is on a parent, to the
-// body's object too. As in the engine, boxes on the same body never touch, a pair needs a box on
-// a dynamic (not kinematic) body, and its layers must collide (s_IgnoredLayers).
+// Dynamic bodies fall with gravity times their gravityScale; all bodies move by their velocity.
+// Solid boxes then push dynamic bodies out of what they overlap, along the axis of least overlap
+// (boxes stay axis-aligned), taking away the velocity into each other (no bounce, friction 0.4);
+// two dynamic bodies share the push. Then the contact messages go out: OnCollisionEnter2D on the
+// step two solid boxes begin to touch, OnCollisionStay2D on each later step, OnCollisionExit2D on
+// the step they part, each with the other collider and the points of contact, whose normals point
+// at the receiver; where one of the boxes is a trigger, OnTriggerEnter2D, Stay2D and Exit2D with
+// the other collider. A message goes to the collider's object and, when the collider's body is on
+// a parent, to the body's object too. As in the engine, boxes on the same body never touch, a pair
+// needs a box on a dynamic (not kinematic) body, and its layers must collide (s_IgnoredLayers).
 using System.Collections.Generic;
 
 namespace UnityEngine
