@@ -17,8 +17,8 @@ public class HidePanel : MonoBehaviour
         Hiding=1<<1,
         Shown=1<<2,
         Showing=1<<3,
-        ShowFlags = Hiding&Shown,
-        HideFlags = Showing&Hidden
+        ShowFlags = Showing|Shown,
+        HideFlags = Hiding|Hidden
     }
     private FlagsHelper m_HidePanelStatus = new FlagsHelper((uint)HidePanelFlags.Shown);
     private float m_TargetAlphaValue;
@@ -109,7 +109,7 @@ public class HidePanel : MonoBehaviour
     /// </summary>
     public void Show()
     {
-        if (m_HidePanelStatus.IsFlagSet((uint)HidePanelFlags.HideFlags))
+        if (m_HidePanelStatus.IsFlagSet((uint)HidePanelFlags.ShowFlags))
             return;
 
         m_TargetAlphaValue = 1f;
@@ -122,7 +122,7 @@ public class HidePanel : MonoBehaviour
     /// </summary>
     public void Hide()
     {
-        if (m_HidePanelStatus.IsFlagSet((uint)HidePanelFlags.ShowFlags))
+        if (m_HidePanelStatus.IsFlagSet((uint)HidePanelFlags.HideFlags))
             return;
 
         m_TargetAlphaValue = hideAlpha;

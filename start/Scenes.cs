@@ -8,11 +8,14 @@ public static class Scenes
     public static void Register()
     {
         Application.AddLevel("FrontendMapScreen", FrontendMapScreen);
+        Application.AddLevel("ScreenManagerFrontend", ScreenManagerFrontend);
     }
 
     // The first scene: the game's managers, each on its own object as each keeps itself between
-    // scenes, the UI camera, and the state manager with its states as children in the order they
-    // run.
+    // scenes, the UI camera with the loading animation, and the state manager with its states as
+    // children in the order they run: the splash wait, the map screen's preload (the state types'
+    // order, Preload before CreateMenuManager, and the map being the first menu need it built
+    // first), then the menu scene's load, which replaces this scene.
     private static void FrontendMapScreen()
     {
         Manager<AppSettingsMan>("AppSettingsMan");
@@ -40,10 +43,72 @@ public static class Scenes
         camera.tag = "MainCamera";
         camera.AddComponent<Camera>();
         camera.AddComponent<UICamera>();
+        GameObject loading = Child(camera, "LoadingAnimation");
+        loading.SetActive(false);
 
         GameObject states = new GameObject("GameStateMan");
         states.AddComponent<GameStateMan>();
         State<Launcher>(states, "Launcher");
+        State<FrontendPreloader>(states, "FrontendPreloader").m_LoadingAnimation = loading;
+        CreateMenuManager menus = State<CreateMenuManager>(states, "CreateMenuManager");
+        menus.ANDROID_StartingMenus = new[] { "Menus/MapScreen" };
+        menus.loadLevelAdditive = false;
+    }
+
+    // The front end's menu scene: the main camera, which shows the background, and the UI on
+    // its own layer: its camera, and the MenuScene that holds the menus, the popups and the
+    // bottom bar, whose buttons open the map screen and the options.
+    private static void ScreenManagerFrontend()
+    {
+        GameObject main = new GameObject("Main Camera");
+        main.tag = "MainCamera";
+        main.AddComponent<Camera>();
+        main.AddComponent<FrontendBackground>();
+
+        GameObject ui = new GameObject("ScreenManagerFrontend");
+        ui.layer = UILayer;
+        GameObject camera = Child(ui, "UICamera");
+        camera.AddComponent<Camera>().cullingMask = 1 << UILayer;
+        camera.AddComponent<UICamera>();
+        ui.AddComponent<MenuScene>().m_BaseMenu = "Menus/MapScreen";
+
+        GameObject bar = Child(ui, "BottomBar");
+        bar.AddComponent<UIPanel>();
+        bar.AddComponent<HidePanel>();
+        bar.AddComponent<UITransition>().directionToAppear = UITransition.FromDirection.Bottom;
+        DefaultMenuButtons buttons = bar.AddComponent<DefaultMenuButtons>();
+        MenuButton(buttons, "PlayButton", "Menus/MapScreen", DefaultMenuButton.ButtonType.Play);
+        MenuButton(buttons, "OptionsButton", "Menus/OptionsScreen", DefaultMenuButton.ButtonType.Settings);
+    }
+
+    private const int UILayer = 5;
+
+    // A bottom bar button: its sprite, which shows the highlighted sprite and pulses while its
+    // menu is the one open, and its tap, which opens the menu.
+    private static void MenuButton(DefaultMenuButtons bar, string name, string menu, DefaultMenuButton.ButtonType type)
+    {
+        GameObject go = Child(bar.gameObject, name);
+        go.AddComponent<UISprite>().spriteName = name;
+        UIButton button = go.AddComponent<UIButton>();
+        TweenScale pulse = go.AddComponent<TweenScale>();
+        pulse.enabled = false;
+        pulse.style = UITweener.Style.PingPong;
+        pulse.to = new Vector3(1.1f, 1.1f, 1f);
+        DefaultMenuButton menuButton = go.AddComponent<DefaultMenuButton>();
+        menuButton.m_ButtonContainer = bar;
+        menuButton.m_MenuName = menu;
+        menuButton.m_HighlightedSpriteName = name + "Highlighted";
+        menuButton.m_ButtonType = type;
+        menuButton.m_HighlightTween = pulse;
+        button.onClick.Add(new EventDelegate(menuButton, "OnButtonPress"));
+    }
+
+    private static GameObject Child(GameObject parent, string name)
+    {
+        GameObject go = new GameObject(name);
+        go.layer = parent.layer;
+        go.transform.parent = parent.transform;
+        return go;
     }
 
     private static T Manager<T>(string name) where T : Component

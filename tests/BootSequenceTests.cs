@@ -53,7 +53,7 @@ public class BootSequenceTests
         Seconds(0.3f);
         Assert.True(launcher.isComplete());
         Assert.False(launcher.gameObject.activeSelf);
-        Assert.Equal(GameStateMan.GameStateTypesEnum.Undefined, GameStateMan.instance.GetCurrentStateType());
+        Assert.Equal(GameStateMan.GameStateTypesEnum.Preload, GameStateMan.instance.GetCurrentStateType());
     }
 
     [Fact]
