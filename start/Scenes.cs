@@ -5,6 +5,8 @@ using UnityEngine;
 
 public static class Scenes
 {
+    private const int UILayer = 5;
+
     public static void Register()
     {
         Application.AddLevel("FrontendMapScreen", FrontendMapScreen);
@@ -13,9 +15,10 @@ public static class Scenes
 
     // The first scene: the game's managers, each on its own object as each keeps itself between
     // scenes, the UI camera with the loading animation, and the state manager with its states as
-    // children in the order they run: the splash wait, the map screen's preload (the state types'
-    // order, Preload before CreateMenuManager, and the map being the first menu need it built
-    // first), then the menu scene's load, which replaces this scene.
+    // children in the order they run: the splash wait, the map screen's preload, then the menu
+    // scene's load, which replaces this scene. The preload comes first as the state types list
+    // Preload before CreateMenuManager, and as the menu scene's first menu is the map screen,
+    // which must be built by then.
     private static void FrontendMapScreen()
     {
         Manager<AppSettingsMan>("AppSettingsMan");
@@ -80,8 +83,6 @@ public static class Scenes
         MenuButton(buttons, "PlayButton", "Menus/MapScreen", DefaultMenuButton.ButtonType.Play);
         MenuButton(buttons, "OptionsButton", "Menus/OptionsScreen", DefaultMenuButton.ButtonType.Settings);
     }
-
-    private const int UILayer = 5;
 
     // A bottom bar button: its sprite, which shows the highlighted sprite and pulses while its
     // menu is the one open, and its tap, which opens the menu.

@@ -99,6 +99,10 @@ public class FrontEndTests
         Assert.Null(Shown("ConnectionFailedPopUp"));
         Back();
         Assert.NotNull(scene.GetPopupObject(spinner));
+        Time.timeScale = 0f;
+        Seconds(0.5f);
+        Time.timeScale = 1f;
+        Assert.InRange(scene.GetPopupObject(spinner).GetComponent<Animation>()["Take 001"].time, 0.4f, 0.6f);
         scene.RemovePopupByID(spinner);
         Back();
         Assert.Null(Shown("OptionsScreen"));
@@ -140,7 +144,7 @@ public class FrontEndTests
         Assert.Equal(1, no);
         Assert.Null(scene.GetPopupObject(second));
         Assert.Equal(-1, scene.CreatePopup("Popups/NoSuchPopUp"));
-        scene.RemovePopupByID(first);
+        Tap("CloseButton");
         Assert.False(MenuScene.IsAPopupActive());
         Assert.Equal(-1, scene.RemoveTopPopup());
 
