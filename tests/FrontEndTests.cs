@@ -136,7 +136,7 @@ public class FrontEndTests
         Assert.NotNull(popup.transform.Find("Darken(Clone)"));
         Assert.False(popup.transform.Find("Buttons/OkayButton").gameObject.activeSelf);
 
-        // Yes without its close flag stays open; No closes it. Then by id, then the top one.
+        // Yes without its close flag stays open; No closes it; the other's close button takes the top one.
         Tap("YesButton");
         Assert.Equal(1, yes);
         Assert.Same(popup, scene.GetPopupObject(second));
