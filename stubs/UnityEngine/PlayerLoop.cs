@@ -221,6 +221,8 @@ namespace UnityEngine
             AdvanceAnimation(Time.deltaTime);
             Each("LateUpdate");
             ResumeCoroutines(typeof(WaitForEndOfFrame));
+            // Level loads first, so that what a new scene's Awake destroys goes before its Start.
+            Application.EndFrame();
             for (int i = 0; i < s_Destroys.Count; i++)
             {
                 if (s_Destroys[i].Value > Time.time)
@@ -229,7 +231,6 @@ namespace UnityEngine
                 s_Destroys.RemoveAt(i--);
                 DestroyNow(obj);
             }
-            Application.EndFrame();
             Input.EndFrame();
         }
 
