@@ -89,8 +89,11 @@ public class T17HTTPRequest
 
         // Requests made before the directory service answered have no host yet: they fail as a
         // connection would, with a status the queue retries.
+        // The setting GAME_DIRECTORY_URL, when given, is asked in place of the directory service
+        // (the one request without a path), e.g. a server on this machine.
+        string address = m_Path == null ? Environment.GetEnvironmentVariable("GAME_DIRECTORY_URL") ?? host : host;
         Uri uri;
-        if (!Uri.TryCreate(host + m_Path, UriKind.Absolute, out uri))
+        if (!Uri.TryCreate(address + m_Path, UriKind.Absolute, out uri))
         {
             OnReply(null, "NO_SERVER_ADDRESS");
             return;

@@ -2,6 +2,8 @@
 // that the game loads (Scenes.cs), loads the first one, runs the frame loop and feeds it the
 // scripted input given on the command line, e.g.
 //   mono start/bin/Debug/net48/Start.exe seconds:3 back seconds:1 dump
+// The game's server is a stand-in run here (stubs/GameServer), unless GAME_DIRECTORY_URL points
+// the game at another.
 using System;
 using System.Diagnostics;
 using System.Globalization;
@@ -12,25 +14,40 @@ using UnityEngine;
 public static class Program
 {
     public const float FrameTime = 1f / 30f;
+    public const string DirectorySetting = "GAME_DIRECTORY_URL";
     // The command line's frames keep to the wall clock unless --fast; the tests' frames don't.
     private static bool s_Paced;
+
+    /// <summary>
+    /// The server stand-in that answers the game, or null when the setting points elsewhere.
+    /// </summary>
+    public static GameServer Server { get; private set; }
 
     public static int Main(string[] args)
     {
         string data = Environment.GetEnvironmentVariable("GAME_DATA") ?? Path.Combine("run", "data");
         int first = 0;
         s_Paced = true;
+        string server = "up";
         for (; first < args.Length && args[first].StartsWith("--"); first++)
         {
             if (args[first] == "--fast")
                 s_Paced = false;
             else if (args[first] == "--data" && first + 1 < args.Length)
                 data = args[++first];
+            else if (args[first] == "--server" && first + 1 < args.Length)
+                server = args[++first];
             else
             {
-                Console.Error.WriteLine("Usage: Start.exe [--fast] [--data DIR] [step...]");
+                Console.Error.WriteLine("Usage: Start.exe [--fast] [--data DIR] [--server STATE] [step...]");
                 return 2;
             }
+        }
+        StartServer();
+        if (!Step("server:" + server))
+        {
+            Console.Error.WriteLine("Unknown server state: " + server);
+            return 2;
         }
         Begin(data);
         string[] steps = args.Length > first ? args : new[] { "seconds:10" };
@@ -49,6 +66,7 @@ public static class Program
     // A new run: a clean engine, the data folder, the scenes, and the first scene loaded.
     public static void Begin(string dataPath)
     {
+        StartServer();
         PlayerLoop.Reset();
         Directory.CreateDirectory(dataPath);
         Application.persistentDataPath = Path.GetFullPath(dataPath);
@@ -57,7 +75,18 @@ public static class Program
         RunFrames(1);
     }
 
-    // One step of the script: seconds:N, frames:N, back, key:NAME, tap:OBJECT, dump.
+    // No request leaves this machine: unless the setting is given, the server stand-in starts on a
+    // free port of 127.0.0.1 and the setting points the game's directory request at it.
+    private static void StartServer()
+    {
+        if (Environment.GetEnvironmentVariable(DirectorySetting) != null)
+            return;
+        Server = new GameServer();
+        Environment.SetEnvironmentVariable(DirectorySetting, Server.DirectoryUrl);
+    }
+
+    // One step of the script: seconds:N, frames:N, back, key:NAME, tap:OBJECT, pause:N,
+    // server:STATE, dump.
     public static bool Step(string step)
     {
         string[] parts = step.Split(new[] { ':' }, 2);
@@ -76,6 +105,11 @@ public static class Program
                 return PressKey(arg);
             case "tap":
                 return Tap(arg);
+            case "pause":
+                Application.Pause(float.Parse(arg, CultureInfo.InvariantCulture));
+                return true;
+            case "server":
+                return SetServer(arg);
             case "dump":
                 foreach (GameObject go in PlayerLoop.SceneObjects())
                     if (go.transform.parent == null)
@@ -95,6 +129,22 @@ public static class Program
             if (s_Paced && ahead > 0)
                 Thread.Sleep(ahead);
         }
+    }
+
+    // The stand-in's state: up, down (answers 503 to all), or old-client (turns the game away as
+    // out of date).
+    private static bool SetServer(string state)
+    {
+        if (Server == null)
+        {
+            Console.WriteLine("Start: no server stand-in here, " + DirectorySetting + " points elsewhere");
+            return true;
+        }
+        if (state != "up" && state != "down" && state != "old-client")
+            return false;
+        Server.Down = state == "down";
+        Server.ClientOutOfDate = state == "old-client";
+        return true;
     }
 
     // A key held for one frame and released on the next.

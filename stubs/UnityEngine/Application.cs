@@ -1,5 +1,6 @@
 // Stand-in for the engine's Application: the data folder, level loads over the scenes that the
-// start supplies (the build settings), the device's language, opening links, and quitting.
+// start supplies (the build settings), the device's language, opening links, going to the
+// background, and quitting.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -142,6 +143,23 @@ namespace UnityEngine
                 load.operation.m_Progress = 1f;
                 load.operation.m_Done = true;
             }
+        }
+
+        // The app goes to the background for the given seconds of real time, in which no frames
+        // run, and comes back: the active objects' scripts hear OnApplicationPause(true), then
+        // OnApplicationPause(false).
+        internal static void Pause(float seconds)
+        {
+            Notify(true);
+            Time.PassRealTime(seconds);
+            Notify(false);
+        }
+
+        private static void Notify(bool paused)
+        {
+            foreach (GameObject go in PlayerLoop.SceneObjects())
+                if (go.transform.m_Parent == null && go.activeInHierarchy)
+                    go.BroadcastMessage("OnApplicationPause", paused, SendMessageOptions.DontRequireReceiver);
         }
 
         public static void Quit()

@@ -28,6 +28,12 @@ namespace UnityEngine
             time += deltaTime;
         }
 
+        // Real time that passes with no frames run, as while the app is in the background.
+        internal static void PassRealTime(float seconds)
+        {
+            realtimeSinceStartup += seconds;
+        }
+
         internal static void LevelLoaded()
         {
             s_LevelLoadTime = time;
