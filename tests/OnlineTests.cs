@@ -1,15 +1,59 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using LitJson;
 using UnityEngine;
 using Xunit;
 
-// The game's requests to its server, and the store's billing, seen through the game's own classes.
+// The game's requests to its server (a stand-in, stubs/GameServer), and the store's billing, seen
+// through the game's own classes.
 public class OnlineTests
 {
+    private static string NewDataFolder(string name)
+    {
+        string path = Path.Combine(Path.GetTempPath(), "game-tests", name);
+        if (Directory.Exists(path))
+            Directory.Delete(path, true);
+        return path;
+    }
+
+    // A run of the game from the start, with a new data folder, against a server stand-in of its own.
+    private static GameServer BeginWithServer(string folder, bool down = false)
+    {
+        GameServer server = new GameServer { Down = down };
+        Environment.SetEnvironmentVariable(Program.DirectorySetting, server.DirectoryUrl);
+        Program.Begin(NewDataFolder(folder));
+        return server;
+    }
+
+    // Logged in, and the sync that follows a login is over.
+    private static bool Synced()
+    {
+        return OnlineAccountMan.IsLoggedIn() && !ServerMan.instance.IsSyncingServerData();
+    }
+
+    // A request of the test's own to the game's server, as another player's phone would send it.
+    private static JsonData Send(BestHTTP.HTTPMethods method, string path, string json = null)
+    {
+        JsonData reply = null;
+        bool answered = false;
+        T17HTTPRequest request = new T17HTTPRequest(method, OnlineDirectoryService.GameURL, path, (code, message, data) =>
+        {
+            reply = data;
+            answered = true;
+        });
+        if (json != null)
+            foreach (KeyValuePair<string, JsonData> field in JsonMapper.ToObject(json))
+                request.AddPayloadParameter(field.Key, field.Value.IsString ? (object)(string)field.Value : field.Value.IsBoolean ? (object)(bool)field.Value : (int)field.Value);
+        request.Send();
+        RunUntil(() => answered);
+        return reply;
+    }
     private static int FreePort()
     {
         TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
@@ -19,12 +63,15 @@ public class OnlineTests
         return port;
     }
 
-    // Runs frames until the condition holds, for at most ten seconds of wall clock.
-    private static void RunUntil(System.Func<bool> done)
+    // Runs frames (and a queue of the test's own) until the condition holds, for at most ten
+    // seconds of wall clock.
+    private static void RunUntil(Func<bool> done, HTTPRequestQueue queue = null)
     {
         for (int i = 0; i < 1000 && !done(); i++)
         {
             PlayerLoop.RunFrame(Program.FrameTime);
+            if (queue != null)
+                queue.Update();
             Thread.Sleep(10);
         }
     }
@@ -95,5 +142,211 @@ public class OnlineTests
         Assert.True(IAPMan.Instance.IsProcessingPurchase());
         RunUntil(() => !IAPMan.Instance.IsProcessingPurchase());
         Assert.Equal(IAPMan.ResultCode.PurchaseFailed, IAPMan.Instance.GetPurchaseResultCode());
+    }
+
+    [Fact]
+    public void TheGameLogsInOnceTheDirectoryAnswersAndSyncsBackWhatThePlayerKeptThere()
+    {
+        using (GameServer server = BeginWithServer("sync-a", down: true))
+        {
+            // The directory does not answer at first; it is asked again 15 s later.
+            Program.RunFrames(1);
+            RunUntil(() => BestHTTP.HTTPManager.NumActiveRequests == 0);
+            Assert.False(OnlineDirectoryService.Reachable);
+            server.Down = false;
+            RunUntil(Synced);
+            Assert.True(Synced());
+
+            EventMan.OnRatedTheApp();
+            ServerMan.instance.SubmitProgress(0, 1200, true, true, false, false, 10f, 12, false, null);
+            foreach (OnlineDefs.ValueMergeBehaviour merge in Enum.GetValues(typeof(OnlineDefs.ValueMergeBehaviour)))
+            {
+                ServerMan.instance.SaveValue(merge.ToString(), 5, merge);
+                ServerMan.instance.SaveValue(merge.ToString(), 3, merge);
+            }
+            RunUntil(() => ServerMan.instance.IsRequestQueueEmpty());
+
+            // Installed anew, the game gets back the wool (300 for the rating, 50 a star), the
+            // progress, the values saved as each merge rule says, and the server's config.
+            Program.Begin(NewDataFolder("sync-b"));
+            RunUntil(Synced);
+            Assert.Equal(400, VirtualCurrencyMan.Instance.GetBalance());
+            Assert.Equal(1200, PlayerProgressMan.Instance.GetLevelData(0).GetBestScore());
+            Assert.Equal(2, PlayerProgressMan.Instance.GetLevelData(0).GetNumberOfStarsAchieved());
+            Assert.Equal(5, SaveData.GetInt("KeepHigh"));
+            Assert.Equal(3, SaveData.GetInt("KeepLow"));
+            Assert.Equal(3, SaveData.GetInt("Replace"));
+            Assert.Equal(3, InventoryMan.instance.MaxSkips);
+
+            // Back after a minute or more away, a new session syncs again; after less, it does not.
+            Program.Step("pause:59");
+            Assert.False(ServerMan.instance.IsSyncingServerData());
+            Program.Step("pause:61");
+            Assert.True(ServerMan.instance.IsSyncingServerData());
+        }
+    }
+
+    [Fact]
+    public void QueuedRequestsBackOffWhileTheServerIsDownAndOutliveTheirQueue()
+    {
+        using (GameServer server = BeginWithServer("queue"))
+        {
+            RunUntil(Synced);
+            string account = "/mobile/account/" + OnlineAccountMan.instance.player.id;
+            server.Down = true;
+            HTTPRequestQueue queue = new HTTPRequestQueue(OnlineDefs.RequestType.Rewards);
+            for (int value = 1; value <= 2; value++)
+            {
+                T17HTTPRequest save = new T17HTTPRequest(BestHTTP.HTTPMethods.Put, null, "/mobile/save/" + OnlineAccountMan.instance.player.id, null);
+                save.AddPayloadParameter("order", new Dictionary<string, object> { { "value", value }, { "type", "replace" } });
+                queue.Push(save);
+            }
+            RunUntil(() => queue.QueueRetryTime > 0f, queue);
+            Assert.Equal(10f, queue.QueueRetryTime);
+            RunUntil(() => queue.QueueRetryTime > 10f, queue);
+            Assert.Equal(20f, queue.QueueRetryTime);
+
+            // A new queue reads the requests back from the file, and sends them in their order.
+            HTTPRequestQueue restarted = new HTTPRequestQueue(OnlineDefs.RequestType.Rewards);
+            restarted.Deserialize();
+            Assert.Equal(2, restarted.Count);
+            server.Down = false;
+            RunUntil(() => restarted.Count == 0, restarted);
+            Assert.Equal(2, (int)Send(BestHTTP.HTTPMethods.Get, account)["save"]["order"]);
+
+            // Refused for another reason than the server's state (no such item held), a request
+            // is dropped.
+            T17HTTPRequest consume = new T17HTTPRequest(BestHTTP.HTTPMethods.Put, null, "/mobile/inventory/" + OnlineAccountMan.instance.player.id, null);
+            consume.AddPayloadParameter("item_id", "normal_hint");
+            consume.AddPayloadParameter("quantity", 1);
+            restarted.Push(consume);
+            RunUntil(() => restarted.Count == 0, restarted);
+            Assert.Equal(0f, restarted.QueueRetryTime);
+        }
+    }
+
+    [Fact]
+    public void ALevelThatBeatsAFacebookFriendRanksThemAboveAndItsShareIsRewarded()
+    {
+        FB.SignInForTests("fb-me", "Me", new Dictionary<string, string> { { "fb-friend", "Friend" } });
+        try
+        {
+            using (GameServer server = BeginWithServer("facebook"))
+            {
+                RunUntil(Synced);
+                // The friend has scored 500 on the first level, on their own phone.
+                Send(BestHTTP.HTTPMethods.Put, "/mobile/account/fb-friend", "{\"type\":\"facebook\"}");
+                Send(BestHTTP.HTTPMethods.Put, "/mobile/progress/fb-friend", "{\"level\":1,\"highscore\":500,\"star1\":true}");
+
+                int login = 0;
+                OnlineAccountMan.instance.LoginToFacebook((code, text) => login = code);
+                RunUntil(() => login != 0 && Synced());
+                Assert.Equal(OnlineDefs.RequestStatus.Success, login);
+                Assert.Equal("fb-me", OnlineAccountMan.instance.player.id);
+                Texture picture = null;
+                OnlineAccountMan.instance.GetUserPicture("fb-friend", texture => picture = texture);
+
+                ShareMan.Instance.ClearAllShares();
+                EventMan.OnLevelCompleted(0, "Level 1", 1200, true, true, false, false, 10f, 12);
+                RunUntil(() => LeaderboardMan2.instance.GetCachedScore(0, "fb-me") == 1200);
+                List<LeaderboardMan2.LeaderboardEntry> board = null;
+                LeaderboardMan2.instance.GetLeaderboard(0, entries => board = entries);
+                Assert.Equal(new[] { "fb-me", "fb-friend" }, board.ConvertAll(entry => entry.id));
+                Assert.Equal(1, ShareMan.Instance.GetNumSharesAvailable());
+                Assert.NotNull(picture);
+
+                bool shared = false;
+                ShareMan.Instance.ShareCurrentToFacebook((success, next) => shared = success);
+                RunUntil(() => ServerMan.instance.IsRequestQueueEmpty() && BestHTTP.HTTPManager.NumActiveRequests == 0);
+                Assert.True(shared);
+                // As the server counts it: 50 for each new star, 100 for the post.
+                Assert.Equal(200, VirtualCurrencyMan.Instance.GetBalance());
+            }
+        }
+        finally
+        {
+            FB.SignInForTests(null, null, null);
+        }
+    }
+
+    [Fact]
+    public void TheLeaderboardKeepsOnlyThePlayerAndTheirFriends()
+    {
+        Program.Begin(NewDataFolder("leaderboard"));
+        OnlineAccountMan.instance.friends.Add(new OnlineUserProfile("friend", "Friend"));
+        string me = OnlineAccountMan.instance.player.id;
+        JsonData data = JsonMapper.ToObject("{\"rankings\":{\"campaign\":{\"2\":{\"friend\":\"900\",\"stranger\":800,\"" + me +
+                                            "\":650.9},\"x\":{\"friend\":1}},\"progress\":{\"friend\":3}}}");
+        Assert.True(LeaderboardMan2.instance.DecodeLeaderboardData(data));
+        Assert.Equal(900, LeaderboardMan2.instance.GetCachedScore(1, "friend"));
+        Assert.Equal(650, LeaderboardMan2.instance.GetCachedScore(1, me));
+        Assert.Equal(-1, LeaderboardMan2.instance.GetCachedScore(1, "stranger"));
+        Assert.Equal(2, OnlineAccountMan.instance.GetFriend("friend").FurthestProgress);
+        Assert.False(LeaderboardMan2.instance.DecodeLeaderboardData(JsonMapper.ToObject("{\"progress\":{}}")));
+    }
+
+    [Fact]
+    public void TheAnalyticsSignatureCoversEachOfItsInputs()
+    {
+        Encryption.RequestInfo request;
+        request.m_Data = Encoding.UTF8.GetBytes("[{\"Name\":\"Launched\"}]");
+        request.m_HttpVerb = "post";
+        request.m_UriHost = "127.0.0.1";
+        request.m_UriPath = "/analytics/game/event/me";
+        request.m_TransactionID = "device.1";
+        Encryption.RequestInfo[] requests = { request, request, request, request, request, request, request };
+        requests[1].m_HttpVerb = "POST";
+        requests[2].m_HttpVerb = "put";
+        requests[3].m_UriHost = "127.0.0.2";
+        requests[4].m_UriPath = "/analytics/game/event/you";
+        requests[5].m_TransactionID = "device.2";
+        requests[6].m_Data = Encoding.UTF8.GetBytes("[]");
+
+        // Signed within one second, so that all share one timestamp: the time of signing.
+        string[] signatures = new string[requests.Length];
+        string timestamp = null, other;
+        for (int i = 0; i < requests.Length; i++)
+        {
+            Encryption.GetRequestSignature(requests[i], out signatures[i], out other);
+            if (timestamp != null && other != timestamp)
+                i = -1;
+            timestamp = other;
+        }
+        long now = (long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;
+        Assert.InRange(long.Parse(timestamp), now - 5, now);
+        // The verb's case aside, each input changes the signature.
+        Assert.Equal(signatures[0], signatures[1]);
+        Assert.Equal(requests.Length - 1, new HashSet<string>(signatures).Count);
+    }
+
+    [Fact]
+    public void RsaReadsTheModulusAndExponentOfAPublicKey()
+    {
+        RSAParameters key;
+        using (RSACryptoServiceProvider rsa = new RSACryptoServiceProvider(1024))
+            key = rsa.ExportParameters(false);
+        byte[] modulus = new byte[key.Modulus.Length + 1];
+        key.Modulus.CopyTo(modulus, 1);
+        byte[] rsaEncryption = { 0x06, 0x09, 0x2a, 0x86, 0x48, 0x86, 0xf7, 0x0d, 0x01, 0x01, 0x01, 0x05, 0x00 };
+        byte[] publicKey = Der(0x30, Der(0x30, rsaEncryption), Der(0x03, new byte[] { 0 }, Der(0x30, Der(0x02, modulus), Der(0x02, key.Exponent))));
+
+        object[] args = { Convert.ToBase64String(publicKey), null, null };
+        typeof(ServerMan).Assembly.GetType("RSA").GetMethod("SimpleParseASN1").Invoke(null, args);
+        Assert.Equal(modulus, (byte[])args[1]);
+        Assert.Equal(key.Exponent, (byte[])args[2]);
+    }
+
+    // A DER element: its tag, its length and its content.
+    private static byte[] Der(byte tag, params byte[][] parts)
+    {
+        List<byte> content = new List<byte>();
+        foreach (byte[] part in parts)
+            content.AddRange(part);
+        List<byte> der = new List<byte> { tag };
+        if (content.Count >= 128)
+            der.AddRange(new byte[] { 0x82, (byte)(content.Count >> 8) });
+        der.Add((byte)content.Count);
+        der.AddRange(content);
+        return der.ToArray();
     }
 }

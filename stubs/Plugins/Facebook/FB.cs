@@ -1,13 +1,19 @@
 // Stands in for the Facebook SDK's FB: the sign-in service, which is not rebuilt here. It
-// initialises, and every login answers cancelled, so the player is never logged in; the calls
-// that need a logged-in player (Graph API, feed) answer "not logged in". Answers come at once.
+// initialises, and every login answers cancelled, so the player is not logged in; the calls that
+// need a logged-in player (Graph API, feed) answer "not logged in". Only a test's own call to
+// SignInForTests gives it a user: then a login goes through, the Graph API answers with that
+// user, their friends and blank pictures, and posts to the feed are taken. Answers come at once.
 using System;
+using System.Collections.Generic;
+using LitJson;
 using UnityEngine;
 
 public static class FB
 {
     private const string NotLoggedIn = "Not logged in to Facebook";
     private static Action<bool> s_OnHideUnity;
+    private static string s_UserId, s_UserName;
+    private static Dictionary<string, string> s_Friends;
 
     public static bool IsInitialized { get; private set; }
     public static bool IsLoggedIn { get; private set; }
@@ -24,7 +30,21 @@ public static class FB
     }
 
     /// <summary>
-    /// The login dialog covers the game and is closed without logging in.
+    /// For tests only: the user whom a login signs in, with their friends who play (id to name);
+    /// a null id restores the cancelled logins and logs out.
+    /// </summary>
+    public static void SignInForTests(string id, string name, Dictionary<string, string> friends)
+    {
+        s_UserId = id;
+        s_UserName = name;
+        s_Friends = friends;
+        if (id == null)
+            IsLoggedIn = false;
+    }
+
+    /// <summary>
+    /// The login dialog covers the game and is closed without logging in, unless a test has
+    /// given it a user.
     /// </summary>
     public static void Login(string scope, Action<FBResult> callback)
     {
@@ -38,7 +58,13 @@ public static class FB
             s_OnHideUnity(false);
             s_OnHideUnity(true);
         }
-        callback(new FBResult { Cancelled = true, Text = "{\"cancelled\":true}" });
+        if (s_UserId == null)
+        {
+            callback(new FBResult { Cancelled = true, Text = "{\"cancelled\":true}" });
+            return;
+        }
+        IsLoggedIn = true;
+        callback(new FBResult { Text = "{\"user_id\":\"" + s_UserId + "\"}" });
     }
 
     public static void Logout()
@@ -51,7 +77,29 @@ public static class FB
     /// </summary>
     public static void API(string query, Action<FBResult> callback)
     {
-        callback(new FBResult { Error = NotLoggedIn });
+        if (!IsLoggedIn)
+        {
+            callback(new FBResult { Error = NotLoggedIn });
+        }
+        else if (query.StartsWith("/me?"))
+        {
+            callback(new FBResult { Text = JsonMapper.ToJson(new Dictionary<string, string> { { "id", s_UserId }, { "name", s_UserName } }) });
+        }
+        else if (query.StartsWith("/me/friends?"))
+        {
+            List<Dictionary<string, string>> data = new List<Dictionary<string, string>>();
+            foreach (KeyValuePair<string, string> friend in s_Friends ?? new Dictionary<string, string>())
+                data.Add(new Dictionary<string, string> { { "id", friend.Key }, { "name", friend.Value } });
+            callback(new FBResult { Text = JsonMapper.ToJson(new Dictionary<string, object> { { "data", data } }) });
+        }
+        else if (query.Contains("/picture"))
+        {
+            callback(new FBResult { Texture = new Texture2D() });
+        }
+        else
+        {
+            callback(new FBResult { Error = "Unknown query " + query });
+        }
     }
 
     /// <summary>
@@ -59,7 +107,13 @@ public static class FB
     /// </summary>
     public static void Feed(string link, string linkName, string linkDescription, Action<FBResult> callback)
     {
-        callback(new FBResult { Error = NotLoggedIn });
+        if (!IsLoggedIn)
+        {
+            callback(new FBResult { Error = NotLoggedIn });
+            return;
+        }
+        Debug.Log("FB: posted to the feed: " + linkName + " - " + linkDescription);
+        callback(new FBResult { Text = "{\"id\":\"" + s_UserId + "_post\"}" });
     }
 
     /// <summary>
