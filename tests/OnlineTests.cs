@@ -38,7 +38,7 @@ public class OnlineTests
     }
 
     // A request of the test's own to the game's server, as another player's phone would send it.
-    private static JsonData Send(BestHTTP.HTTPMethods method, string path, string json = null)
+    private static JsonData Send(BestHTTP.HTTPMethods method, string path, params object[] fields)
     {
         JsonData reply = null;
         bool answered = false;
@@ -47,13 +47,13 @@ public class OnlineTests
             reply = data;
             answered = true;
         });
-        if (json != null)
-            foreach (KeyValuePair<string, JsonData> field in JsonMapper.ToObject(json))
-                request.AddPayloadParameter(field.Key, field.Value.IsString ? (object)(string)field.Value : field.Value.IsBoolean ? (object)(bool)field.Value : (int)field.Value);
+        for (int i = 0; i + 1 < fields.Length; i += 2)
+            request.AddPayloadParameter((string)fields[i], fields[i + 1]);
         request.Send();
         RunUntil(() => answered);
         return reply;
     }
+
     private static int FreePort()
     {
         TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
@@ -235,8 +235,8 @@ public class OnlineTests
             {
                 RunUntil(Synced);
                 // The friend has scored 500 on the first level, on their own phone.
-                Send(BestHTTP.HTTPMethods.Put, "/mobile/account/fb-friend", "{\"type\":\"facebook\"}");
-                Send(BestHTTP.HTTPMethods.Put, "/mobile/progress/fb-friend", "{\"level\":1,\"highscore\":500,\"star1\":true}");
+                Send(BestHTTP.HTTPMethods.Put, "/mobile/account/fb-friend", "type", "facebook");
+                Send(BestHTTP.HTTPMethods.Put, "/mobile/progress/fb-friend", "level", 1, "highscore", 500, "star1", true);
 
                 int login = 0;
                 OnlineAccountMan.instance.LoginToFacebook((code, text) => login = code);

@@ -157,7 +157,7 @@ public sealed class GameServer : IDisposable
     }
 
     // A player logs in with the device's id or a Facebook id; the account is made at the first
-    // login, and each login brings the player's name and friends up to date.
+    // login, and each login brings the player's friends up to date.
     private Answer LogIn(string id, JsonData sent)
     {
         Player player;
@@ -167,8 +167,6 @@ public sealed class GameServer : IDisposable
         if (sent.Keys.Contains("friends"))
             foreach (JsonData friend in sent["friends"])
                 player.Friends.Add((string)friend);
-        if (sent.Keys.Contains("name"))
-            player.Name = (string)sent["name"];
         return new Answer(200, Json("id", id));
     }
 

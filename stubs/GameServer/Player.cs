@@ -11,7 +11,6 @@ internal sealed class Player
     private static readonly string[] s_Flags = { "star1", "star2", "star3", "fleece", "skipped", "unlocked" };
 
     public readonly string Id;
-    public string Name = string.Empty;
     public readonly List<string> Friends = new List<string>();
     public int Wool;
     public readonly Dictionary<string, int> Items = new Dictionary<string, int>();
