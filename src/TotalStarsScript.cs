@@ -12,8 +12,7 @@ public class TotalStarsScript : MonoBehaviour
 	{
 		m_iStarsCollected = PlayerProgressMan.Instance.GetTotalStars();
 		
-		// The total is always zero, so the label reads collected over 0.
-		m_iStarsTotal = 0;
+		m_iStarsTotal = LevelMan.GetTotalAvailableStars();
 		
 		m_StarsLabel = this.GetComponentInChildren<UILabel>();
 		

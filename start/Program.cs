@@ -76,6 +76,8 @@ public static class Program
                 return PressKey(arg);
             case "tap":
                 return Tap(arg);
+            case "drag":
+                return Drag(arg);
             case "dump":
                 foreach (GameObject go in PlayerLoop.SceneObjects())
                     if (go.transform.parent == null)
@@ -116,6 +118,27 @@ public static class Program
         GameObject target = GameObject.Find(name);
         if (target == null || !UICamera.Tap(target))
             Console.WriteLine("Start: nothing active named " + name + " can be touched");
+        RunFrames(1);
+        return true;
+    }
+
+    // A finger put down at x1,y1 (screen pixels), moved evenly to x2,y2 over ten frames, and
+    // lifted.
+    private static bool Drag(string arg)
+    {
+        string[] n = (arg ?? "").Split(':', ',');
+        float[] v = new float[4];
+        for (int i = 0; i < 4; i++)
+            if (n.Length != 4 || !float.TryParse(n[i], NumberStyles.Float, CultureInfo.InvariantCulture, out v[i]))
+                return false;
+        Input.BeginTouch(0, new Vector2(v[0], v[1]));
+        RunFrames(1);
+        for (int i = 1; i <= 10; i++)
+        {
+            Input.MoveTouch(0, new Vector2(v[0] + (v[2] - v[0]) * i / 10f, v[1] + (v[3] - v[1]) * i / 10f));
+            RunFrames(1);
+        }
+        Input.EndTouch(0);
         RunFrames(1);
         return true;
     }

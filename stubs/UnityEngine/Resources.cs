@@ -7,11 +7,12 @@
 //     <GameObject name="Child" />
 //   </GameObject>
 // A field holds text, ref="path" to an object inside the view ("." for its root, ":Type" after
-// the path for a component), asset="path" to another view or asset, or <item> elements for a
-// list. An asset that is not a view (a sprite, texture, sound...) is a blank placeholder, there
-// when a file of its path with any extension is in the folder (a text asset holds the file's
-// text); or a view gives one inline, named, with its fields:
+// the path for a component), asset="path" to another view or asset, <item> elements for a list,
+// or a struct's fields. An asset that is not a view (a sprite, texture, sound...) is a blank
+// placeholder, there when a file of its path with any extension is in the folder (a text asset
+// holds the file's text); or a view gives one inline, named, with its fields:
 //   <m_Clip name="Pop"><m_Length>0.4</m_Length></m_Clip>
+// <GameObject view="path" /> places a copy of another view, which the element may rename.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -118,16 +119,32 @@ namespace UnityEngine
 
         private static GameObject ReadObject(XmlElement e, Transform parent, List<Action<GameObject>> links)
         {
-            GameObject go = new GameObject(e.GetAttribute("name"), true);
+            GameObject go;
+            if (e.HasAttribute("view"))
+            {
+                // A copy of another view placed in this one, as the editor leaves it: its references
+                // stay inside the copy; this element may rename it and add to it.
+                XmlDocument doc = new XmlDocument();
+                doc.Load(Path.Combine(Folder, e.GetAttribute("view") + ".prefab"));
+                List<Action<GameObject>> own = new List<Action<GameObject>>();
+                go = ReadObject(doc.DocumentElement, parent, own);
+                links.Add(root => own.ForEach(link => link(go)));
+                if (e.HasAttribute("name"))
+                    go.name = e.GetAttribute("name");
+            }
+            else
+            {
+                go = new GameObject(e.GetAttribute("name"), true);
+                go.transform.m_Parent = parent;
+                if (parent != null)
+                    parent.m_Children.Add(go.transform);
+            }
             if (e.HasAttribute("tag"))
                 go.tag = e.GetAttribute("tag");
             if (e.HasAttribute("layer"))
                 go.layer = int.Parse(e.GetAttribute("layer"), CultureInfo.InvariantCulture);
             if (e.HasAttribute("active"))
                 go.m_ActiveSelf = bool.Parse(e.GetAttribute("active"));
-            go.transform.m_Parent = parent;
-            if (parent != null)
-                parent.m_Children.Add(go.transform);
             foreach (XmlNode node in e.ChildNodes)
             {
                 XmlElement child = node as XmlElement;
@@ -230,6 +247,13 @@ namespace UnityEngine
                 object instance = Activator.CreateInstance(type, true);
                 ReadFields(e, instance, links);
                 set(instance);
+            }
+            else if (type.IsValueType && type.Namespace != "UnityEngine" && !type.IsPrimitive && !type.IsEnum)
+            {
+                // A struct of the game's by its fields, kept once its references are set.
+                object instance = Activator.CreateInstance(type);
+                ReadFields(e, instance, links);
+                links.Add(root => set(instance));
             }
             else
                 set(Parse(e.InnerText, type));
