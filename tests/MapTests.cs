@@ -148,7 +148,7 @@ public class MapTests
     }
 
     [Fact]
-    public void StarsFleeceAndTheBestScoreAreKeptAcrossARestart()
+    public void StarsFleeceAndTheBestScoreAreKeptAcrossARestartAndTheLevel2HintShowsOnce()
     {
         Boot("restart");
         Play(2, 5, true);
@@ -156,6 +156,14 @@ public class MapTests
         PlayerProgressMan.LevelResult result = PlayerProgressMan.Instance.LastLevelResult;
         Assert.Equal(500 + 1200, result.m_PreviousHighscore);
         Assert.Equal(300 + 1200, result.GetOverallScore());
+
+        // Back on the map after level 2 with a star, its hint shows, once.
+        Tap("OptionsButton");
+        Tap("PlayButton");
+        Assert.True(Active("MapScreen(Clone)/PostlevelCurrencyHint(Clone)"));
+        Tap("OptionsButton");
+        Tap("PlayButton");
+        Assert.False(Active("PostlevelCurrencyHint(Clone)"));
 
         Boot("restart", false);
         Assert.Equal(3, Level(2).GetNumberOfStarsAchieved());
@@ -294,5 +302,39 @@ public class MapTests
         Assert.Equal("Level01", Application.loadedLevelName);
         Assert.False(MenuScene.Exists());
         Assert.NotNull(MapMan.instance.GetMenu());
+    }
+
+    // Nothing in the game opens the developer's level picker; here it is built as its view would
+    // be: eight buttons with their labels under the pager.
+    [Fact]
+    public void TheDeveloperLevelPickerPagesItsButtonsAndLoadsALevelByBuildIndex()
+    {
+        Boot("picker");
+        Application.AddLevel("Picked", () => new GameObject("PickedScene"));
+        TempLoadLevel pager = new GameObject("LevelPicker").AddComponent<TempLoadLevel>();
+        TempMyLevel[] buttons = new TempMyLevel[8];
+        for (int i = 0; i < buttons.Length; i++)
+        {
+            buttons[i] = new GameObject("LevelButton" + i).AddComponent<TempMyLevel>();
+            buttons[i].transform.parent = pager.transform;
+            new GameObject("Label").AddComponent<UILabel>().transform.parent = buttons[i].transform;
+        }
+        Program.RunFrames(1);
+        Assert.Equal("Level 1-8", buttons[7].GetComponentInChildren<UILabel>().text);
+        Assert.Equal(2, buttons[0].GetMyLevelNumber());
+
+        for (int i = 0; i < 9; i++)
+            pager.NextPage();
+        Assert.Equal(61, buttons[3].GetMyLevelNumber());
+        Assert.Equal("Level 3-H", buttons[0].GetComponentInChildren<UILabel>().text);
+        Assert.False(buttons[4].gameObject.activeSelf);
+        pager.PreviousPage();
+        Assert.Equal("Level 6-4", buttons[0].GetComponentInChildren<UILabel>().text);
+
+        for (int i = 0; i < 9; i++)
+            pager.PreviousPage();
+        buttons[0].OnClicked();
+        Program.RunFrames(1);
+        Assert.Equal(2, Application.loadedLevel);
     }
 }
