@@ -55,24 +55,26 @@ public class MapTests
     }
 
     // A play of the level as its scene ends it: the sheep that reached the exit, the golden
-    // fleece if a sheep touched it, the clock within the target time; then the results.
-    private static void Play(int level, int sheepSaved, bool fleece = false)
+    // fleece and a secret level's pickup if a sheep touched them, the clock within the target
+    // time; then the results.
+    private static void Play(int level, int sheepSaved, bool fleece = false, int secret = -1)
     {
         SaveData.SetInt("CurrentLevel", level);
         GameObject scene = new GameObject("LevelScene");
         SheepMan sheep = scene.AddComponent<SheepMan>();
         scene.AddComponent<GameTimerMan>();
-        GameObject pickup = new GameObject("GoldenFleece");
-        pickup.transform.parent = scene.transform;
-        pickup.AddComponent<GoldenFleece>();
+        GoldenFleece pickup = new GameObject("GoldenFleece").AddComponent<GoldenFleece>();
+        SecretLevelUnlocker unlocker = new GameObject("SecretPickup").AddComponent<SecretLevelUnlocker>();
+        unlocker.m_SecretLevel = secret;
+        GameObject body = new GameObject("Sheep");
+        body.tag = "Sheep";
+        foreach (Component c in new Component[] { pickup, unlocker, body.AddComponent<BoxCollider2D>() })
+            c.transform.parent = scene.transform;
         Program.RunFrames(1);
         if (fleece)
-        {
-            GameObject body = new GameObject("Sheep");
-            body.tag = "Sheep";
-            body.transform.parent = scene.transform;
-            pickup.SendMessage("OnTriggerEnter2D", body.AddComponent<BoxCollider2D>());
-        }
+            pickup.SendMessage("OnTriggerEnter2D", body.GetComponent<Collider2D>());
+        if (secret >= 0)
+            unlocker.SendMessage("OnTriggerEnter2D", body.GetComponent<Collider2D>());
         for (int i = 0; i < sheepSaved; i++)
             sheep.OnSheepSaved();
         PlayerProgressMan.Instance.RecordLevelResults();
@@ -179,8 +181,8 @@ public class MapTests
     public void TheMapRevealsNewStarsFleeceAndLevelsOneAtATimeThenPulsesTheHighest()
     {
         Boot("reveal");
-        Play(0, 3, true);
-        PlayerProgressMan.Instance.SetSecretUnlocked(0);
+        Play(0, 3, true, 0);
+        Assert.Equal(1, SaveData.GetInt("Level7SecretUnlocked"));
         for (int i = 1; i <= 6; i++)
             Level(i).m_Skipped = true;
         Tap("OptionsButton");
