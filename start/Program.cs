@@ -57,7 +57,8 @@ public static class Program
         RunFrames(1);
     }
 
-    // One step of the script: seconds:N, frames:N, back, key:NAME, tap:OBJECT, dump.
+    // One step of the script: seconds:N, frames:N, back, key:NAME, tap:OBJECT, level:SCENE,
+    // drag:X1,Y1,X2,Y2, dump.
     public static bool Step(string step)
     {
         string[] parts = step.Split(new[] { ':' }, 2);
@@ -76,6 +77,10 @@ public static class Program
                 return PressKey(arg);
             case "tap":
                 return Tap(arg);
+            case "level":
+                return PlayLevel(arg);
+            case "drag":
+                return Drag(arg);
             case "dump":
                 foreach (GameObject go in PlayerLoop.SceneObjects())
                     if (go.transform.parent == null)
@@ -116,6 +121,51 @@ public static class Program
         GameObject target = GameObject.Find(name);
         if (target == null || !UICamera.Tap(target))
             Console.WriteLine("Start: nothing active named " + name + " can be touched");
+        RunFrames(1);
+        return true;
+    }
+
+    // Play on the level's info popup, which the map's node for the level opens: until that popup's
+    // view is there, the game's own LevelInfoPopUp is given the level and pressed, without the
+    // view, which its Start would fill. A level the map does not offer yet is not played.
+    private static bool PlayLevel(string scene)
+    {
+        int level = 0;
+        while (level < LevelMan.GetNumLevels() && LevelMan.GetLevelScene(level) != scene)
+            level++;
+        if (level == LevelMan.GetNumLevels())
+            return false;
+        if (PlayerProgressMan.Instance == null || !PlayerProgressMan.Instance.GetLevelData(level).IsLevelAvailabe())
+            Console.WriteLine("Start: the map does not offer " + scene);
+        else
+        {
+            GameObject popup = new GameObject("LevelInfoPopUp");
+            LevelInfoPopUp play = popup.AddComponent<LevelInfoPopUp>();
+            play.SetLevel(level, scene);
+            play.OnPlayButton();
+            popup.SetActive(false);
+        }
+        RunFrames(1);
+        return true;
+    }
+
+    // A finger pressed at one point of the screen (in pixels from its bottom left), moved to the
+    // other over a fifth of a second, and lifted.
+    private static bool Drag(string points)
+    {
+        string[] p = points.Split(',');
+        if (p.Length != 4)
+            return false;
+        Vector2 from = new Vector2(float.Parse(p[0], CultureInfo.InvariantCulture), float.Parse(p[1], CultureInfo.InvariantCulture));
+        Vector2 to = new Vector2(float.Parse(p[2], CultureInfo.InvariantCulture), float.Parse(p[3], CultureInfo.InvariantCulture));
+        Input.BeginTouch(0, from);
+        RunFrames(1);
+        for (int i = 1; i <= 6; i++)
+        {
+            Input.MoveTouch(0, from + (to - from) * (i / 6f));
+            RunFrames(1);
+        }
+        Input.EndTouch(0);
         RunFrames(1);
         return true;
     }

@@ -5,12 +5,20 @@ using UnityEngine;
 
 public static class Scenes
 {
+    private const int IgnoreRaycastLayer = 2;
     private const int UILayer = 5;
 
     public static void Register()
     {
         Application.AddLevel("FrontendMapScreen", FrontendMapScreen);
         Application.AddLevel("ScreenManagerFrontend", ScreenManagerFrontend);
+        Application.AddLevel("ScreenManager", ScreenManager);
+        Application.AddLevel("AbilityBar", Hud);
+        for (int i = 0; i < LevelMan.GetNumLevels(); i++)
+        {
+            int level = i;
+            Application.AddLevel(LevelMan.GetLevelScene(level), () => Level(level));
+        }
     }
 
     // The first scene: the game's managers, each on its own object as each keeps itself between
@@ -84,6 +92,150 @@ public static class Scenes
         MenuButton(buttons, "OptionsButton", "Menus/OptionsScreen", DefaultMenuButton.ButtonType.Settings);
     }
 
+    // A level, each built alike from its row in the level table. The state manager with the
+    // level's states as children in the order they run: the fade in, which loads the menu scene
+    // and the HUD, the menu scene's check, the tutorial popup, the ability bar, the intro fly-over,
+    // play and the results. The managers that the level's scripts find, the main camera with the
+    // background's layers, and a layout to play: a floor from x -15 to 15 with its top at y 0,
+    // broken by a pit two deep from x -1 to 2 with a jump trigger at its edge; the spawner at the
+    // left releases the level's sheep for its sheep star, and the exit stands at the right. Sheep
+    // walk into the pit and pace it until the time runs out, unless the player gives them the
+    // Jumper ability to jump it. The first level teaches that: its tutorial popup, a help text,
+    // and the marquee tutorial, which holds play when a sheep reaches it until one has the
+    // ability.
+    private static void Level(int level)
+    {
+        bool teaches = level == 0;
+        GameObject states = new GameObject("GameStateMan");
+        states.AddComponent<GameStateMan>();
+        State<GameState_ScreenFade>(states, "ScreenFade").m_PreloadPrefabs = new[] { "Menus/TempLevelMenu", "Menus/ResultsScreen" };
+        State<CreateMenuManager>(states, "CreateMenuManager").inGameMenus = true;
+        GameState_Tutorial tutorial = State<GameState_Tutorial>(states, "Tutorial");
+        if (teaches)
+        {
+            tutorial.m_TutorialText = "Tutorial.Jumper";
+            tutorial.m_TutorialAnimationName = "Tutorials/Marquee";
+        }
+        CreateAbilityBar abilities = State<CreateAbilityBar>(states, "CreateAbilityBar");
+        abilities.Jumper = true;
+        abilities.waitUntilFinished = true;
+        GameObject intro = State<GameState_IntroCamera>(states, "IntroCamera").gameObject;
+        CameraPathMover path = intro.AddComponent<CameraPathMover>();
+        path.m_PathPoints = new[] { Place(Child(intro, "From"), 10f, 2f).transform, Place(Child(intro, "To"), 0f, 2f).transform };
+        path.m_Duration = 2f;
+        State<GameState_InGame>(states, "InGame");
+        State<GameState_Results>(states, "Results");
+
+        GameTimerMan timer = Manager<GameTimerMan>("GameTimerMan");
+        timer.m_TimeLimit = 60f;
+        timer.m_TargetTime = 30f;
+        Manager<HudMan>("HudMan");
+        Manager<InteractiveTutorialMan>("InteractiveTutorialMan");
+        Manager<SheepMan>("SheepMan");
+        Manager<SheepAudio>("SheepAudio");
+        Manager<ParticlesMan>("ParticlesMan");
+        Manager<ExplosionMan>("ExplosionMan");
+        Manager<LevelBoundsMan>("LevelBoundsMan");
+        Manager<FormationMan>("FormationMan");
+
+        GameObject camera = new GameObject("Main Camera");
+        camera.tag = "MainCamera";
+        camera.transform.position = new Vector3(0f, 2f, -10f);
+        camera.AddComponent<Camera>().orthographicSize = 9f;
+        camera.AddComponent<CameraPanAndZoom>().m_levelExtents = new CameraPanAndZoom.Extents2D { min = new Vector2(-30f, -12f), max = new Vector2(30f, 22f) };
+        GameObject background = new GameObject("Background");
+        background.AddComponent<BackgroundMan>();
+        Child(background, "Far").AddComponent<SpriteRenderer>().transform.localPosition = new Vector3(0f, 0f, 4f);
+        Child(background, "Near").AddComponent<SpriteRenderer>().transform.localPosition = new Vector3(0f, 0f, 2f);
+
+        Block("FloorLeft", -8f, -1f, 14f, 2f);
+        Block("PitFloor", 0.5f, -3f, 3f, 2f);
+        Block("FloorRight", 8.5f, -1f, 13f, 2f);
+        Block("WallLeft", -15.5f, 5f, 1f, 12f);
+        Block("WallRight", 15.5f, 5f, 1f, 12f);
+        Trigger("JumpTrigger", "JumpRightTrigger", -1.5f, 0.6f, 1f, 1.2f);
+        SheepSpawner spawner = Place(new GameObject("SheepSpawner"), -13f, 1f).AddComponent<SheepSpawner>();
+        spawner.m_SheepPrefab = Resources.Load("Prefabs/Sheep", typeof(GameObject)) as GameObject;
+        spawner.m_NumSheep = LevelMan.GetSheepForStar(level);
+        spawner.m_SpawnInterval = 1f;
+        Trigger("SheepExit", "SheepExit", 12f, 1f, 1f, 2f).AddComponent<SheepExit>();
+
+        if (teaches)
+        {
+            GameObject help = Place(new GameObject("InGameHelp"), -12f, 5f);
+            InGameHelp helpText = help.AddComponent<InGameHelp>();
+            helpText.m_FadeType = InGameHelp.FadeType.AutoFade;
+            helpText.m_HelpTextID = "Help.Jumper";
+            help.AddComponent<FadeOutScript>().m_PreFadeDelay = 5f;
+            Text(help);
+
+            MarqueeTutorial marquee = Trigger("MarqueeTutorial", "Untagged", -6f, 1f, 1f, 2f).AddComponent<MarqueeTutorial>();
+            marquee.m_TutorialAnimation = View(marquee.gameObject, "Tutorials/Marquee").GetComponent<Animation>();
+            InteractiveTutorialText texts = Child(marquee.gameObject, "Text").AddComponent<InteractiveTutorialText>();
+            texts.m_Stages = new[]
+            {
+                new InteractiveTutorialText.TextStage { m_Text = "Tutorial.Marquee1", m_Duration = 2f },
+                new InteractiveTutorialText.TextStage { m_Text = "Tutorial.Marquee2", m_Duration = 2f },
+            };
+            texts.m_loop = true;
+            Text(texts.gameObject);
+            marquee.m_TutorialText = texts;
+        }
+    }
+
+    // The level's menu scene, loaded into it: the UI camera and the MenuScene that holds the pause
+    // menu, the popups and the results screen.
+    private static void ScreenManager()
+    {
+        GameObject ui = new GameObject("ScreenManager");
+        ui.layer = UILayer;
+        GameObject camera = Child(ui, "UICamera");
+        camera.AddComponent<Camera>().cullingMask = 1 << UILayer;
+        camera.AddComponent<UICamera>();
+        ui.AddComponent<MenuScene>().m_BaseMenu = string.Empty;
+    }
+
+    // The level's HUD, loaded into it: the ability bar, whose grid holds a button for each of the
+    // level's abilities named after it, the score bar, the pause button (its popup opens under
+    // the HUD's root), the help button, which pulses, the two timers, and, in the level, the
+    // marquee that aims the chosen ability.
+    private static void Hud()
+    {
+        GameObject hud = new GameObject("HUD");
+        hud.layer = UILayer;
+        GameObject bar = Child(hud, "AbilityBar");
+        GameObject grid = Child(bar, "Grid");
+        GameObject jumper = Child(grid, "Jumper");
+        jumper.AddComponent<UISprite>().spriteName = "Jumper";
+        jumper.AddComponent<UIButton>();
+        bar.AddComponent<AbilityBar>().m_Grid = grid.AddComponent<UIGrid>();
+
+        GameObject score = Child(hud, "AbilityGradientBar");
+        score.AddComponent<AbilityGradientBar>().m_Fill = Child(score, "Fill").AddComponent<UISprite>();
+
+        GameObject pause = Child(hud, "PauseButtonHandler");
+        pause.AddComponent<PauseButtonHandler>();
+        GameObject pauseButton = Child(pause, "PauseButton");
+        PauseButton opens = pauseButton.AddComponent<PauseButton>();
+        opens.m_PopupToCreate = Resources.Load("Popups/PausePopUp", typeof(GameObject)) as GameObject;
+        pauseButton.AddComponent<UIButton>().onClick.Add(new EventDelegate(opens, "OnClicked"));
+
+        GameObject help = Child(hud, "HelpButton");
+        TweenScale pulse = help.AddComponent<TweenScale>();
+        pulse.enabled = false;
+        pulse.style = UITweener.Style.PingPong;
+        pulse.to = new Vector3(1.2f, 1.2f, 1f);
+        help.AddComponent<HelpButton>().m_PulseTween = pulse;
+
+        View(hud, "HUD/TimePiece");
+        View(hud, "HUD/TimePiece2");
+
+        GameObject marquee = new GameObject("SelectionMarquee");
+        GameObject box = Child(marquee, "MarqueeBox");
+        box.AddComponent<SpriteRenderer>();
+        marquee.AddComponent<SelectionMarquee>().m_MarqueeBox = box.transform;
+    }
+
     // A bottom bar button: its sprite, which shows the highlighted sprite and pulses while its
     // menu is the one open, and its tap, which opens the menu.
     private static void MenuButton(DefaultMenuButtons bar, string name, string menu, DefaultMenuButton.ButtonType type)
@@ -110,6 +262,48 @@ public static class Scenes
         go.layer = parent.layer;
         go.transform.parent = parent.transform;
         return go;
+    }
+
+    private static GameObject Place(GameObject go, float x, float y)
+    {
+        go.transform.position = new Vector3(x, y, 0f);
+        return go;
+    }
+
+    // A box of the level's landscape, from its centre and size.
+    private static void Block(string name, float x, float y, float width, float height)
+    {
+        GameObject block = Place(new GameObject(name), x, y);
+        block.tag = "WallFloor";
+        block.AddComponent<BoxCollider2D>().size = new Vector2(width, height);
+    }
+
+    // A trigger box that the sheep meet, out of their raycasts' way.
+    private static GameObject Trigger(string name, string tag, float x, float y, float width, float height)
+    {
+        GameObject trigger = Place(new GameObject(name), x, y);
+        trigger.tag = tag;
+        trigger.layer = IgnoreRaycastLayer;
+        BoxCollider2D box = trigger.AddComponent<BoxCollider2D>();
+        box.size = new Vector2(width, height);
+        box.isTrigger = true;
+        return trigger;
+    }
+
+    // A view placed in the scene, named as the view, as a scene holds it.
+    private static GameObject View(GameObject parent, string path)
+    {
+        GameObject go = NGUITools.AddChild(parent, Resources.Load(path, typeof(GameObject)) as GameObject);
+        go.name = go.name.Replace("(Clone)", "");
+        return go;
+    }
+
+    // A text in the level, with its renderer.
+    private static void Text(GameObject parent)
+    {
+        GameObject text = Child(parent, "TextMesh");
+        text.AddComponent<TextMesh>();
+        text.AddComponent<MeshRenderer>();
     }
 
     private static T Manager<T>(string name) where T : Component

@@ -7,8 +7,8 @@
 //     <GameObject name="Child" />
 //   </GameObject>
 // A field holds text, ref="path" to an object inside the view ("." for its root, ":Type" after
-// the path for a component), asset="path" to another view or asset, or <item> elements for a
-// list. An asset that is not a view (a sprite, texture, sound...) is a blank placeholder, there
+// the path for a component), asset="path" to another view or asset, <item> elements for a
+// list, or the elements of its own fields for a class or struct. An asset that is not a view (a sprite, texture, sound...) is a blank placeholder, there
 // when a file of its path with any extension is in the folder (a text asset holds the file's
 // text); or a view gives one inline, named, with its fields:
 //   <m_Clip name="Pop"><m_Length>0.4</m_Length></m_Clip>
@@ -230,6 +230,13 @@ namespace UnityEngine
                 object instance = Activator.CreateInstance(type, true);
                 ReadFields(e, instance, links);
                 set(instance);
+            }
+            else if (type.IsValueType && !type.IsPrimitive && !type.IsEnum && e.SelectSingleNode("*") != null)
+            {
+                // A struct given by its fields is copied in once its references are in.
+                object instance = Activator.CreateInstance(type);
+                ReadFields(e, instance, links);
+                links.Add(root => set(instance));
             }
             else
                 set(Parse(e.InnerText, type));
