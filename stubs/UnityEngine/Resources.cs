@@ -8,9 +8,10 @@
 //   </GameObject>
 // A field holds text, ref="path" to an object inside the view ("." for its root, ":Type" after
 // the path for a component), asset="path" to another view or asset, <item> elements for a
-// list, or the elements of its own fields for a class or struct. An asset that is not a view (a sprite, texture, sound...) is a blank placeholder, there
-// when a file of its path with any extension is in the folder (a text asset holds the file's
-// text); or a view gives one inline, named, with its fields:
+// list, or elements for the fields of a class or struct. An asset that is not a view (a sprite,
+// texture, sound...) is a blank placeholder, there when a file of its path with any extension is
+// in the folder (a text asset holds the file's text); or a view gives one inline, named, with its
+// fields:
 //   <m_Clip name="Pop"><m_Length>0.4</m_Length></m_Clip>
 using System;
 using System.Collections;
