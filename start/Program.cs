@@ -86,7 +86,7 @@ public static class Program
     }
 
     // One step of the script: seconds:N, frames:N, back, key:NAME, tap:OBJECT, pause:N,
-    // server:STATE, dump.
+    // server:STATE, drag:X1,Y1:X2,Y2, dump.
     public static bool Step(string step)
     {
         string[] parts = step.Split(new[] { ':' }, 2);

@@ -7,10 +7,11 @@
 //     <GameObject name="Child" />
 //   </GameObject>
 // A field holds text, ref="path" to an object inside the view ("." for its root, ":Type" after
-// the path for a component), asset="path" to another view or asset, <item> elements for a list,
-// or a struct's fields. An asset that is not a view (a sprite, texture, sound...) is a blank
-// placeholder, there when a file of its path with any extension is in the folder (a text asset
-// holds the file's text); or a view gives one inline, named, with its fields:
+// the path for a component), asset="path" to another view or asset, <item> elements for a
+// list, or elements for the fields of a class or struct. An asset that is not a view (a sprite,
+// texture, sound...) is a blank placeholder, there when a file of its path with any extension is
+// in the folder (a text asset holds the file's text); or a view gives one inline, named, with its
+// fields:
 //   <m_Clip name="Pop"><m_Length>0.4</m_Length></m_Clip>
 // <GameObject view="path" /> places a copy of another view, which the element may rename.
 using System;
@@ -248,9 +249,9 @@ namespace UnityEngine
                 ReadFields(e, instance, links);
                 set(instance);
             }
-            else if (type.IsValueType && type.Namespace != "UnityEngine" && !type.IsPrimitive && !type.IsEnum)
+            else if (type.IsValueType && !type.IsPrimitive && !type.IsEnum && e.SelectSingleNode("*") != null)
             {
-                // A struct of the game's by its fields, kept once its references are set.
+                // A struct given by its fields is copied in once its references are in.
                 object instance = Activator.CreateInstance(type);
                 ReadFields(e, instance, links);
                 links.Add(root => set(instance));
