@@ -4,24 +4,38 @@ using Xunit;
 
 // Sheep from the level's sheep view on the engine stand-in's 2D physics, in small layouts built
 // from the game's classes: a floor of level boxes from x -10 to 10 with its top at y 0, and the
-// level's managers that the sheep call on.
+// level's managers that the sheep call on, with the effect views.
 public class PhysicsTests
 {
-    private static void Layout(System.Action build)
+    private static int s_Layouts;
+
+    // Each layout has a data folder of its own, empty, so no saved setting carries over.
+    internal static void Layout(System.Action build)
     {
         PlayerLoop.Reset();
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "physics-tests");
+        string data = Path.Combine(Path.GetTempPath(), "physics-tests", (s_Layouts++).ToString());
+        if (Directory.Exists(data))
+            Directory.Delete(data, true);
+        Application.persistentDataPath = data;
         PlayerLoop.Build(() =>
         {
-            new GameObject("SheepMan").AddComponent<SheepMan>();
-            new GameObject("SheepAudio").AddComponent<SheepAudio>();
-            new GameObject("ParticlesMan").AddComponent<ParticlesMan>();
-            Block("Floor", new Vector2(0f, -1f), new Vector2(20f, 2f));
+            LevelManagers();
             build();
         });
     }
 
-    private static GameObject Block(string name, Vector2 centre, Vector2 size)
+    internal static void LevelManagers()
+    {
+        new GameObject("SheepMan").AddComponent<SheepMan>();
+        new GameObject("SheepAudio").AddComponent<SheepAudio>();
+        new GameObject("ExplosionMan").AddComponent<ExplosionMan>();
+        ParticlesMan particles = new GameObject("ParticlesMan").AddComponent<ParticlesMan>();
+        for (int i = 0; i < particles.m_EffectPrefabs.Length; i++)
+            particles.m_EffectPrefabs[i] = Resources.Load("Prefabs/Effects/" + (ParticleEffect)i, typeof(GameObject)) as GameObject;
+        Block("Floor", new Vector2(0f, -1f), new Vector2(20f, 2f));
+    }
+
+    internal static GameObject Block(string name, Vector2 centre, Vector2 size)
     {
         GameObject block = new GameObject(name);
         block.tag = "WallFloor";
@@ -30,7 +44,7 @@ public class PhysicsTests
         return block;
     }
 
-    private static Sheep NewSheep(float x, float y, Sheep.FacingDirection facing)
+    internal static Sheep NewSheep(float x, float y, Sheep.FacingDirection facing)
     {
         GameObject view = Resources.Load("Prefabs/Sheep", typeof(GameObject)) as GameObject;
         Sheep sheep = ((GameObject)Object.Instantiate(view, new Vector3(x, y, 0f), Quaternion.identity)).GetComponent<Sheep>();
@@ -38,7 +52,7 @@ public class PhysicsTests
         return sheep;
     }
 
-    private static void Seconds(float seconds)
+    internal static void Seconds(float seconds)
     {
         for (int i = 0; i < (int)System.Math.Ceiling(seconds / Program.FrameTime); i++)
             PlayerLoop.RunFrame(Program.FrameTime);

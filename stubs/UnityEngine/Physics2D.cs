@@ -174,6 +174,7 @@ namespace UnityEngine
     {
         public const int IgnoreRaycastLayer = 1 << 2;
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
+        private const float kSkin = 0.01f;
 
         // The enabled box colliders of active objects on the given layers; triggers count, as
         // the engine's queries hit them by default.
@@ -215,10 +216,12 @@ namespace UnityEngine
 
         // Narrows [enter, leave] to where the ray is between min and max on one axis; the normal
         // is that of the face last entered (lowFace on the low side, its negation on the high).
+        // A ray that runs along a face, within the skin that the engine's solver leaves between
+        // touching bodies, passes the box: a sheep's probe up its side misses the wall it touches.
         private static bool Slab(float o, float d, float min, float max, Vector2 lowFace, ref float enter, ref float leave, ref Vector2 normal)
         {
             if (d == 0f)
-                return o >= min && o <= max;
+                return o > min + kSkin && o < max - kSkin;
             float t0 = (min - o) / d, t1 = (max - o) / d;
             Vector2 face = lowFace;
             if (t0 > t1)

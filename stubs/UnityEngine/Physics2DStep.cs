@@ -16,8 +16,9 @@ namespace UnityEngine
     public static partial class Physics2D
     {
         // The project's layer collision matrix, as the pairs of layers that do not touch: walking
-        // sheep pass through each other, while a halted sheep (SheepHalted) is solid to them.
-        private static readonly string[,] s_IgnoredLayers = { { "Sheep", "Sheep" } };
+        // sheep pass through each other and into the formations' blocks, while a halted sheep
+        // (SheepHalted) is solid to them and holds up the blocks above it.
+        private static readonly string[,] s_IgnoredLayers = { { "Sheep", "Sheep" }, { "Sheep", "FormationCollider" } };
 
         private const float kGravity = -9.81f;
         private const float kFriction = 0.4f;
