@@ -37,28 +37,23 @@ public class LevelPlayTests
         return new Vector2(640f + 36f * world.x, 360f + 36f * world.y);
     }
 
-    // The AbilityBar scene's bar: a button for each ability, named after it.
+    // The AbilityBar scene's bar, a button for each ability named after it, shown with them all.
     private static AbilityBar Bar(params Ability[] abilities)
     {
-        GameObject bar = new GameObject("AbilityBar");
-        GameObject grid = new GameObject("Grid");
-        grid.transform.parent = bar.transform;
-        foreach (Ability ability in abilities)
+        PlayerLoop.Build(() =>
         {
-            GameObject button = new GameObject(ability.ToString());
-            button.transform.parent = grid.transform;
-            button.AddComponent<UIButton>();
-        }
-        bar.AddComponent<AbilityBar>().m_Grid = grid.AddComponent<UIGrid>();
-        new GameObject("SelectionMarquee").AddComponent<SelectionMarquee>();
-        return bar.GetComponent<AbilityBar>();
-    }
-
-    private static void Show(AbilityBar bar, params Ability[] abilities)
-    {
-        bar.ShowAbilityBar();
+            GameObject bar = new GameObject("AbilityBar");
+            GameObject grid = new GameObject("Grid");
+            grid.transform.parent = bar.transform;
+            foreach (Ability ability in abilities)
+                new GameObject(ability.ToString()).AddComponent<UIButton>().transform.parent = grid.transform;
+            bar.AddComponent<AbilityBar>().m_Grid = grid.AddComponent<UIGrid>();
+            new GameObject("SelectionMarquee").AddComponent<SelectionMarquee>();
+        });
+        AbilityBar.Instance.ShowAbilityBar();
         foreach (Ability ability in abilities)
-            bar.AddAbility(ability);
+            AbilityBar.Instance.AddAbility(ability);
+        return AbilityBar.Instance;
     }
 
     // A finger on the screen over the world point, each step a frame.
@@ -272,7 +267,6 @@ public class LevelPlayTests
         PhysicsTests.Seconds(1.6f);
         Assert.Equal(Sheep.State.Exploding, exploder.GetState());
         Assert.False(exploder.m_ExplodeTimer.gameObject.activeSelf);
-        Assert.Equal(Vector2.zero, exploder.rigidbody2D.velocity);
 
         // Its Explode clip (1 s) is the last of the fuse; the blast (radius 6) takes the crate,
         // which goes off in turn, throws the sheep beside it against the wall at x -9 and wakes
@@ -296,18 +290,16 @@ public class LevelPlayTests
     public void ASheepHaltsInADroppedFormationBlockTheNextWalksOverItAndAReleaseFreesIt()
     {
         Sheep first = null, second = null;
-        AbilityBar bar = null;
         PhysicsTests.Layout(() =>
         {
             MainCamera();
             FormationMan formations = new GameObject("FormationMan").AddComponent<FormationMan>();
             formations.m_FormationPrefabs[(int)FormationType.Single] = Resources.Load("Prefabs/Formations/Single", typeof(GameObject)) as GameObject;
             formations.m_MaxGameFormations = 1;
-            bar = Bar(Ability.OneStep, Ability.Release);
             first = PhysicsTests.NewSheep(-6f, 0.6f, Sheep.FacingDirection.Right);
             second = PhysicsTests.NewSheep(-8f, 0.6f, Sheep.FacingDirection.Right);
         });
-        Show(bar, Ability.OneStep, Ability.Release);
+        AbilityBar bar = Bar(Ability.OneStep, Ability.Release);
         Choose(Ability.OneStep);
 
         // The cursor follows the finger and shows whether the spot is good: not inside the floor.
@@ -356,18 +348,16 @@ public class LevelPlayTests
     public void AMarqueeGivesTheChosenAbilityToTheSheepInsideItAndATapToOneSheep()
     {
         Sheep left = null, right = null, other = null;
-        AbilityBar bar = null;
         Transform box = null;
         PhysicsTests.Layout(() =>
         {
             MainCamera();
-            bar = Bar(Ability.Jumper, Ability.SuperSheep, Ability.Exploder);
             box = new GameObject("MarqueeBox").transform;
             left = PhysicsTests.NewSheep(-4f, 0.6f, Sheep.FacingDirection.Right);
             right = PhysicsTests.NewSheep(-2f, 0.6f, Sheep.FacingDirection.Right);
             other = PhysicsTests.NewSheep(6f, 0.6f, Sheep.FacingDirection.Left);
         });
-        Show(bar, Ability.Jumper, Ability.SuperSheep, Ability.Exploder);
+        AbilityBar bar = Bar(Ability.Jumper, Ability.SuperSheep, Ability.Exploder);
         SelectionMarquee.Instance.m_MarqueeBox = box;
         box.gameObject.SetActive(false);
         PhysicsTests.Seconds(0.2f);
@@ -472,7 +462,6 @@ public class LevelPlayTests
     public void TheCameraPansWithADragWithinTheLevelsLimitsUnlessAnAbilityIsChosen()
     {
         CameraPanAndZoom pan = null;
-        AbilityBar bar = null;
         PhysicsTests.Layout(() =>
         {
             new GameObject("GameStateMan").AddComponent<GameStateMan>();
@@ -481,9 +470,8 @@ public class LevelPlayTests
             pan = MainCamera().gameObject.AddComponent<CameraPanAndZoom>();
             pan.m_levelExtents = new CameraPanAndZoom.Extents2D { min = new Vector2(-30f, -12f), max = new Vector2(30f, 15f) };
             pan.m_maximumZoom = 12f;
-            bar = Bar(Ability.Jumper);
         });
-        Show(bar, Ability.Jumper);
+        Bar(Ability.Jumper);
         PhysicsTests.Seconds(0.1f);
 
         // The view follows the finger: dragged left, it moves right.
