@@ -43,13 +43,12 @@ public static class Program
                 return 2;
             }
         }
-        StartServer();
-        if (!Step("server:" + server))
+        if (server != "up" && server != "down" && server != "old-client")
         {
             Console.Error.WriteLine("Unknown server state: " + server);
             return 2;
         }
-        Begin(data);
+        Begin(data, server);
         string[] steps = args.Length > first ? args : new[] { "seconds:10" };
         for (int i = first; i < steps.Length && !Application.m_Quit; i++)
         {
@@ -63,10 +62,12 @@ public static class Program
         return 0;
     }
 
-    // A new run: a clean engine, the data folder, the scenes, and the first scene loaded.
-    public static void Begin(string dataPath)
+    // A new run: a clean engine, a new server stand-in in the given state (up, down or
+    // old-client), the data folder, the scenes, and the first scene loaded.
+    public static void Begin(string dataPath, string server = "up")
     {
         StartServer();
+        SetServer(server);
         PlayerLoop.Reset();
         Directory.CreateDirectory(dataPath);
         Application.persistentDataPath = Path.GetFullPath(dataPath);
@@ -75,12 +76,16 @@ public static class Program
         RunFrames(1);
     }
 
-    // No request leaves this machine: unless the setting is given, the server stand-in starts on a
-    // free port of 127.0.0.1 and the setting points the game's directory request at it.
+    // No request leaves this machine: unless the setting is given (to another address than the
+    // last stand-in's), a new server stand-in, knowing no player, starts on a free port of
+    // 127.0.0.1 in place of the last, and the setting points the game's directory request at it.
     private static void StartServer()
     {
-        if (Environment.GetEnvironmentVariable(DirectorySetting) != null)
+        string setting = Environment.GetEnvironmentVariable(DirectorySetting);
+        if (setting != null && (Server == null || setting != Server.DirectoryUrl))
             return;
+        if (Server != null)
+            Server.Dispose();
         Server = new GameServer();
         Environment.SetEnvironmentVariable(DirectorySetting, Server.DirectoryUrl);
     }

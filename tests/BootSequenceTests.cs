@@ -43,7 +43,7 @@ public class BootSequenceTests
     [Fact]
     public void TheStartRunsTheLauncherAndEndsItAfterItsWait()
     {
-        Program.Begin(Path.Combine(Path.GetTempPath(), "boot-tests"));
+        Program.Begin(Path.Combine(GameRun.Data, "boot-tests"));
         Seconds(1.8f);
         Launcher launcher = GameStateMan.instance.GetComponentInChildren<Launcher>(true);
         Assert.Equal(GameStateMan.GameStateTypesEnum.LaunchingApp, GameStateMan.instance.GetCurrentStateType());
@@ -95,7 +95,7 @@ public class BootSequenceTests
     [Fact]
     public void TheLauncherCountsItsWaitFromTheLevelLoad()
     {
-        Program.Begin(Path.Combine(Path.GetTempPath(), "boot-tests"));
+        Program.Begin(Path.Combine(GameRun.Data, "boot-tests"));
         Seconds(2.1f);
         Launcher launcher = GameStateMan.instance.GetComponentInChildren<Launcher>(true);
         Assert.True(launcher.isComplete());

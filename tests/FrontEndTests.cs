@@ -12,17 +12,16 @@ public class FrontEndTests
 
     private static string Folder(string name)
     {
-        string folder = Path.Combine(Path.GetTempPath(), "frontend-tests", name);
+        string folder = Path.Combine(GameRun.Data, "frontend-tests", name);
         if (Directory.Exists(folder))
             Directory.Delete(folder, true);
         return folder;
     }
 
-    // The start from a data folder, run until the front end is up.
+    // The start from a data folder, run until the front end is up and idle.
     private static MenuScene Boot(string folder)
     {
-        Program.Begin(folder);
-        Seconds(5f);
+        GameRun.Boot(folder);
         return MenuScene.Instance;
     }
 

@@ -7,7 +7,7 @@ public class GameDataTests
 {
     private static string NewDataFolder(string name)
     {
-        string path = Path.Combine(Path.GetTempPath(), "game-tests", name);
+        string path = Path.Combine(GameRun.Data, "game-tests", name);
         if (Directory.Exists(path))
             Directory.Delete(path, true);
         return path;

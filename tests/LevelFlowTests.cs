@@ -36,7 +36,7 @@ public class LevelFlowTests
 
     private static string Folder(string name)
     {
-        string folder = Path.Combine(Path.GetTempPath(), "level-tests", name);
+        string folder = Path.Combine(GameRun.Data, "level-tests", name);
         if (Directory.Exists(folder))
             Directory.Delete(folder, true);
         return folder;
@@ -104,8 +104,7 @@ public class LevelFlowTests
     [Fact]
     public void ALevelPlayedFromTheMapRunsThroughItsStatesToTheResults()
     {
-        Program.Begin(Folder("flow"));
-        Seconds(5f);
+        GameRun.Boot(Folder("flow"));
         Program.Step("tap:Node0/Level/Active");
         Program.Step("tap:PlayLevelButton");
         Seconds(4f);

@@ -13,14 +13,13 @@ public class MapTests
         Program.RunFrames((int)Math.Ceiling(seconds / Program.FrameTime));
     }
 
-    // The start from a new data folder (or the one of an earlier run), up to the map screen.
-    private static string Boot(string name, bool fresh = true)
+    // The start from a new data folder (or the one of an earlier run), up to the idle map screen.
+    private static string Boot(string name, bool fresh = true, string server = "up")
     {
-        string folder = Path.Combine(Path.GetTempPath(), "map-tests", name);
+        string folder = Path.Combine(GameRun.Data, "map-tests", name);
         if (fresh && Directory.Exists(folder))
             Directory.Delete(folder, true);
-        Program.Begin(folder);
-        Seconds(5f);
+        GameRun.Boot(folder, server);
         return folder;
     }
 
@@ -83,7 +82,7 @@ public class MapTests
     }
 
     // The prices as the server's config gives them (two skip tiers, one boss unlock), handed on
-    // as the server's answer would be; the server stand-in is not on this branch.
+    // as the server's answer would be, while the server stand-in is down.
     private static void ConfigArrives()
     {
         FieldInfo handlers = typeof(ServerMan).GetField("m_AppConfigReceivedEvent", BindingFlags.NonPublic | BindingFlags.Static);
@@ -222,7 +221,8 @@ public class MapTests
     [Fact]
     public void SkipUnlockAndHintUseTheOneHeldAndTellTheServerOrOfferToBuyOne()
     {
-        Boot("items");
+        // Offline: a purchase fails at once, and what the server is told waits in its queues.
+        Boot("items", server: "down");
         ConfigArrives();
         InventoryMan items = InventoryMan.instance;
 
@@ -285,7 +285,7 @@ public class MapTests
     public void PlayLoadsTheLevelsSceneOnceTheFadeAndTheLoadingAnimationAreDone()
     {
         Boot("play");
-        Application.AddLevel("Level01", () => new GameObject("Level01Scene"));
+        MenuScene frontEnd = MenuScene.Instance;
         Tap("Node0/Level/Active");
         Tap("PlayLevelButton");
         Assert.Equal(0, SaveData.GetInt("CurrentLevel"));
@@ -302,7 +302,7 @@ public class MapTests
         Assert.Equal("ScreenManagerFrontend", Application.loadedLevelName);
         Seconds(0.5f);
         Assert.Equal("Level01", Application.loadedLevelName);
-        Assert.False(MenuScene.Exists());
+        Assert.True(frontEnd == null);
         Assert.NotNull(MapMan.instance.GetMenu());
     }
 

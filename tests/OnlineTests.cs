@@ -12,11 +12,20 @@ using Xunit;
 
 // The game's requests to its server (a stand-in, stubs/GameServer), and the store's billing, seen
 // through the game's own classes.
-public class OnlineTests
+public class OnlineTests : IDisposable
 {
+    // The setting as it was before the test pointed the game at a server of its own, for the tests
+    // after it.
+    private readonly string m_Directory = Environment.GetEnvironmentVariable(Program.DirectorySetting);
+
+    public void Dispose()
+    {
+        Environment.SetEnvironmentVariable(Program.DirectorySetting, m_Directory);
+    }
+
     private static string NewDataFolder(string name)
     {
-        string path = Path.Combine(Path.GetTempPath(), "game-tests", name);
+        string path = Path.Combine(GameRun.Data, "game-tests", name);
         if (Directory.Exists(path))
             Directory.Delete(path, true);
         return path;
@@ -132,7 +141,7 @@ public class OnlineTests
     [Fact]
     public void TheStoreAnswersUnpaid()
     {
-        Program.Begin(Path.Combine(Path.GetTempPath(), "game-tests", "billing"));
+        Program.Begin(Path.Combine(GameRun.Data, "game-tests", "billing"));
         RunUntil(() => IAPMan.Instance.IsProductValid("fm_bagowool1"));
         Assert.True(IAPMan.Instance.CanMakePayments());
         Assert.NotEqual(string.Empty, IAPMan.Instance.GetLocalizedProductCost("fm_bagowool1"));

@@ -10,7 +10,7 @@ public class PhysicsTests
     private static void Layout(System.Action build)
     {
         PlayerLoop.Reset();
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "physics-tests");
+        Application.persistentDataPath = Path.Combine(GameRun.Data, "physics-tests");
         PlayerLoop.Build(() =>
         {
             new GameObject("SheepMan").AddComponent<SheepMan>();

@@ -1,7 +1,9 @@
 // Stands in for BestHTTP's HTTPManager: takes the requests handed to it, runs each through
 // System.Net.HttpWebRequest on a worker thread, at most MaxConnectionPerServer at once to one
 // server (the rest wait their turn), and calls each request's callback on the main thread from
-// the player loop, through HTTPUpdateDelegator.
+// the player loop, through HTTPUpdateDelegator. As the plugin's, the delegator going with the app
+// (here, with the engine's reset for a new run) aborts every request, so that none is answered in
+// a later run.
 using System.Collections.Generic;
 using System.Threading;
 using UnityEngine;
@@ -15,6 +17,7 @@ namespace BestHTTP
         private static readonly Queue<HTTPRequest> s_Finished = new Queue<HTTPRequest>();
         private static readonly Dictionary<string, int> s_Connections = new Dictionary<string, int>();
         private static int s_Active;
+        private static int s_Run;
         private static HTTPUpdateDelegator s_Delegator;
 
         public static int MaxConnectionPerServer = 4;
@@ -41,6 +44,7 @@ namespace BestHTTP
             lock (s_Lock)
             {
                 s_Active++;
+                request.Run = s_Run;
                 s_Waiting.Add(request);
                 StartWaiting();
             }
@@ -82,6 +86,10 @@ namespace BestHTTP
                 {
                     HTTPRequest request = s_Finished.Dequeue();
                     s_Connections[request.Uri.Authority]--;
+                    if (request.Run != s_Run)
+                    {
+                        continue;
+                    }
                     s_Active--;
                     answered.Add(request);
                 }
@@ -90,6 +98,20 @@ namespace BestHTTP
             foreach (HTTPRequest request in answered)
             {
                 request.CallCallback();
+            }
+        }
+
+        /// <summary>
+        /// The app quits: the waiting requests are dropped, and those on the wire are answered to
+        /// no one.
+        /// </summary>
+        internal static void OnQuit()
+        {
+            lock (s_Lock)
+            {
+                s_Run++;
+                s_Waiting.Clear();
+                s_Active = 0;
             }
         }
     }
@@ -102,6 +124,11 @@ namespace BestHTTP
         private void Update()
         {
             HTTPManager.OnUpdate();
+        }
+
+        private void OnDisable()
+        {
+            HTTPManager.OnQuit();
         }
     }
 }

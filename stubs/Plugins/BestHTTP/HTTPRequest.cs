@@ -19,6 +19,8 @@ namespace BestHTTP
         private HTTPResponse m_Response;
 
         internal Uri Uri { get; private set; }
+        // The run of the app it was sent in (HTTPManager's count of quits).
+        internal int Run { get; set; }
         public byte[] RawData { get; set; }
         public Exception Exception { get; private set; }
 

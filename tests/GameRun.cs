@@ -1,0 +1,31 @@
+using System;
+using System.IO;
+using System.Threading;
+
+// What the tests' runs of the game share: their data folders, under the test build's own folder so
+// that checkouts tested at once on one machine keep apart, and the start run until the front end
+// is up and idle. With the server stand-in up, the login and the sync after it take the server's
+// real time, and the sync's popup would take the taps meant for the menus: so frames run on (for
+// at most ten seconds of wall clock) until the game is logged in, its sync over and no request on
+// the wire.
+internal static class GameRun
+{
+    public static readonly string Data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "test-data");
+
+    public static void Boot(string folder, string server = "up")
+    {
+        Program.Begin(folder, server);
+        Program.RunFrames(150);
+        for (int i = 0; i < 1000 && !Idle(server == "up"); i++)
+        {
+            Program.RunFrames(1);
+            Thread.Sleep(10);
+        }
+    }
+
+    private static bool Idle(bool login)
+    {
+        return (!login || OnlineAccountMan.IsLoggedIn()) && !ServerMan.instance.IsSyncingServerData() &&
+               BestHTTP.HTTPManager.NumActiveRequests == 0;
+    }
+}
