@@ -85,8 +85,8 @@ public static class Program
         Environment.SetEnvironmentVariable(DirectorySetting, Server.DirectoryUrl);
     }
 
-    // One step of the script: seconds:N, frames:N, back, key:NAME, tap:OBJECT, pause:N,
-    // server:STATE, dump.
+    // One step of the script: seconds:N, frames:N, back, key:NAME, tap:OBJECT, swipe:OBJECT:DX,DY,
+    // pause:N, server:STATE, dump.
     public static bool Step(string step)
     {
         string[] parts = step.Split(new[] { ':' }, 2);
@@ -105,6 +105,8 @@ public static class Program
                 return PressKey(arg);
             case "tap":
                 return Tap(arg);
+            case "swipe":
+                return Swipe(arg);
             case "pause":
                 Application.Pause(float.Parse(arg, CultureInfo.InvariantCulture));
                 return true;
@@ -163,11 +165,38 @@ public static class Program
     // A tap on a named active object, through the UI toolkit's camera as a finger's would go.
     private static bool Tap(string name)
     {
-        GameObject target = GameObject.Find(name);
-        if (target == null || !UICamera.Tap(target))
-            Console.WriteLine("Start: nothing active named " + name + " can be touched");
+        Touch(name, UICamera.Tap);
         RunFrames(1);
         return true;
+    }
+
+    // A finger put on a named active object, moved DX,DY in the UI's units and lifted: it scrolls
+    // the list the object is in.
+    private static bool Swipe(string arg)
+    {
+        int colon = arg == null ? -1 : arg.LastIndexOf(':');
+        string[] n = colon < 0 ? new string[0] : arg.Substring(colon + 1).Split(',');
+        float dx, dy;
+        if (n.Length != 2 || !float.TryParse(n[0], NumberStyles.Float, CultureInfo.InvariantCulture, out dx) ||
+            !float.TryParse(n[1], NumberStyles.Float, CultureInfo.InvariantCulture, out dy))
+            return false;
+        Touch(arg.Substring(0, colon), go => UICamera.Drag(go, new Vector2(dx, dy)));
+        RunFrames(1);
+        return true;
+    }
+
+    // Of the active objects so named (a list's items may share a name), the first that can be
+    // touched.
+    private static void Touch(string name, Func<GameObject, bool> touch)
+    {
+        GameObject first = GameObject.Find(name);
+        if (first != null && touch(first))
+            return;
+        if (first != null)
+            foreach (GameObject go in PlayerLoop.SceneObjects())
+                if (go != first && go.name == first.name && go.activeInHierarchy && touch(go))
+                    return;
+        Console.WriteLine("Start: nothing active named " + name + " can be touched");
     }
 
     private static void Dump(Transform t, string indent)
@@ -175,7 +204,8 @@ public static class Program
         string components = "";
         foreach (Component c in t.GetComponents<Component>())
             if (!(c is Transform))
-                components += " " + c.GetType().Name + (c is Behaviour && !((Behaviour)c).enabled ? "(off)" : "");
+                components += " " + c.GetType().Name + (c is Behaviour && !((Behaviour)c).enabled ? "(off)" : "") +
+                              (c is UILabel && ((UILabel)c).text != "" ? " \"" + ((UILabel)c).text + "\"" : "");
         Console.WriteLine(indent + t.name + (t.gameObject.activeSelf ? "" : " [inactive]") + ":" + components);
         foreach (Transform child in t)
             Dump(child, indent + "  ");

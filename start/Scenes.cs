@@ -60,7 +60,7 @@ public static class Scenes
 
     // The front end's menu scene: the main camera, which shows the background, and the UI on
     // its own layer: its camera, and the MenuScene that holds the menus, the popups and the
-    // bottom bar, whose buttons open the map screen and the options.
+    // bottom bar, whose buttons open the map screen, the rewards, the shop and the options.
     private static void ScreenManagerFrontend()
     {
         GameObject main = new GameObject("Main Camera");
@@ -80,13 +80,15 @@ public static class Scenes
         bar.AddComponent<HidePanel>();
         bar.AddComponent<UITransition>().directionToAppear = UITransition.FromDirection.Bottom;
         DefaultMenuButtons buttons = bar.AddComponent<DefaultMenuButtons>();
-        MenuButton(buttons, "PlayButton", "Menus/MapScreen", DefaultMenuButton.ButtonType.Play);
-        MenuButton(buttons, "OptionsButton", "Menus/OptionsScreen", DefaultMenuButton.ButtonType.Settings);
+        MenuButton<DefaultMenuButton>(buttons, "PlayButton", "Menus/MapScreen", DefaultMenuButton.ButtonType.Play);
+        MenuButton<DefaultMenuButton>(buttons, "RewardsButton", "Menus/RewardsScreen", DefaultMenuButton.ButtonType.Rewards);
+        MenuButton<ShopButton>(buttons, "ShopButton", "Menus/ShopScreen", DefaultMenuButton.ButtonType.Shop);
+        MenuButton<DefaultMenuButton>(buttons, "OptionsButton", "Menus/OptionsScreen", DefaultMenuButton.ButtonType.Settings);
     }
 
     // A bottom bar button: its sprite, which shows the highlighted sprite and pulses while its
-    // menu is the one open, and its tap, which opens the menu.
-    private static void MenuButton(DefaultMenuButtons bar, string name, string menu, DefaultMenuButton.ButtonType type)
+    // menu is the one open, and its tap, which opens the menu (the shop's first checks payments).
+    private static void MenuButton<T>(DefaultMenuButtons bar, string name, string menu, DefaultMenuButton.ButtonType type) where T : DefaultMenuButton
     {
         GameObject go = Child(bar.gameObject, name);
         go.AddComponent<UISprite>().spriteName = name;
@@ -95,7 +97,7 @@ public static class Scenes
         pulse.enabled = false;
         pulse.style = UITweener.Style.PingPong;
         pulse.to = new Vector3(1.1f, 1.1f, 1f);
-        DefaultMenuButton menuButton = go.AddComponent<DefaultMenuButton>();
+        DefaultMenuButton menuButton = go.AddComponent<T>();
         menuButton.m_ButtonContainer = bar;
         menuButton.m_MenuName = menu;
         menuButton.m_HighlightedSpriteName = name + "Highlighted";

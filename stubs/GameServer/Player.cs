@@ -69,13 +69,13 @@ internal sealed class Player
 
     /// <summary>
     /// Bought with wool at the server's price. A purchase with a store receipt is real money, which
-    /// the store's billing grants, not this server: it is refused.
+    /// the store's billing grants, not this server: it is refused as a bad request.
     /// </summary>
     public Answer Purchase(JsonData sent)
     {
         string itemId = (string)sent["item_id"];
         if (sent.Keys.Contains("receipt"))
-            return Answer.Error(403, "RECEIPT_REFUSED");
+            return Answer.Error(400, "RECEIPT_REFUSED");
         int price = ServerConfig.Price(itemId);
         if (price < 0)
             return Answer.Error(400, "UNKNOWN_ITEM");

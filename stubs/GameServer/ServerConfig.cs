@@ -1,7 +1,8 @@
 // Part of the stand-in of the game's server (GameServer.cs): the config it sends with each sync,
 // which the game reads through AppConfigData - the wool prices of what can be bought (hints, the
-// tiers of level skips and boss unlocks, sheep styles) and the wool given for stars, golden fleeces
-// and game events - and by which the server itself prices purchases and gives rewards. Items are
+// tiers of level skips and boss unlocks, sheep styles), the wool given for stars, golden fleeces
+// and game events, and the game's page in the store (a placeholder), where it is rated - and by
+// which the server itself prices purchases and gives rewards. Items are
 // "consumable" (held in numbers, used up) or "unlock" (owned once).
 using LitJson;
 
@@ -36,6 +37,7 @@ internal static class ServerConfig
         },
         'level_rewards': {'star': 50, 'golden_fleece': 100},
         'social_rating': 300,
+        'store_links': {'android': {'store': 'market://details?id=com.example.game', 'rate_app': 'market://details?id=com.example.game'}},
         'social_brag_friend': 100
     }");
 

@@ -1,8 +1,9 @@
 // Stand-in for NGUI's UICamera: the camera that sends the UI's input events. Here the events
 // come from the start: UICamera.Tap(target) is a finger pressing and lifting on the object,
 // which gets OnPress(true), becomes the selected object, then gets OnPress(false) and OnClick,
-// as NGUI sends them (any script on the object may take them; a UIButton runs its onClick). An
-// object that is inactive, or whose collider is off, can't be touched.
+// as NGUI sends them (any script on the object may take them; a UIButton runs its onClick);
+// UICamera.Drag(target, delta) is a finger put on it, moved and lifted, which sends OnDrag in place
+// of the click. An object that is inactive, or whose collider is off, can't be touched.
 using UnityEngine;
 
 public class UICamera : MonoBehaviour
@@ -46,6 +47,35 @@ public class UICamera : MonoBehaviour
     // A tap on the object; false when it can't be touched.
     public static bool Tap(GameObject target)
     {
+        if (!Touch(target))
+            return false;
+        target.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+        selectedObject = target;
+        if (target != null)
+            target.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+        if (target != null)
+            target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+        return true;
+    }
+
+    // A finger put on the object, moved by delta (in the UI's units) and lifted; false when it
+    // can't be touched.
+    public static bool Drag(GameObject target, Vector2 delta)
+    {
+        if (!Touch(target))
+            return false;
+        target.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+        selectedObject = target;
+        if (target != null)
+            target.SendMessage("OnDrag", delta, SendMessageOptions.DontRequireReceiver);
+        if (target != null)
+            target.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+        return true;
+    }
+
+    // Whether a finger can touch the object; if so, the UI camera that sees it is the current one.
+    private static bool Touch(GameObject target)
+    {
         if (target == null || !target.activeInHierarchy)
             return false;
         Collider c = target.GetComponent<Collider>();
@@ -65,12 +95,6 @@ public class UICamera : MonoBehaviour
                 break;
             }
         }
-        target.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
-        selectedObject = target;
-        if (target != null)
-            target.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-        if (target != null)
-            target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
         return true;
     }
 }
