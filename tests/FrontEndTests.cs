@@ -5,6 +5,15 @@ using Xunit;
 
 public class FrontEndTests
 {
+    // The front end on its own, whichever tests ran before: its server is down, so no login or
+    // sync comes between the taps.
+    private static readonly GameServer s_Server = new GameServer { Down = true };
+
+    public FrontEndTests()
+    {
+        Environment.SetEnvironmentVariable(Program.DirectorySetting, s_Server.DirectoryUrl);
+    }
+
     private static void Seconds(float seconds)
     {
         Program.RunFrames((int)Math.Ceiling(seconds / Program.FrameTime));

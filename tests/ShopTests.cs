@@ -73,12 +73,15 @@ public class ShopTests
                          new[] { grid.GetChild(0).name, grid.GetChild(1).name, grid.GetChild(2).name });
             Assert.Equal("fm_bagowool1", Shown("Title"));
             Assert.Equal("£0.99", Shown("Price"));
+            Assert.Equal(1.5f, grid.GetChild(0).localScale.x);
+            Assert.Equal(1f, grid.GetChild(1).localScale.x);
 
             // The store declines the payment: the purchase-failed popup, no wool.
             Program.Step("tap:BagOfWool(Clone)");
             RunUntil(() => PopupBody() != null);
             Assert.Equal("FE.Popup.PurchaseFailed.PurchaseError", PopupBody());
             Assert.Null(GameObject.Find("ConnectingToServerPopUp(Clone)"));
+            Assert.Equal(0, VirtualCurrencyMan.Instance.GetBalance());
             Program.Step("tap:OkayButton");
 
             // Paid (the test's own say): the purchase is consumed and its token sent to the
@@ -99,6 +102,62 @@ public class ShopTests
             ServerMan.instance.GetBalance(null);
             RunUntil(RequestsDone);
             Assert.Equal(0, VirtualCurrencyMan.Instance.GetBalance());
+
+            // Paid for, but the game closed before it consumed the purchase: the next start's
+            // store query finds it, consumes it and sends it to the server.
+            GoogleIAB.AnswerPaidForTests(true);
+            bool started = IAPMan.Instance.PurchaseProduct("fm_sackowool1");
+            GoogleIAB.AnswerPaidForTests(false);
+            Assert.True(started);
+            Program.Begin(Path.Combine(Path.GetTempPath(), "shop-tests", "shop"));
+            RunUntil(() => IAPMan.Instance.GetPurchaseResultCode() != 0);
+            Assert.Equal(OnlineDefs.RequestStatus.BadRequest, IAPMan.Instance.GetPurchaseResultCode());
+        }
+    }
+
+    [Fact]
+    public void APanelShortOfWoolSpendsNothingAndOffersTheShopWithTheWoolLastShown()
+    {
+        using (Begin("panels"))
+        {
+            BootToMenus();
+            EventMan.OnRatedTheApp();
+            Program.Step("tap:ShopButton");
+            RunUntil(() => RequestsDone() && GameObject.Find("ShopScreen(Clone)/Wool/Amount").GetComponent<UILabel>().text == "300");
+            MenuScene scene = MenuScene.Instance;
+
+            // Unlocking a level takes 200 of the 300 and counts a hint used; the panel closes.
+            int first = scene.CreateGenericPopup("", "", GenericPopupScript.PopupStyle.Okay);
+            UnlockLevelPanel unlock = scene.GetPopupObject(first).AddComponent<UnlockLevelPanel>();
+            unlock.SetLevel(3);
+            unlock.OnAccept();
+            Assert.Equal(100, VirtualCurrencyMan.Instance.GetBalance());
+            Assert.Equal(1, SaveData.GetInt("kTotalHintsUsed"));
+            Assert.Null(scene.GetPopupObject(first));
+
+            // Again, short of wool: nothing spent, the prompt to buy more, showing the wool last
+            // shown, which holds still behind it.
+            int second = scene.CreateGenericPopup("", "", GenericPopupScript.PopupStyle.Okay);
+            unlock = scene.GetPopupObject(second).AddComponent<UnlockLevelPanel>();
+            unlock.SetLevel(3);
+            unlock.OnAccept();
+            Program.Step("seconds:3");
+            Assert.Equal(100, VirtualCurrencyMan.Instance.GetBalance());
+            Assert.Null(scene.GetPopupObject(second));
+            Assert.Equal("300", GameObject.Find("NotEnoughWoolPanel(Clone)/Wool/Amount").GetComponent<UILabel>().text);
+            Assert.Equal("300", GameObject.Find("ShopScreen(Clone)/Wool/Amount").GetComponent<UILabel>().text);
+
+            // A hint with no level given is not bought, whatever the wool.
+            BuyHintsPanel hints = scene.GetPopupObject(scene.CreateGenericPopup("", "", GenericPopupScript.PopupStyle.Okay)).AddComponent<BuyHintsPanel>();
+            hints.OnAccept();
+            Assert.Equal(100, VirtualCurrencyMan.Instance.GetBalance());
+            Assert.Equal(0, SaveData.GetInt("HintsActive"));
+
+            // The prompt's way to the shop closes it; the wool then rolls down to the balance.
+            Program.Step("tap:BuyWoolButton");
+            Program.Step("seconds:5");
+            Assert.False(MenuScene.IsAPopupActive());
+            Assert.Equal("100", GameObject.Find("ShopScreen(Clone)/Wool/Amount").GetComponent<UILabel>().text);
         }
     }
 
