@@ -94,17 +94,17 @@ public static class Scenes
         MenuButton<DefaultMenuButton>(buttons, "OptionsButton", "Menus/OptionsScreen", DefaultMenuButton.ButtonType.Settings);
     }
 
-    // A level, each built alike from its row in the level table. The state manager with the
-    // level's states as children in the order they run: the fade in, which loads the menu scene
-    // and the HUD, the menu scene's check, the tutorial popup, the ability bar, the intro fly-over,
-    // play and the results. The managers that the level's scripts find, the main camera with the
-    // background's layers, and a layout to play: a floor from x -15 to 15 with its top at y 0,
-    // broken by a pit two deep from x -1 to 2 with a jump trigger at its edge; the spawner at the
-    // left releases the level's sheep for its sheep star, and the exit stands at the right. Sheep
-    // walk into the pit and pace it until the time runs out, unless the player gives them the
-    // Jumper ability to jump it. The first level teaches that: its tutorial popup, a help text,
-    // and the marquee tutorial, which holds play when a sheep reaches it until one has the
-    // ability.
+    // A level, each built alike from its row in the level table. The state manager with the level's
+    // states as children in the order they run: the fade in, which loads the menu scene and the
+    // HUD, the menu scene's check, the tutorial popup, the ability bar, the intro fly-over, play
+    // and the results. The managers that the level's scripts find, the main camera with the
+    // background's layers and its particles on the three sorting layers, and a layout to play: a
+    // floor from x -15 to 15 with its top at y 0, broken by a pit two deep from x -1 to 2 with a
+    // jump trigger at its edge; the spawner at the left releases the level's sheep for its sheep
+    // star, and the exit stands at the right. Sheep walk into the pit and pace it until the time
+    // runs out, unless the player gives them the Jumper ability to jump it. The first level teaches
+    // that: its tutorial popup, a help text (whose font is filled ahead with the tutorial's texts),
+    // and the marquee tutorial, which holds play when a sheep reaches it until one has the ability.
     private static void Level(int level)
     {
         bool teaches = level == 0;
@@ -149,6 +149,9 @@ public static class Scenes
         background.AddComponent<BackgroundMan>();
         Child(background, "Far").AddComponent<SpriteRenderer>().transform.localPosition = new Vector3(0f, 0f, 4f);
         Child(background, "Near").AddComponent<SpriteRenderer>().transform.localPosition = new Vector3(0f, 0f, 2f);
+        Particles<SetLayer_Background>(background, "FarParticles");
+        Particles<SetLayer_Default>(background, "Particles");
+        Particles<SetLayer_Foreground>(background, "NearParticles");
 
         Block("FloorLeft", -8f, -1f, 14f, 2f);
         Block("PitFloor", 0.5f, -3f, 3f, 2f);
@@ -170,6 +173,10 @@ public static class Scenes
             helpText.m_HelpTextID = "Help.Jumper";
             help.AddComponent<FadeOutScript>().m_PreFadeDelay = 5f;
             Text(help);
+            FontTextureFillScript fill = help.AddComponent<FontTextureFillScript>();
+            fill.m_Label = help.GetComponentInChildren<TextMesh>();
+            fill.m_Label.font = new Font();
+            fill.m_TextToFill = new[] { "Help.Jumper", "Tutorial.Marquee1", "Tutorial.Marquee2" };
 
             MarqueeTutorial marquee = Trigger("MarqueeTutorial", "Untagged", -6f, 1f, 1f, 2f).AddComponent<MarqueeTutorial>();
             marquee.m_TutorialAnimation = View(marquee.gameObject, "Tutorials/Marquee").GetComponent<Animation>();
@@ -256,6 +263,15 @@ public static class Scenes
         menuButton.m_ButtonType = type;
         menuButton.m_HighlightTween = pulse;
         button.onClick.Add(new EventDelegate(menuButton, "OnButtonPress"));
+    }
+
+    // A particle system of the level's background, which its script puts on its sorting layer.
+    private static void Particles<T>(GameObject parent, string name) where T : Component
+    {
+        GameObject go = Child(parent, name);
+        go.AddComponent<ParticleSystem>();
+        go.AddComponent<Renderer>();
+        go.AddComponent<T>();
     }
 
     private static GameObject Child(GameObject parent, string name)
