@@ -68,7 +68,8 @@ public static class Scenes
 
     // The front end's menu scene: the main camera, which shows the background, and the UI on
     // its own layer: its camera, and the MenuScene that holds the menus, the popups and the
-    // bottom bar, whose buttons open the map screen, the rewards, the shop and the options.
+    // bottom bar, whose buttons open the map screen, the rewards, the achievements (through the
+    // game service), the shop and the options.
     private static void ScreenManagerFrontend()
     {
         GameObject main = new GameObject("Main Camera");
@@ -90,6 +91,13 @@ public static class Scenes
         DefaultMenuButtons buttons = bar.AddComponent<DefaultMenuButtons>();
         MenuButton<DefaultMenuButton>(buttons, "PlayButton", "Menus/MapScreen", DefaultMenuButton.ButtonType.Play);
         MenuButton<DefaultMenuButton>(buttons, "RewardsButton", "Menus/RewardsScreen", DefaultMenuButton.ButtonType.Rewards);
+        GameObject gameCenter = Child(bar, "GameCenterButton");
+        gameCenter.AddComponent<UISprite>().spriteName = "GameCenterButton";
+        UIButton achievements = gameCenter.AddComponent<UIButton>();
+        GameCenterButton gameCenterButton = gameCenter.AddComponent<GameCenterButton>();
+        gameCenterButton.m_ButtonContainer = buttons;
+        gameCenterButton.m_ButtonType = DefaultMenuButton.ButtonType.GameCenter;
+        achievements.onClick.Add(new EventDelegate(gameCenterButton, "OpenAchievements"));
         MenuButton<ShopButton>(buttons, "ShopButton", "Menus/ShopScreen", DefaultMenuButton.ButtonType.Shop);
         MenuButton<DefaultMenuButton>(buttons, "OptionsButton", "Menus/OptionsScreen", DefaultMenuButton.ButtonType.Settings);
     }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Security.Cryptography;
@@ -264,10 +265,34 @@ public class OnlineTests : IDisposable
                 Assert.Equal(1, ShareMan.Instance.GetNumSharesAvailable());
                 Assert.NotNull(picture);
 
-                bool shared = false;
-                ShareMan.Instance.ShareCurrentToFacebook((success, next) => shared = success);
+                // The level's info shows them in its leaderboard's rows, and the unknown user after.
+                RunUntil(() => MenuScene.Exists() && Synced());
+                Program.Step("seconds:1");
+                Program.Step("tap:Node0/Level/Active");
+                RunUntil(() => BestHTTP.HTTPManager.NumActiveRequests == 0);
+                Transform rows = GameObject.Find("LevelInfoPopUp(Clone)/Leaderboard").transform;
+                Assert.Equal(new[] { "1200 1", "500 2", "FEText.FakeUser3 3" }, new[] { "Entry1", "Entry2", "Entry3" }.Select(
+                    row => rows.Find(row + "/Name").GetComponent<UILabel>().text + " " + rows.Find(row + "/Rank").GetComponent<UILabel>().text));
+                Assert.True(rows.Find("LoggedIn").gameObject.activeSelf);
+                Program.Step("tap:CloseButton");
+
+                // Shared as the results' share button does it when logged out: the login popup,
+                // which a cancelled login leaves open (under the failure's popup); a login opens the
+                // share popup, whose post earns the share's wool and closes it.
+                FB.SignInForTests(null, null, null);
+                MenuScene.Instance.CreatePopup("Popups/LoginToSharePopUp");
+                Program.Step("tap:LoginButton");
+                RunUntil(Synced);
+                Program.Step("tap:OkayButton");
+                Assert.NotNull(GameObject.Find("LoginToSharePopUp(Clone)"));
+                FB.SignInForTests("fb-me", "Me", new Dictionary<string, string> { { "fb-friend", "Friend" } });
+                Program.Step("tap:LoginButton");
+                RunUntil(() => GameObject.Find("SharePopUp(Clone)") != null && Synced());
+                Assert.Equal("100", GameObject.Find("SharePopUp(Clone)/ShareButton/Reward").GetComponent<UILabel>().text);
+                Program.Step("tap:ShareButton");
                 RunUntil(() => ServerMan.instance.IsRequestQueueEmpty() && BestHTTP.HTTPManager.NumActiveRequests == 0);
-                Assert.True(shared);
+                Assert.Equal(0, ShareMan.Instance.GetNumSharesAvailable());
+                Assert.Null(GameObject.Find("SharePopUp(Clone)"));
                 // As the server counts it: 50 for each new star, 100 for the post.
                 Assert.Equal(200, VirtualCurrencyMan.Instance.GetBalance());
             }
