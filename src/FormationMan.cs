@@ -153,8 +153,8 @@ public class FormationMan : MonoBehaviour
 		formation.RemoveFromPlay();
 	}
 
-	// Shows the type's cursor pinned at the position, or moves it there.
-	public void ShowCursor(FormationType type, Vector3 position)
+	// Shows the type's cursor pinned at the position, or moves it there, flipped or not.
+	public void ShowCursor(FormationType type, Vector3 position, bool flipped)
 	{
 		Formation cursor = (type > FormationType.None && type < FormationType.Max) ? m_Cursors[(int)type] : null;
 		if (cursor != m_ActiveCursor)
@@ -168,6 +168,10 @@ public class FormationMan : MonoBehaviour
 			m_ActiveCursor.Spawn(position, false);
 		}
 		m_ActiveCursor.PinToPosition(position);
+		if (flipped != m_ActiveCursor.transform.localScale.x < 0.0f)
+		{
+			m_ActiveCursor.Flip();
+		}
 	}
 
 	public void HideCursor()

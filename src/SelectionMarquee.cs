@@ -8,8 +8,9 @@ using UnityEngine;
 /// they get it; a Release marquee also frees the halted sheep and takes away the formations it
 /// covers. A tap on a sheep gives the ability to that sheep alone, unless the player is being made
 /// to use the marquee (ForceUserToMarquee, for the tutorial that teaches it). For the formation
-/// abilities the drag carries the formation cursor, and lifting drops the formation there. Each
-/// aim that does something uses up the ability once. Lives in the AbilityBar scene with the bar.
+/// abilities the drag carries the formation cursor, flipped while the finger is left of where it
+/// pressed, and lifting drops the formation there. Each aim that does something uses up the
+/// ability once. Lives in the AbilityBar scene with the bar.
 /// </summary>
 [AddComponentMenu("Flockers/In-game/SelectionMarquee")]
 public class SelectionMarquee : MonoBehaviour
@@ -157,7 +158,7 @@ public class SelectionMarquee : MonoBehaviour
 		FormationType formationType = GetFormationType(ability);
 		if (formationType != FormationType.None && FormationMan.Instance != null)
 		{
-			FormationMan.Instance.ShowCursor(formationType, m_StartWorldPos);
+			FormationMan.Instance.ShowCursor(formationType, m_StartWorldPos, false);
 		}
 		Log.DebugOut("SelectionMarquee::BeginAim - " + ability + " at " + m_StartWorldPos);
 	}
@@ -175,7 +176,7 @@ public class SelectionMarquee : MonoBehaviour
 		{
 			if (FormationMan.Instance != null)
 			{
-				FormationMan.Instance.ShowCursor(formationType, m_CurrentWorldPos);
+				FormationMan.Instance.ShowCursor(formationType, m_CurrentWorldPos, m_IsMarquee && m_CurrentWorldPos.x < m_StartWorldPos.x);
 			}
 			return;
 		}

@@ -135,10 +135,14 @@ public static class Scenes
         Manager<InteractiveTutorialMan>("InteractiveTutorialMan");
         Manager<SheepMan>("SheepMan");
         Manager<SheepAudio>("SheepAudio");
-        Manager<ParticlesMan>("ParticlesMan");
+        ParticlesMan particles = Manager<ParticlesMan>("ParticlesMan");
+        for (int i = 0; i < particles.m_EffectPrefabs.Length; i++)
+            particles.m_EffectPrefabs[i] = Resources.Load("Prefabs/Effects/" + (ParticleEffect)i, typeof(GameObject)) as GameObject;
         Manager<ExplosionMan>("ExplosionMan");
         Manager<LevelBoundsMan>("LevelBoundsMan");
-        Manager<FormationMan>("FormationMan");
+        FormationMan formations = Manager<FormationMan>("FormationMan");
+        for (int i = 0; i < formations.m_FormationPrefabs.Length; i++)
+            formations.m_FormationPrefabs[i] = Resources.Load("Prefabs/Formations/" + (FormationType)i, typeof(GameObject)) as GameObject;
 
         GameObject camera = new GameObject("Main Camera");
         camera.tag = "MainCamera";

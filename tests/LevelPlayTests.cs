@@ -342,6 +342,40 @@ public class LevelPlayTests
         Assert.Equal(Sheep.State.Walking, first.GetState());
         Assert.True(first.transform.position.x > 1.5f);
         Assert.Equal(0, SheepMan.Instance.GetNumSheepWithAbility(Sheep.AbilityFlags.Halt));
+
+        // A three-block step, its view given as the start gives them all; the finger carried left
+        // of its press flips it, so the step rising left rises right.
+        Sheep[] flock = new Sheep[4];
+        PhysicsTests.Layout(() =>
+        {
+            MainCamera();
+            FormationMan formations = new GameObject("FormationMan").AddComponent<FormationMan>();
+            for (int i = 0; i < formations.m_FormationPrefabs.Length; i++)
+                formations.m_FormationPrefabs[i] = Resources.Load("Prefabs/Formations/" + (FormationType)i, typeof(GameObject)) as GameObject;
+            for (int i = 0; i < flock.Length; i++)
+                flock[i] = PhysicsTests.NewSheep(-2f - 2f * i, 0.6f, Sheep.FacingDirection.Right);
+        });
+        Bar(Ability.ThreeStepBackward);
+        Choose(Ability.ThreeStepBackward);
+        Press(new Vector2(3f, 3f));
+        Move(new Vector2(2f, 3f));
+        Move(new Vector2(2f, 3f));
+        Assert.True(FormationMan.Instance.transform.Find("CursorThreeStepBackward").localScale.x < 0f);
+        Lift();
+
+        // Its slots drop from the blocks' places and fill back block first: the first sheep halts
+        // at x 1.36, the second steps onto it and drops into the front block, the third halts on
+        // that one; the fourth climbs both steps and walks on beyond.
+        PhysicsTests.Seconds(3.5f);
+        Vector2[] places = { new Vector2(1.36f, 0.64f), new Vector2(2.64f, 0.64f), new Vector2(2.64f, 1.92f) };
+        for (int i = 0; i < places.Length; i++)
+            Assert.InRange(((Vector2)flock[i].transform.position - places[i]).magnitude, 0f, 0.02f);
+        Assert.Equal(3, SheepMan.Instance.GetNumSheepWithAbility(Sheep.AbilityFlags.Halt));
+        PhysicsTests.Seconds(1.5f);
+        Assert.True(flock[3].transform.position.y > 3f);
+        PhysicsTests.Seconds(1.5f);
+        Assert.Equal(Sheep.State.Walking, flock[3].GetState());
+        Assert.True(flock[3].transform.position.x > 6f);
     }
 
     [Fact]
