@@ -108,34 +108,62 @@ public class PhysicsTests
         Assert.Equal(1, SheepMan.Instance.GetNumInPlaySheep());
     }
 
+    // A platform on a kinematic body that moves between "Down" (where it starts) and "Up", 3 higher.
+    private static MotorState Lift(float x)
+    {
+        GameObject platform = Block("Lift", new Vector2(x, 2f), new Vector2(2f, 0.5f));
+        platform.tag = "Floor";
+        platform.AddComponent<Rigidbody2D>().isKinematic = true;
+        MotorState lift = platform.AddComponent<MotorState>();
+        lift.m_States = new[]
+        {
+            new MotorState.NamedState { m_Name = "Down", m_Position = new Vector3(x, 2f, 0f) },
+            new MotorState.NamedState { m_Name = "Up", m_Position = new Vector3(x, 5f, 0f) },
+        };
+        return lift;
+    }
+
+    // A switch's button on the floor, a trigger the sheep walk through.
+    private static T Switch<T>(float x) where T : Component
+    {
+        GameObject button = new GameObject(typeof(T).Name);
+        button.transform.position = new Vector3(x, 0.25f, 0f);
+        BoxCollider2D box = button.AddComponent<BoxCollider2D>();
+        box.size = new Vector2(1f, 0.5f);
+        box.isTrigger = true;
+        return button.AddComponent<T>();
+    }
+
+    // A toggle switch (its four coloured meshes, each with its flip clip) that sends the lift up.
+    private static T Toggle<T>(float x, MotorState lift) where T : BaseSwitch
+    {
+        T toggle = Switch<T>(x);
+        toggle.m_switchColor = BaseSwitch.switchColor.Green;
+        toggle.m_ButtonMeshes = new GameObject[4];
+        for (int i = 0; i < 4; i++)
+        {
+            toggle.m_ButtonMeshes[i] = new GameObject("Mesh" + i);
+            toggle.m_ButtonMeshes[i].AddComponent<Animation>().m_Animations = new[] { new AnimationClip { name = "ToRight", m_Length = 0.5f } };
+        }
+        toggle.m_Lights = new GameObject[0];
+        toggle.m_destinationObjects = new[] { new BaseSwitch.DestinationObject { m_objectToTrigger = lift.gameObject, m_triggerOnStateName = "Up" } };
+        return toggle;
+    }
+
     [Fact]
-    public void ATriggerSwitchPressedByASheepMovesItsMotorStateThenPausesIt()
+    public void ATriggerSwitchMovesItsMotorStateWhileASheepIsOnItAndAToggleSwitchForGood()
     {
         MotorState lift = null;
         Layout(() =>
         {
-            GameObject platform = Block("Lift", new Vector2(-6f, 2f), new Vector2(2f, 0.5f));
-            platform.tag = "Floor";
-            platform.AddComponent<Rigidbody2D>().isKinematic = true;
-            lift = platform.AddComponent<MotorState>();
-            lift.m_States = new[]
-            {
-                new MotorState.NamedState { m_Name = "Down", m_Position = new Vector3(-6f, 2f, 0f) },
-                new MotorState.NamedState { m_Name = "Up", m_Position = new Vector3(-6f, 5f, 0f) },
-            };
-
-            GameObject button = new GameObject("Switch");
-            button.transform.position = new Vector3(2f, 0.25f, 0f);
-            BoxCollider2D box = button.AddComponent<BoxCollider2D>();
-            box.size = new Vector2(1f, 0.5f);
-            box.isTrigger = true;
-            TriggerSwitch press = button.AddComponent<TriggerSwitch>();
+            lift = Lift(-6f);
+            TriggerSwitch press = Switch<TriggerSwitch>(2f);
             press.m_type = TriggerSwitch.SwitchType.Constant;
             press.m_destinationObjects = new[]
             {
                 new TriggerSwitch.DestinationObject
                 {
-                    m_objectToTrigger = platform,
+                    m_objectToTrigger = lift.gameObject,
                     m_triggerOnType = TriggerSwitch.DestinationTriggerType.TriggerState,
                     m_triggerOnStateName = "Up",
                     m_triggerOffType = TriggerSwitch.DestinationTriggerType.Pause,
@@ -161,5 +189,33 @@ public class PhysicsTests
         Seconds(1f);
         Assert.Equal(5f, lift.transform.position.y, 3);
         Assert.Equal(0f, lift.rigidbody2D.velocity.y);
+
+        // Toggle switches are one-shot: the sheep flips one over (its colour's mesh plays the flip)
+        // and it stays on, out of reach, after the sheep has gone, so its lift rises all the way;
+        // the flipped one starts on, its lift rising from the first step.
+        MotorState tripped = null, started = null;
+        ToggleSwitch toggle = null;
+        ToggleSwitchFlipped flipped = null;
+        Layout(() =>
+        {
+            tripped = Lift(-6f);
+            started = Lift(6f);
+            toggle = Toggle<ToggleSwitch>(2f, tripped);
+            flipped = Toggle<ToggleSwitchFlipped>(-8f, started);
+            flipped.m_StartState = BaseSwitch.SwitchState.On;
+            NewSheep(0f, 0.6f, Sheep.FacingDirection.Right);
+        });
+        Seconds(0.2f);
+        Assert.Equal(0f, tripped.rigidbody2D.velocity.y);
+        Assert.Equal(2f, started.rigidbody2D.velocity.y, 3);
+        Assert.False(flipped.GetComponent<BoxCollider2D>().enabled);
+        Seconds(0.6f);
+        Assert.Same(toggle.m_ButtonMeshes[1], toggle.m_Mesh);
+        Assert.False(toggle.m_ButtonMeshes[0].activeSelf);
+        Assert.True(toggle.m_Mesh.animation["ToRight"].enabled);
+        Assert.False(toggle.GetComponent<BoxCollider2D>().enabled);
+        Seconds(1.4f);
+        Assert.Equal(5f, tripped.transform.position.y, 3);
+        Assert.Equal(5f, started.transform.position.y, 3);
     }
 }
