@@ -5,6 +5,7 @@
 // The game's server is a stand-in run here (stubs/GameServer), unless GAME_DIRECTORY_URL points
 // the game at another.
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
@@ -37,9 +38,16 @@ public static class Program
                 data = args[++first];
             else if (args[first] == "--server" && first + 1 < args.Length)
                 server = args[++first];
+            else if (args[first] == "--billing" && first + 1 < args.Length && IsStoreState(args[first + 1]))
+                GoogleIAB.State = args[++first];
+            else if (args[first] == "--facebook" && first + 1 < args.Length)
+                SetFacebookAccount(args[++first]);
+            else if (args[first] == "--serve")
+                return Serve();
             else
             {
-                Console.Error.WriteLine("Usage: Start.exe [--fast] [--data DIR] [--server STATE] [step...]");
+                Console.Error.WriteLine("Usage: Start.exe [--fast] [--data DIR] [--server STATE] [--billing STATE] [--facebook ID:NAME[,ID:NAME...]] [step...]");
+                Console.Error.WriteLine("       Start.exe --serve");
                 return 2;
             }
         }
@@ -90,8 +98,29 @@ public static class Program
         Environment.SetEnvironmentVariable(DirectorySetting, Server.DirectoryUrl);
     }
 
+    // Only the server stand-in, until the process is stopped: games started with the setting
+    // printed here share it, as players on their own phones share the game's server.
+    private static int Serve()
+    {
+        Server = new GameServer();
+        Console.WriteLine(DirectorySetting + "=" + Server.DirectoryUrl);
+        Thread.Sleep(Timeout.Infinite);
+        return 0;
+    }
+
+    // The Facebook account that the sign-in stand-in signs in, then its friends who play:
+    // ID:NAME,ID:NAME...
+    private static void SetFacebookAccount(string accounts)
+    {
+        Dictionary<string, string> friends = new Dictionary<string, string>();
+        string[] each = accounts.Split(',');
+        for (int i = 1; i < each.Length; i++)
+            friends[each[i].Split(':')[0]] = each[i].Substring(each[i].IndexOf(':') + 1);
+        FB.SetAccount(each[0].Split(':')[0], each[0].Substring(each[0].IndexOf(':') + 1), friends);
+    }
+
     // One step of the script: seconds:N, frames:N, back, key:NAME, tap:OBJECT, swipe:OBJECT:DX,DY,
-    // drag:X1,Y1:X2,Y2, pause:N, server:STATE, dump.
+    // drag:X1,Y1:X2,Y2, pause:N, server:STATE, billing:STATE, dump.
     public static bool Step(string step)
     {
         string[] parts = step.Split(new[] { ':' }, 2);
@@ -119,6 +148,11 @@ public static class Program
                 return SetServer(arg);
             case "drag":
                 return Drag(arg);
+            case "billing":
+                if (!IsStoreState(arg))
+                    return false;
+                GoogleIAB.State = arg;
+                return true;
             case "dump":
                 foreach (GameObject go in PlayerLoop.SceneObjects())
                     if (go.transform.parent == null)
@@ -154,6 +188,12 @@ public static class Program
         Server.Down = state == "down";
         Server.ClientOutOfDate = state == "old-client";
         return true;
+    }
+
+    // The phone's store: up, none (no store on the phone) or down (can't be reached).
+    private static bool IsStoreState(string state)
+    {
+        return state == "up" || state == "none" || state == "down";
     }
 
     // A key held for one frame and released on the next.

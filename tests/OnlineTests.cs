@@ -238,7 +238,7 @@ public class OnlineTests : IDisposable
     [Fact]
     public void ALevelThatBeatsAFacebookFriendRanksThemAboveAndItsShareIsRewarded()
     {
-        FB.SignInForTests("fb-me", "Me", new Dictionary<string, string> { { "fb-friend", "Friend" } });
+        FB.SetAccount("fb-me", "Me", new Dictionary<string, string> { { "fb-friend", "Friend" } });
         try
         {
             using (GameServer server = BeginWithServer("facebook"))
@@ -279,13 +279,13 @@ public class OnlineTests : IDisposable
                 // Shared as the results' share button does it when logged out: the login popup,
                 // which a cancelled login leaves open (under the failure's popup); a login opens the
                 // share popup, whose post earns the share's wool and closes it.
-                FB.SignInForTests(null, null, null);
+                FB.SetAccount(null, null, null);
                 MenuScene.Instance.CreatePopup("Popups/LoginToSharePopUp");
                 Program.Step("tap:LoginButton");
                 RunUntil(Synced);
                 Program.Step("tap:OkayButton");
                 Assert.NotNull(GameObject.Find("LoginToSharePopUp(Clone)"));
-                FB.SignInForTests("fb-me", "Me", new Dictionary<string, string> { { "fb-friend", "Friend" } });
+                FB.SetAccount("fb-me", "Me", new Dictionary<string, string> { { "fb-friend", "Friend" } });
                 Program.Step("tap:LoginButton");
                 RunUntil(() => GameObject.Find("SharePopUp(Clone)") != null && Synced());
                 Assert.Equal("100", GameObject.Find("SharePopUp(Clone)/ShareButton/Reward").GetComponent<UILabel>().text);
@@ -299,7 +299,7 @@ public class OnlineTests : IDisposable
         }
         finally
         {
-            FB.SignInForTests(null, null, null);
+            FB.SetAccount(null, null, null);
         }
     }
 

@@ -116,6 +116,33 @@ public class ShopTests
     }
 
     [Fact]
+    public void AFailedStoreQueryIsAskedAgain30sLaterAndWithTheStoreGoneTheShopButtonSaysSo()
+    {
+        GoogleIAB.State = "down";
+        try
+        {
+            using (Begin("store"))
+            {
+                BootToMenus();
+                Assert.False(IAPMan.Instance.IsProductValid("fm_bagowool1"));
+                GoogleIAB.State = "up";
+                Program.Step("seconds:30");
+                Assert.True(IAPMan.Instance.IsProductValid("fm_bagowool1"));
+
+                GoogleIAB.State = "none";
+                Program.Step("frames:2");
+                Program.Step("tap:ShopButton");
+                Assert.Equal("FE.Android.IAPDisabled", PopupBody());
+                Assert.Null(GameObject.Find("ShopScreen(Clone)"));
+            }
+        }
+        finally
+        {
+            GoogleIAB.State = "up";
+        }
+    }
+
+    [Fact]
     public void APanelShortOfWoolSpendsNothingAndOffersTheShopWithTheWoolLastShown()
     {
         using (Begin("panels"))

@@ -1,8 +1,9 @@
 // Stands in for the Facebook SDK's FB: the sign-in service, which is not rebuilt here. It
-// initialises, and every login answers cancelled, so the player is not logged in; the calls that
-// need a logged-in player (Graph API, feed) answer "not logged in". Only a test's own call to
-// SignInForTests gives it a user: then a login goes through, the Graph API answers with that
-// user, their friends and blank pictures, and posts to the feed are taken. Answers come at once.
+// initialises; a login signs in the account it was given (SetAccount: the start's --facebook, or
+// a test), and without one it answers cancelled, as a player who closes the dialog. The calls that
+// need a logged-in player (Graph API, feed) answer "not logged in" until then; logged in, the
+// Graph API answers with that account, its friends and blank pictures, and posts to the feed are
+// taken. Answers come at once.
 using System;
 using System.Collections.Generic;
 using LitJson;
@@ -30,10 +31,10 @@ public static class FB
     }
 
     /// <summary>
-    /// For tests only: the user whom a login signs in, with their friends who play (id to name);
-    /// a null id restores the cancelled logins and logs out.
+    /// The account that a login signs in, with its friends who play (id to name); a null id
+    /// restores the cancelled logins and logs out.
     /// </summary>
-    public static void SignInForTests(string id, string name, Dictionary<string, string> friends)
+    public static void SetAccount(string id, string name, Dictionary<string, string> friends)
     {
         s_UserId = id;
         s_UserName = name;
@@ -43,8 +44,8 @@ public static class FB
     }
 
     /// <summary>
-    /// The login dialog covers the game and is closed without logging in, unless a test has
-    /// given it a user.
+    /// The login dialog covers the game and signs in the account it was given, or is closed
+    /// without logging in.
     /// </summary>
     public static void Login(string scope, Action<FBResult> callback)
     {

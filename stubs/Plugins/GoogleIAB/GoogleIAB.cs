@@ -1,7 +1,9 @@
 // Stands in for the Google billing plugin's GoogleIAB: the store. It answers UNPAID: billing is
 // supported once initialised, an inventory query answers the catalogue asked for, priced, with
 // nothing owned, and every purchase fails. Only a test's own call to AnswerPaidForTests(true)
-// makes purchases go through. Every answer is an event raised on a later frame.
+// makes purchases go through. The start's --billing and billing: step set the store's State: a
+// phone with no store ("none", at start-up or after) is told billing is not supported, and an
+// unreachable store ("down") fails its queries. Every answer is an event raised on a later frame.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -23,10 +25,30 @@ public static class GoogleIAB
         s_AnswerPaid = paid;
     }
 
+    private static string s_State = "up";
+
+    /// <summary>
+    /// The phone's store: "up", "none" (the phone has no store) or "down" (it can't be reached).
+    /// A store gone after start-up tells the game that billing is not supported any more.
+    /// </summary>
+    public static string State
+    {
+        get { return s_State; }
+        set
+        {
+            s_State = value;
+            if (s_Initialised && value == "none")
+                EventPump.Later(() => GoogleIABManager.BillingNotSupported("Billing is not available on this device"));
+        }
+    }
+
     public static void init(string publicKey)
     {
         s_Initialised = true;
-        EventPump.Later(GoogleIABManager.BillingSupported);
+        if (State == "none")
+            EventPump.Later(() => GoogleIABManager.BillingNotSupported("Billing is not available on this device"));
+        else
+            EventPump.Later(GoogleIABManager.BillingSupported);
     }
 
     /// <summary>
@@ -35,9 +57,9 @@ public static class GoogleIAB
     /// </summary>
     public static void queryInventory(string[] skus)
     {
-        if (!s_Initialised)
+        if (!s_Initialised || State != "up")
         {
-            EventPump.Later(() => GoogleIABManager.QueryInventoryFailed("Billing is not initialised"));
+            EventPump.Later(() => GoogleIABManager.QueryInventoryFailed(s_Initialised ? "The store can't be reached" : "Billing is not initialised"));
             return;
         }
         List<GoogleSkuInfo> infos = new List<GoogleSkuInfo>();
