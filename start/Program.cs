@@ -120,7 +120,7 @@ public static class Program
     }
 
     // One step of the script: seconds:N, frames:N, back, key:NAME, tap:OBJECT, swipe:OBJECT:DX,DY,
-    // drag:X1,Y1:X2,Y2, pause:N, server:STATE, billing:STATE, dump.
+    // drag:X1,Y1:X2,Y2, pause:N, server:STATE, billing:STATE, open:VIEW, dump.
     public static bool Step(string step)
     {
         string[] parts = step.Split(new[] { ':' }, 2);
@@ -148,6 +148,8 @@ public static class Program
                 return SetServer(arg);
             case "drag":
                 return Drag(arg);
+            case "open":
+                return Open(arg);
             case "billing":
                 if (!IsStoreState(arg))
                     return false;
@@ -187,6 +189,18 @@ public static class Program
             return false;
         Server.Down = state == "down";
         Server.ClientOutOfDate = state == "old-client";
+        return true;
+    }
+
+    // A view that nothing in the game opens (a status popup, a panel, the developer's level
+    // picker), opened as the game opens its popups, above the menus.
+    private static bool Open(string path)
+    {
+        if (!MenuScene.Exists())
+            Console.WriteLine("Start: no menu scene to open " + path + " in");
+        else if (MenuScene.Instance.CreatePopup(path) < 0)
+            return false;
+        RunFrames(1);
         return true;
     }
 

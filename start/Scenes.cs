@@ -12,13 +12,14 @@ public static class Scenes
     {
         Application.AddLevel("FrontendMapScreen", FrontendMapScreen);
         Application.AddLevel("ScreenManagerFrontend", ScreenManagerFrontend);
-        Application.AddLevel("ScreenManager", ScreenManager);
-        Application.AddLevel("AbilityBar", Hud);
+        // The levels from index 2, where the developer's level picker (TempLoadLevel) counts them.
         for (int i = 0; i < LevelMan.GetNumLevels(); i++)
         {
             int level = i;
             Application.AddLevel(LevelMan.GetLevelScene(level), () => Level(level));
         }
+        Application.AddLevel("ScreenManager", ScreenManager);
+        Application.AddLevel("AbilityBar", Hud);
     }
 
     // The first scene: the game's managers, each on its own object as each keeps itself between

@@ -306,37 +306,27 @@ public class MapTests
         Assert.NotNull(MapMan.instance.GetMenu());
     }
 
-    // Nothing in the game opens the developer's level picker; here it is built as its view would
-    // be: eight buttons with their labels under the pager.
+    // Nothing in the game opens the developer's level picker: the start's open: step does.
     [Fact]
     public void TheDeveloperLevelPickerPagesItsButtonsAndLoadsALevelByBuildIndex()
     {
         Boot("picker");
-        Application.AddLevel("Picked", () => new GameObject("PickedScene"));
-        TempLoadLevel pager = new GameObject("LevelPicker").AddComponent<TempLoadLevel>();
-        TempMyLevel[] buttons = new TempMyLevel[8];
-        for (int i = 0; i < buttons.Length; i++)
-        {
-            buttons[i] = new GameObject("LevelButton" + i).AddComponent<TempMyLevel>();
-            buttons[i].transform.parent = pager.transform;
-            new GameObject("Label").AddComponent<UILabel>().transform.parent = buttons[i].transform;
-        }
-        Program.RunFrames(1);
+        Program.Step("open:Debug/LevelPicker");
+        TempMyLevel[] buttons = GameObject.Find("LevelPicker(Clone)").GetComponentsInChildren<TempMyLevel>(true);
         Assert.Equal("Level 1-8", buttons[7].GetComponentInChildren<UILabel>().text);
-        Assert.Equal(2, buttons[0].GetMyLevelNumber());
 
         for (int i = 0; i < 9; i++)
-            pager.NextPage();
+            Program.Step("tap:NextButton");
         Assert.Equal(61, buttons[3].GetMyLevelNumber());
         Assert.Equal("Level 3-H", buttons[0].GetComponentInChildren<UILabel>().text);
         Assert.False(buttons[4].gameObject.activeSelf);
-        pager.PreviousPage();
+        Program.Step("tap:PreviousButton");
         Assert.Equal("Level 6-4", buttons[0].GetComponentInChildren<UILabel>().text);
 
         for (int i = 0; i < 9; i++)
-            pager.PreviousPage();
-        buttons[0].OnClicked();
+            Program.Step("tap:PreviousButton");
+        Program.Step("tap:Level1");
         Program.RunFrames(1);
-        Assert.Equal(2, Application.loadedLevel);
+        Assert.Equal("Level02", Application.loadedLevelName);
     }
 }

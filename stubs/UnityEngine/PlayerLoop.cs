@@ -1,7 +1,7 @@
 // The engine's player loop, as the engine orders it: Awake and OnEnable when an object first
 // becomes active, Start before the first update, FixedUpdate and the physics step, Update,
-// coroutines and delayed calls, the engine's animations and particles, LateUpdate, then
-// destruction and level loads at the end of the frame. The start runs it.
+// coroutines and delayed calls, the engine's animations and particles, LateUpdate, OnGUI (which
+// draws nothing), then destruction and level loads at the end of the frame. The start runs it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -220,6 +220,7 @@ namespace UnityEngine
             ResumeCoroutines(null);
             AdvanceAnimation(Time.deltaTime);
             Each("LateUpdate");
+            Each("OnGUI");
             ResumeCoroutines(typeof(WaitForEndOfFrame));
             // Level loads first, so that what a new scene's Awake destroys goes before its Start.
             Application.EndFrame();
