@@ -522,6 +522,21 @@ public class LevelPlayTests
         PhysicsTests.Seconds(2f);
         Assert.Equal(new Vector3(30f - 160f / 9f, 5f, -10f), pan.transform.position);
 
+        // Two fingers moving apart zoom in.
+        Input.BeginTouch(0, new Vector2(600f, 360f));
+        Input.BeginTouch(1, new Vector2(680f, 360f));
+        PhysicsTests.Seconds(Program.FrameTime);
+        for (int i = 1; i <= 10; i++)
+        {
+            Input.MoveTouch(0, new Vector2(600f - 20f * i, 360f));
+            Input.MoveTouch(1, new Vector2(680f + 20f * i, 360f));
+            PhysicsTests.Seconds(Program.FrameTime);
+        }
+        Input.EndTouch(0);
+        Input.EndTouch(1);
+        PhysicsTests.Seconds(2f);
+        Assert.InRange(pan.camera.orthographicSize, 7f, 11f);
+
         // With an ability chosen the drag is the marquee's.
         Choose(Ability.Jumper);
         Drag(Vector2.zero, new Vector2(5f, 5f));

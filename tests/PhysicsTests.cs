@@ -108,6 +108,34 @@ public class PhysicsTests
         Assert.Equal(1, SheepMan.Instance.GetNumInPlaySheep());
     }
 
+    [Fact]
+    public void ASheepUnderAPressComingDownIsCrushedAndOneReachingASleepersTriggerWakesIt()
+    {
+        Sheep pressed = null, walker = null, sleeper = null;
+        Layout(() =>
+        {
+            pressed = NewSheep(-6f, 0.6f, Sheep.FacingDirection.Right);
+            Block("WallLeft", new Vector2(-9f, 2f), new Vector2(1f, 4f));
+            Block("WallRight", new Vector2(-3f, 2f), new Vector2(1f, 4f));
+            Rigidbody2D press = Block("Press", new Vector2(-6f, 4f), new Vector2(5f, 1f)).AddComponent<Rigidbody2D>();
+            press.isKinematic = true;
+            press.velocity = new Vector2(0f, -1f);
+            walker = NewSheep(-1f, 0.6f, Sheep.FacingDirection.Right);
+            sleeper = NewSheep(6f, 0.6f, Sheep.FacingDirection.Left);
+            sleeper.m_InitiallySleeping = true;
+        });
+
+        // The press meets the sheep's top (y 1.1) at 2.4 s; the walker reaches the sleeper's
+        // trigger at about 2 s.
+        Seconds(1.8f);
+        Assert.Equal(Sheep.State.Walking, pressed.GetState());
+        Assert.Equal(Sheep.State.Sleeping, sleeper.GetState());
+        Seconds(1f);
+        Assert.Equal(Sheep.State.Dead, pressed.GetState());
+        Assert.Equal(Sheep.State.Walking, sleeper.GetState());
+        Assert.False(sleeper.m_WakeUpTrigger.activeSelf);
+    }
+
     // A platform on a kinematic body that moves between "Down" (where it starts) and "Up", 3 higher.
     private static MotorState Lift(float x)
     {
