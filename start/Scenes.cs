@@ -110,7 +110,8 @@ public static class Scenes
     // background's layers and its particles on the three sorting layers, and a layout to play: a
     // floor from x -15 to 15 with its top at y 0, broken by a pit two deep from x -1 to 2 with a
     // jump trigger at its edge; the spawner at the left releases the level's sheep for its sheep
-    // star, and the exit stands at the right. Sheep walk into the pit and pace it until the time
+    // star, and the exit stands at the right; in a level that a secret level follows, the sheep
+    // find the secret on their way. Sheep walk into the pit and pace it until the time
     // runs out, unless the player gives them the Jumper ability to jump it. The first level teaches
     // that: its tutorial popup, a help text (whose font is filled ahead with the tutorial's texts),
     // and the marquee tutorial, which holds play when a sheep reaches it until one has the ability.
@@ -177,6 +178,9 @@ public static class Scenes
         spawner.m_NumSheep = LevelMan.GetSheepForStar(level);
         spawner.m_SpawnInterval = 1f;
         Trigger("SheepExit", "SheepExit", 12f, 1f, 1f, 2f).AddComponent<SheepExit>();
+        for (int secret = 0; LevelMan.GetSecretLevel(secret) >= 0; secret++)
+            if (LevelMan.GetSecretLevel(secret) == level + 1)
+                Trigger("SecretLevelUnlocker", "Untagged", -9f, 1f, 1f, 2f).AddComponent<SecretLevelUnlocker>().m_SecretLevel = secret;
 
         if (teaches)
         {
