@@ -3,20 +3,21 @@
 // tiers of level skips and boss unlocks, sheep styles), the wool given for stars, golden fleeces
 // and game events, and the game's page in the store (a placeholder), where it is rated - and by
 // which the server itself prices purchases and gives rewards. Items are
-// "consumable" (held in numbers, used up) or "unlock" (owned once).
+// "consumable" (held in numbers, used up) or "unlock" (owned once). A hint costs 100 and a first
+// unlock 200, as the game's BuyHintsPanel and UnlockLevelPanel price them.
 using LitJson;
 
 internal static class ServerConfig
 {
     public static readonly JsonData Config = JsonMapper.ToObject(@"{
         'prices': {
-            'normal_hint': {'cost': 2000, 'type': 'consumable'},
-            'boss_hint': {'cost': 2500, 'type': 'consumable'},
-            'skip_level_1': {'cost': 500, 'type': 'consumable'},
-            'skip_level_2': {'cost': 1000, 'type': 'consumable'},
-            'skip_level_3': {'cost': 1500, 'type': 'consumable'},
-            'unlock_boss_1': {'cost': 500, 'type': 'consumable'},
-            'unlock_boss_2': {'cost': 1000, 'type': 'consumable'},
+            'normal_hint': {'cost': 100, 'type': 'consumable'},
+            'boss_hint': {'cost': 200, 'type': 'consumable'},
+            'skip_level_1': {'cost': 150, 'type': 'consumable'},
+            'skip_level_2': {'cost': 300, 'type': 'consumable'},
+            'skip_level_3': {'cost': 450, 'type': 'consumable'},
+            'unlock_boss_1': {'cost': 200, 'type': 'consumable'},
+            'unlock_boss_2': {'cost': 400, 'type': 'consumable'},
             'sheepstyleblacksheep': {'cost': 250, 'type': 'unlock'},
             'sheepstyleblackwhite': {'cost': 500, 'type': 'unlock'},
             'sheepstyleaves': {'cost': 750, 'type': 'unlock'},
