@@ -42,11 +42,16 @@ public static class Program
                 GoogleIAB.State = args[++first];
             else if (args[first] == "--facebook" && first + 1 < args.Length)
                 SetFacebookAccount(args[++first]);
+            else if (args[first] == "--play-games" && first + 1 < args.Length && args[first + 1].Contains(":"))
+            {
+                string account = args[++first];
+                Social.SetAccount(account.Substring(0, account.IndexOf(':')), account.Substring(account.IndexOf(':') + 1));
+            }
             else if (args[first] == "--serve")
                 return Serve();
             else
             {
-                Console.Error.WriteLine("Usage: Start.exe [--fast] [--data DIR] [--server STATE] [--billing STATE] [--facebook ID:NAME[,ID:NAME...]] [step...]");
+                Console.Error.WriteLine("Usage: Start.exe [--fast] [--data DIR] [--server STATE] [--billing STATE] [--facebook ID:NAME[,ID:NAME...]] [--play-games ID:NAME] [step...]");
                 Console.Error.WriteLine("       Start.exe --serve");
                 return 2;
             }
