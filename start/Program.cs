@@ -56,7 +56,7 @@ public static class Program
                 return 2;
             }
         }
-        if (server != "up" && server != "down" && server != "old-client")
+        if (server != "up" && server != "down" && server != "old-client" && server != "hung")
         {
             Console.Error.WriteLine("Unknown server state: " + server);
             return 2;
@@ -75,8 +75,8 @@ public static class Program
         return 0;
     }
 
-    // A new run: a clean engine, a new server stand-in in the given state (up, down or
-    // old-client), the data folder, the scenes, and the first scene loaded.
+    // A new run: a clean engine, a new server stand-in in the given state (up, down, old-client
+    // or hung), the data folder, the scenes, and the first scene loaded.
     public static void Begin(string dataPath, string server = "up")
     {
         StartServer();
@@ -181,8 +181,8 @@ public static class Program
         }
     }
 
-    // The stand-in's state: up, down (answers 503 to all), or old-client (turns the game away as
-    // out of date).
+    // The stand-in's state: up, down (answers 503 to all), old-client (turns the game away as out
+    // of date) or hung (answers nothing).
     private static bool SetServer(string state)
     {
         if (Server == null)
@@ -190,10 +190,11 @@ public static class Program
             Console.WriteLine("Start: no server stand-in here, " + DirectorySetting + " points elsewhere");
             return true;
         }
-        if (state != "up" && state != "down" && state != "old-client")
+        if (state != "up" && state != "down" && state != "old-client" && state != "hung")
             return false;
         Server.Down = state == "down";
         Server.ClientOutOfDate = state == "old-client";
+        Server.Hung = state == "hung";
         return true;
     }
 

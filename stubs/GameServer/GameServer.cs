@@ -33,6 +33,11 @@ public sealed class GameServer : IDisposable
     /// </summary>
     public bool ClientOutOfDate { get; set; }
 
+    /// <summary>
+    /// While true requests are taken and never answered, as a server that has stopped responding.
+    /// </summary>
+    public bool Hung { get; set; }
+
     public string Address { get; private set; }
 
     /// <summary>
@@ -75,6 +80,11 @@ public sealed class GameServer : IDisposable
         }
 
         HttpListenerRequest request = context.Request;
+        if (Hung)
+        {
+            Console.WriteLine("GameServer: " + request.HttpMethod + " " + request.Url.PathAndQuery + " -> (no answer, hung)");
+            return;
+        }
         byte[] body;
         using (MemoryStream read = new MemoryStream())
         {
