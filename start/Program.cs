@@ -16,6 +16,9 @@ public static class Program
 {
     public const float FrameTime = 1f / 30f;
     public const string DirectorySetting = "GAME_DIRECTORY_URL";
+    // The start's server stand-in keeps its address between runs, as the game's server does, so
+    // that requests queued before a restart reach it (a free port when this one is taken).
+    private const int ServerPort = 47017;
     // The command line's frames keep to the wall clock unless --fast; the tests' frames don't.
     private static bool s_Paced;
 
@@ -90,8 +93,8 @@ public static class Program
     }
 
     // No request leaves this machine: unless the setting is given (to another address than the
-    // last stand-in's), a new server stand-in, knowing no player, starts on a free port of
-    // 127.0.0.1 in place of the last, and the setting points the game's directory request at it.
+    // last stand-in's), a new server stand-in, knowing no player, starts on 127.0.0.1 in place of
+    // the last, and the setting points the game's directory request at it.
     private static void StartServer()
     {
         string setting = Environment.GetEnvironmentVariable(DirectorySetting);
@@ -99,7 +102,7 @@ public static class Program
             return;
         if (Server != null)
             Server.Dispose();
-        Server = new GameServer();
+        Server = new GameServer(ServerPort);
         Environment.SetEnvironmentVariable(DirectorySetting, Server.DirectoryUrl);
     }
 

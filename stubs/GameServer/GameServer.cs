@@ -1,5 +1,5 @@
 // Stands in for the game's own server, which is not rebuilt here: an HTTP server on 127.0.0.1, on
-// a free port, that answers what the game sends - the directory request (where the game's and the
+// the port asked for or a free one, that answers what the game sends - the directory request (where the game's and the
 // analytics' services are: both here), the /mobile/... requests of ServerMan and the analytics
 // posts of T17AnalyticsMan - from state it keeps in memory for each player (Player.cs) and the
 // config it serves (ServerConfig.cs). Each request and its answer is logged as "GameServer: ...".
@@ -19,7 +19,7 @@ public sealed class GameServer : IDisposable
     private const string SigningKey = "stand-in-game-server-signing-key";
     private const int LoggedLength = 400;
 
-    private readonly HttpListener m_Listener = new HttpListener();
+    private HttpListener m_Listener;
     private readonly object m_Lock = new object();
     private readonly Dictionary<string, Player> m_Players = new Dictionary<string, Player>();
 
@@ -48,17 +48,42 @@ public sealed class GameServer : IDisposable
         get { return Address + "/directory"; }
     }
 
-    public GameServer()
+    public GameServer() : this(0)
     {
-        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        Address = "http://127.0.0.1:" + port;
-        m_Listener.Prefixes.Add(Address + "/");
-        m_Listener.Start();
+    }
+
+    /// <summary>
+    /// A stand-in on the given port, or on a free one when the port is 0 or taken.
+    /// </summary>
+    public GameServer(int port)
+    {
+        if (port == 0 || !Listen(port))
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            Listen(port);
+        }
         m_Listener.BeginGetContext(OnRequest, null);
         Console.WriteLine("GameServer: listening at " + Address);
+    }
+
+    private bool Listen(int port)
+    {
+        Address = "http://127.0.0.1:" + port;
+        m_Listener = new HttpListener();
+        m_Listener.Prefixes.Add(Address + "/");
+        try
+        {
+            m_Listener.Start();
+            return true;
+        }
+        catch (Exception)
+        {
+            m_Listener.Close();
+            return false;
+        }
     }
 
     public void Dispose()
