@@ -239,4 +239,21 @@ public class LevelFlowTests
         Assert.Equal(5f, GameTimerMan.Instance.GetTimePlayed());
         Assert.Equal(0f, GameTimerMan.Instance.GetTimeLeft());
     }
+
+    // The background layers' demo (BGCameraOffset), which nothing in the game places: the start's
+    // open: step does. A second of the right arrow pans each layer by its depth.
+    [Fact]
+    public void TheArrowKeysPanTheBackgroundLayersAtTheirDepthsSpeeds()
+    {
+        GameRun.Boot(Folder("layers"));
+        Program.Step("open:Debug/BackgroundLayers");
+        Transform far = GameObject.Find("BackgroundLayers(Clone)/Far").transform;
+        Transform near = GameObject.Find("BackgroundLayers(Clone)/Near").transform;
+        float farFrom = far.position.x, nearFrom = near.position.x;
+        Input.Press(KeyCode.RightArrow);
+        Program.RunFrames(30);
+        Input.Release(KeyCode.RightArrow);
+        Assert.Equal(1f, far.position.x - farFrom, 2);
+        Assert.Equal(2f, near.position.x - nearFrom, 2);
+    }
 }
