@@ -45,10 +45,10 @@ public static class Program
                 GoogleIAB.State = args[++first];
             else if (args[first] == "--facebook" && first + 1 < args.Length)
                 SetFacebookAccount(args[++first]);
-            else if (args[first] == "--play-games" && first + 1 < args.Length && args[first + 1].Contains(":"))
+            else if (args[first] == "--play-games" && first + 1 < args.Length)
             {
-                string account = args[++first];
-                Social.SetAccount(account.Substring(0, account.IndexOf(':')), account.Substring(account.IndexOf(':') + 1));
+                string[] account = IdAndName(args[++first]);
+                Social.SetAccount(account[0], account[1]);
             }
             else if (args[first] == "--serve")
                 return Serve();
@@ -59,7 +59,7 @@ public static class Program
                 return 2;
             }
         }
-        if (server != "up" && server != "down" && server != "old-client" && server != "hung")
+        if (!IsServerState(server))
         {
             Console.Error.WriteLine("Unknown server state: " + server);
             return 2;
@@ -123,8 +123,15 @@ public static class Program
         Dictionary<string, string> friends = new Dictionary<string, string>();
         string[] each = accounts.Split(',');
         for (int i = 1; i < each.Length; i++)
-            friends[each[i].Split(':')[0]] = each[i].Substring(each[i].IndexOf(':') + 1);
-        FB.SetAccount(each[0].Split(':')[0], each[0].Substring(each[0].IndexOf(':') + 1), friends);
+            friends[IdAndName(each[i])[0]] = IdAndName(each[i])[1];
+        FB.SetAccount(IdAndName(each[0])[0], IdAndName(each[0])[1], friends);
+    }
+
+    // An account given as ID:NAME (the name may be left out).
+    private static string[] IdAndName(string account)
+    {
+        string[] parts = account.Split(new[] { ':' }, 2);
+        return new[] { parts[0], parts.Length > 1 ? parts[1] : parts[0] };
     }
 
     // One step of the script: seconds:N, frames:N, back, key:NAME, tap:OBJECT, swipe:OBJECT:DX,DY,
@@ -193,12 +200,17 @@ public static class Program
             Console.WriteLine("Start: no server stand-in here, " + DirectorySetting + " points elsewhere");
             return true;
         }
-        if (state != "up" && state != "down" && state != "old-client" && state != "hung")
+        if (!IsServerState(state))
             return false;
         Server.Down = state == "down";
         Server.ClientOutOfDate = state == "old-client";
         Server.Hung = state == "hung";
         return true;
+    }
+
+    private static bool IsServerState(string state)
+    {
+        return state == "up" || state == "down" || state == "old-client" || state == "hung";
     }
 
     // A view that nothing in the game opens (a status popup, a panel, the developer's level

@@ -1,8 +1,8 @@
 // Stands in for the game's own server, which is not rebuilt here: an HTTP server on 127.0.0.1, on
-// the port asked for or a free one, that answers what the game sends - the directory request (where the game's and the
-// analytics' services are: both here), the /mobile/... requests of ServerMan and the analytics
-// posts of T17AnalyticsMan - from state it keeps in memory for each player (Player.cs) and the
-// config it serves (ServerConfig.cs). Each request and its answer is logged as "GameServer: ...".
+// the port asked for or a free one, that answers what the game sends - the directory request
+// (where the game's and the analytics' services are: both here), the /mobile/... requests of
+// ServerMan and the analytics posts of T17AnalyticsMan - from state it keeps in memory for each
+// player (Player.cs) and the config it serves (ServerConfig.cs). Each request and its answer is logged as "GameServer: ...".
 using System;
 using System.Collections.Generic;
 using System.IO;
