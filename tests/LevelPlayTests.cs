@@ -435,6 +435,38 @@ public class LevelPlayTests
         Assert.Equal(Ability.Exploder, bar.GetSelectedAbility());
     }
 
+    // A chain hangs from its anchor to the moving end, centred between them and turned along
+    // them, its texture repeating once for each 3 units of length.
+    [Fact]
+    public void AChainStretchesAndTurnsToFollowItsMovingEnd()
+    {
+        Chain chain = null;
+        Transform weight = null;
+        PhysicsTests.Layout(() =>
+        {
+            GameObject anchor = new GameObject("Anchor");
+            anchor.transform.position = new Vector3(0f, 8f, 0f);
+            weight = new GameObject("Weight").transform;
+            weight.position = new Vector3(0f, 2f, 0f);
+            GameObject links = new GameObject("Chain");
+            links.AddComponent<MeshRenderer>();
+            chain = links.AddComponent<Chain>();
+            chain.m_fixedAnchorPoint = anchor.transform;
+            chain.m_movingAnchorPoint = weight;
+        });
+        PhysicsTests.Seconds(0.1f);
+        Assert.Equal(6f, chain.transform.localScale.y, 3);
+        Assert.Equal(new Vector3(0f, 5f, 0f), chain.transform.position);
+        Assert.Equal(2f, chain.renderer.material.mainTextureScale.y, 3);
+
+        weight.position = new Vector3(6f, 0f, 0f);
+        PhysicsTests.Seconds(0.1f);
+        Assert.Equal(10f, chain.transform.localScale.y, 3);
+        Assert.Equal(new Vector3(3f, 4f, 0f), chain.transform.position);
+        Assert.Equal(36.87f, chain.transform.rotation.eulerAngles.z, 2);
+        Assert.Equal(10f / 3f, chain.renderer.material.mainTextureScale.y, 3);
+    }
+
     [Fact]
     public void KillersAndBuzzsawsKillSheepWithTheDeathEffectThatTheGoreSettingPicks()
     {
