@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Moves its object between named states, each a position it travels to at m_Speed, as switches
 /// trigger them (ITriggerable): the state named by the switch's on or off event becomes the target.
-/// Pause holds the object where it is, keeping its target, and Resume carries on to it. A moving
+/// Pause holds the object where it is, keeping its target, and Resume or a new state carries on. A moving
 /// platform has a kinematic rigidbody and is moved by its velocity, so sheep standing on it move
 /// with it; an object without a rigidbody is moved by its transform.
 /// </summary>
@@ -84,6 +84,7 @@ public class MotorState : MonoBehaviour, ITriggerable
 		// The collider is null when a switch starts on.
 		Log.DebugOut("MotorState::MoveTo - " + name + " to " + stateName + (theCollider != null ? ", switched by " + theCollider.name : ""));
 		m_Target = state;
+		m_Paused = false;
 	}
 
 	private void SetVelocity(Vector3 velocity)

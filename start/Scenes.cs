@@ -110,11 +110,13 @@ public static class Scenes
     // background's layers and its particles on the three sorting layers, and a layout to play: a
     // floor from x -15 to 15 with its top at y 0, broken by a pit two deep from x -1 to 2 with a
     // jump trigger at its edge; the spawner at the left releases the level's sheep for its sheep
-    // star, and the exit stands at the right; in a level that a secret level follows, the sheep
-    // find the secret on their way. Sheep walk into the pit and pace it until the time
-    // runs out, unless the player gives them the Jumper ability to jump it. The first level teaches
-    // that: its tutorial popup, a help text (whose font is filled ahead with the tutorial's texts),
-    // and the marquee tutorial, which holds play when a sheep reaches it until one has the ability.
+    // star, the golden fleece lies beyond the pit, and the exit stands at the right; in a level
+    // that a secret level follows, the sheep find the secret on their way; the levels after the
+    // second hold level objects too. Sheep walk into the pit and pace it until the time runs out,
+    // unless the player gives them the Jumper ability to jump it. The first level teaches that,
+    // with Jumper alone: its tutorial popup, a help text (whose font is filled ahead with the
+    // tutorial's texts), and the marquee tutorial, which holds play when a sheep reaches it until
+    // one has the ability. The others offer every ability.
     private static void Level(int level)
     {
         bool teaches = level == 0;
@@ -130,6 +132,8 @@ public static class Scenes
         }
         CreateAbilityBar abilities = State<CreateAbilityBar>(states, "CreateAbilityBar");
         abilities.Jumper = true;
+        abilities.Release = abilities.SuperSheep = abilities.Exploder = abilities.OneStep = abilities.TwoVerticle =
+            abilities.BackwardThreeStep = abilities.ForwardThreeStep = !teaches;
         abilities.waitUntilFinished = true;
         GameObject intro = State<GameState_IntroCamera>(states, "IntroCamera").gameObject;
         CameraPathMover path = intro.AddComponent<CameraPathMover>();
@@ -158,7 +162,10 @@ public static class Scenes
         camera.tag = "MainCamera";
         camera.transform.position = new Vector3(0f, 2f, -10f);
         camera.AddComponent<Camera>().orthographicSize = 9f;
-        camera.AddComponent<CameraPanAndZoom>().m_levelExtents = new CameraPanAndZoom.Extents2D { min = new Vector2(-30f, -12f), max = new Vector2(30f, 22f) };
+        CameraPanAndZoom zoom = camera.AddComponent<CameraPanAndZoom>();
+        zoom.m_levelExtents = new CameraPanAndZoom.Extents2D { min = new Vector2(-30f, -12f), max = new Vector2(30f, 22f) };
+        // What the game's OnValidate (an editor step) makes of the zoom for these 60 by 34 extents.
+        zoom.m_maximumZoom = 16f;
         GameObject background = new GameObject("Background");
         background.AddComponent<BackgroundMan>();
         Child(background, "Far").AddComponent<SpriteRenderer>().transform.localPosition = new Vector3(0f, 0f, 4f);
@@ -181,6 +188,9 @@ public static class Scenes
         for (int secret = 0; LevelMan.GetSecretLevel(secret) >= 0; secret++)
             if (LevelMan.GetSecretLevel(secret) == level + 1)
                 Trigger("SecretLevelUnlocker", "Untagged", -9f, 1f, 1f, 2f).AddComponent<SecretLevelUnlocker>().m_SecretLevel = secret;
+        Object.Instantiate(Resources.Load("Prefabs/GoldenFleece", typeof(GameObject)), new Vector3(5f, 0.6f, 0f), Quaternion.identity);
+        if (level > 1)
+            LevelObjects(level % 4);
 
         if (teaches)
         {
@@ -209,6 +219,68 @@ public static class Scenes
         }
     }
 
+    // The level objects of the levels after the second, four kinds in turn: a buzzsaw spinning in
+    // the pit, which kills the sheep that fall in, and a sheep asleep on the way, woken by the
+    // first to pass; a crate barring the way to the exit until an exploder blows it up; a lift
+    // in the pit, hanging on a chain, that a trigger switch on the way raises while a sheep is
+    // on it and stops when it goes off, bridging the pit once it is up; the same lift raised all
+    // the way by a toggle switch that the first sheep flips.
+    private static void LevelObjects(int kind)
+    {
+        if (kind == 2)
+        {
+            GameObject saw = Block("Buzzsaw", 0.5f, -1.25f, 1.5f, 1.5f);
+            saw.AddComponent<KillerScript>();
+            FakeBuzzSaw spin = saw.AddComponent<FakeBuzzSaw>();
+            spin.RotationSpeed = 90f;
+            spin.SpeedMultiplier = 1;
+            GameObject sleeper = (GameObject)Object.Instantiate(Resources.Load("Prefabs/Sheep", typeof(GameObject)), new Vector3(-5f, 0.6f, 0f), Quaternion.identity);
+            sleeper.GetComponent<Sheep>().m_InitiallySleeping = true;
+            return;
+        }
+        if (kind == 3)
+        {
+            Block("Crate", 6f, 0.5f, 1f, 1f).AddComponent<DestructableBox>();
+            return;
+        }
+
+        GameObject lift = Block("Lift", 0.5f, -1.75f, 3f, 0.5f);
+        lift.AddComponent<Rigidbody2D>().isKinematic = true;
+        MotorState motor = lift.AddComponent<MotorState>();
+        motor.m_States = new[]
+        {
+            new MotorState.NamedState { m_Name = "Down", m_Position = new Vector3(0.5f, -1.75f, 0f) },
+            new MotorState.NamedState { m_Name = "Up", m_Position = new Vector3(0.5f, -0.25f, 0f) },
+        };
+        motor.m_Speed = 1f;
+        GameObject chain = Place(new GameObject("Chain"), 0.5f, 8f);
+        chain.AddComponent<MeshRenderer>();
+        Chain links = chain.AddComponent<Chain>();
+        links.m_movingAnchorPoint = lift.transform;
+
+        GameObject button = Trigger(kind == 0 ? "TriggerSwitch" : "ToggleSwitch", "Untagged", -5f, 0.25f, 1f, 0.5f);
+        if (kind == 0)
+        {
+            TriggerSwitch press = button.AddComponent<TriggerSwitch>();
+            press.m_type = TriggerSwitch.SwitchType.Constant;
+            press.m_destinationObjects = new[]
+            {
+                new TriggerSwitch.DestinationObject
+                {
+                    m_objectToTrigger = lift,
+                    m_triggerOnType = TriggerSwitch.DestinationTriggerType.TriggerState,
+                    m_triggerOnStateName = "Up",
+                    m_triggerOffType = TriggerSwitch.DestinationTriggerType.Pause,
+                },
+            };
+            return;
+        }
+        ToggleSwitch toggle = button.AddComponent<ToggleSwitch>();
+        toggle.m_ButtonMeshes = new GameObject[0];
+        toggle.m_Lights = new GameObject[0];
+        toggle.m_destinationObjects = new[] { new BaseSwitch.DestinationObject { m_objectToTrigger = lift, m_triggerOnStateName = "Up" } };
+    }
+
     // The level's menu scene, loaded into it: the UI camera and the MenuScene that holds the pause
     // menu, the popups and the results screen.
     private static void ScreenManager()
@@ -221,8 +293,8 @@ public static class Scenes
         ui.AddComponent<MenuScene>().m_BaseMenu = string.Empty;
     }
 
-    // The level's HUD, loaded into it: the ability bar, whose grid holds a button for each of the
-    // level's abilities named after it, the score bar, the pause button (its popup opens under
+    // The level's HUD, loaded into it: the ability bar, whose grid holds a button for each ability
+    // that a level may add, named after it, the score bar, the pause button (its popup opens under
     // the HUD's root), the help button, which pulses, the two timers, and, in the level, the
     // marquee that aims the chosen ability.
     private static void Hud()
@@ -231,9 +303,12 @@ public static class Scenes
         hud.layer = UILayer;
         GameObject bar = Child(hud, "AbilityBar");
         GameObject grid = Child(bar, "Grid");
-        GameObject jumper = Child(grid, "Jumper");
-        jumper.AddComponent<UISprite>().spriteName = "Jumper";
-        jumper.AddComponent<UIButton>();
+        foreach (string ability in new[] { "Release", "Jumper", "SuperSheep", "Exploder", "OneStep", "TwoVerticle", "ThreeStepBackward", "ThreeStepForward" })
+        {
+            GameObject button = Child(grid, ability);
+            button.AddComponent<UISprite>().spriteName = ability;
+            button.AddComponent<UIButton>();
+        }
         bar.AddComponent<AbilityBar>().m_Grid = grid.AddComponent<UIGrid>();
 
         GameObject score = Child(hud, "AbilityGradientBar");
@@ -306,11 +381,12 @@ public static class Scenes
     }
 
     // A box of the level's landscape, from its centre and size.
-    private static void Block(string name, float x, float y, float width, float height)
+    private static GameObject Block(string name, float x, float y, float width, float height)
     {
         GameObject block = Place(new GameObject(name), x, y);
         block.tag = "WallFloor";
         block.AddComponent<BoxCollider2D>().size = new Vector2(width, height);
+        return block;
     }
 
     // A trigger box that the sheep meet, out of their raycasts' way.

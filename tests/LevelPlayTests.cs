@@ -172,6 +172,41 @@ public class LevelPlayTests
         Assert.Equal(GameStateMan.GameStateTypesEnum.Undefined, GameStateMan.instance.GetCurrentStateType());
     }
 
+    // The start's levels after the first offer every ability and hold level objects: in the third
+    // the buzzsaw in the pit kills each sheep left alone, so the level fails with none left; in
+    // the fifth the sheep on the trigger switch raise the lift in the pit in two goes, bridging it,
+    // and all walk over it and through the fleece to the exit.
+    [Fact]
+    public void TheStartsLevelsOfferEveryAbilityAndHoldTheirObjectsOnTheSheepsWay()
+    {
+        string data = Path.Combine(GameRun.Data, "start-levels");
+        if (Directory.Exists(data))
+            Directory.Delete(data, true);
+        Program.Begin(data);
+        SaveData.SetInt("CurrentLevel", 2, false);
+        Application.LoadLevel(LevelMan.GetLevelScene(2));
+        PhysicsTests.Seconds(9f);
+        Assert.Equal(GameStateMan.GameStateTypesEnum.InGame, GameStateMan.instance.GetCurrentStateType());
+        int buttons = 0;
+        foreach (Transform button in AbilityBar.Instance.m_Grid.transform)
+            buttons += button.gameObject.activeSelf ? 1 : 0;
+        Assert.Equal(8, buttons);
+        Assert.Equal(16f, Object.FindObjectOfType<CameraPanAndZoom>().m_maximumZoom);
+
+        PhysicsTests.Seconds(12f);
+        Assert.Equal(0, SheepMan.Instance.GetNumInPlaySheep());
+        Assert.Equal(0, PlayerProgressMan.Instance.LastLevelResult.m_SheepSaved);
+        Assert.False(PlayerProgressMan.Instance.LastLevelResult.m_AchievedStars[0]);
+
+        Program.Begin(data);
+        SaveData.SetInt("CurrentLevel", 4, false);
+        Application.LoadLevel(LevelMan.GetLevelScene(4));
+        PhysicsTests.Seconds(24f);
+        Assert.Equal(-0.25f, GameObject.Find("Lift").transform.position.y, 3);
+        Assert.Equal(LevelMan.GetSheepForStar(4), PlayerProgressMan.Instance.LastLevelResult.m_SheepSaved);
+        Assert.True(PlayerProgressMan.Instance.LastLevelResult.m_CollectedGoldenFleece);
+    }
+
     [Fact]
     public void AJumperLeapsAGapThatAPlainSheepFallsIntoOutOfTheLevel()
     {

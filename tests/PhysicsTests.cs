@@ -199,10 +199,11 @@ public class PhysicsTests
             };
 
             NewSheep(0f, 0.6f, Sheep.FacingDirection.Right);
+            NewSheep(-7f, 0.6f, Sheep.FacingDirection.Right);
         });
 
         // The sheep is on the switch from about 0.4 s to 1.3 s: the lift rises at 2 units a second
-        // while it is, and stops where it is when the switch goes off.
+        // while it is, and stops where it is when the switch goes off, until the next sheep is on.
         Seconds(1f);
         Assert.InRange(lift.transform.position.y, 2.8f, 3.4f);
         Assert.Equal(2f, lift.rigidbody2D.velocity.y, 3);
@@ -213,8 +214,8 @@ public class PhysicsTests
         Seconds(1f);
         Assert.Equal(paused, lift.transform.position.y);
 
-        lift.Resume(null);
-        Seconds(1f);
+        // The second sheep is on the switch from about 3.3 s: the lift carries on up.
+        Seconds(1.5f);
         Assert.Equal(5f, lift.transform.position.y, 3);
         Assert.Equal(0f, lift.rigidbody2D.velocity.y);
 
