@@ -5,7 +5,6 @@ using UnityEngine;
 /// IBlastable within its radius. The blast is strongest at the centre and fades to nothing at the
 /// edge, pushing away from the centre. One per level scene.
 /// </summary>
-[AddComponentMenu("Flockers/In-game/ExplosionMan")]
 public class ExplosionMan : MonoBehaviour
 {
 	[Tooltip("Played for explosions that bring no sound of their own")]

@@ -16,7 +16,6 @@ using UnityEngine;
 /// SingleIndex the slot's place in the pool. At most m_MaxGameFormations of each type are in play
 /// at once. One per level scene.
 /// </summary>
-[AddComponentMenu("Flockers/In-game/FormationMan")]
 public class FormationMan : MonoBehaviour
 {
 	[Tooltip("One template per FormationType, in the same order as the enum. Single is also the slot of every game formation")]

@@ -4,7 +4,6 @@ using UnityEngine;
 /// The level's vertical limits. Sheep and formations that leave them are out of play, and the
 /// formation cursor's rays reach down to MinY. One per level scene.
 /// </summary>
-[AddComponentMenu("Flockers/In-game/LevelBoundsMan")]
 public class LevelBoundsMan : MonoBehaviour
 {
 	[Tooltip("Anything below this height has fallen out of the level")]

@@ -7,7 +7,6 @@ using UnityEngine;
 /// platform has a kinematic rigidbody and is moved by its velocity, so sheep standing on it move
 /// with it; an object without a rigidbody is moved by its transform.
 /// </summary>
-[AddComponentMenu("Flockers/In-game/MotorState")]
 public class MotorState : MonoBehaviour, ITriggerable
 {
 	[System.Serializable]

@@ -6,7 +6,6 @@ using UnityEngine;
 /// prefabs are listed in ParticleEffect order. Finished instances are kept and played again, so an
 /// effect is only created when all its instances are busy. One per level scene.
 /// </summary>
-[AddComponentMenu("Flockers/In-game/ParticlesMan")]
 public class ParticlesMan : MonoBehaviour
 {
 	[Tooltip("One prefab per ParticleEffect, in the same order as the enum")]

@@ -12,7 +12,6 @@ using UnityEngine;
 /// pressed, and lifting drops the formation there. Each aim that does something uses up the
 /// ability once. Lives in the AbilityBar scene with the bar.
 /// </summary>
-[AddComponentMenu("Flockers/In-game/SelectionMarquee")]
 public class SelectionMarquee : MonoBehaviour
 {
 	[Tooltip("A sprite of one unit square, stretched over the marquee while it is dragged")]

@@ -5,7 +5,6 @@ using UnityEngine;
 /// is played through this object's AudioSource. States without clips are silent. One per level
 /// scene.
 /// </summary>
-[AddComponentMenu("Flockers/In-game/SheepAudio")]
 public class SheepAudio : MonoBehaviour
 {
 	[Header("Clips, one picked at random per event")]

@@ -4,7 +4,6 @@ using UnityEngine;
 /// The level's way out. A sheep that enters its trigger (tagged SheepExit) is pulled towards the
 /// exit point and counts as saved once it has passed it.
 /// </summary>
-[AddComponentMenu("Flockers/In-game/SheepExit")]
 public class SheepExit : MonoBehaviour
 {
 	[Tooltip("The point the sheep are pulled into. The exit's own position if not set")]

@@ -4,7 +4,6 @@ using UnityEngine;
 /// The fuse shown over an exploding sheep. Its animation is not played but held at the point of
 /// the countdown that the sheep sets: 0 is a fresh fuse, 1 the moment of the blast.
 /// </summary>
-[AddComponentMenu("Flockers/In-game/SheepExplodeTimer")]
 public class SheepExplodeTimer : MonoBehaviour
 {
 	[Tooltip("The countdown clip, sampled rather than played")]

@@ -7,7 +7,6 @@ using UnityEngine;
 /// active; dead and exited sheep switch themselves off. Also picks the death and explosion effects
 /// for the gore setting. One per level scene.
 /// </summary>
-[AddComponentMenu("Flockers/In-game/SheepMan")]
 public class SheepMan : MonoBehaviour
 {
 	private static SheepMan m_Instance = null;

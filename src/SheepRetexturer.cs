@@ -4,7 +4,6 @@ using UnityEngine;
 /// Dresses a sheep mesh in one of the sheep styles (textures named like "CH_Sheep_001", loaded from
 /// m_TextureFolder in Resources). Every renderer under this object takes the texture.
 /// </summary>
-[AddComponentMenu("Flockers/In-game/SheepRetexturer")]
 public class SheepRetexturer : MonoBehaviour
 {
 	[Tooltip("Resources folder holding the sheep style textures")]

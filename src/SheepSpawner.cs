@@ -5,7 +5,6 @@ using UnityEngine;
 /// time once play has begun, until m_NumSheep have come out. Each sheep is handed to SheepMan as
 /// it appears.
 /// </summary>
-[AddComponentMenu("Flockers/In-game/SheepSpawner")]
 public class SheepSpawner : MonoBehaviour
 {
 	[Header("Sheep")]
