@@ -92,7 +92,7 @@ public class LevelPlayTests
     [Fact]
     public void ALevelReleasesItsSheepThroughTheFleeceToTheExitAndRecordsBothWhenAllAreSaved()
     {
-        string data = Path.Combine(Path.GetTempPath(), "level-play-tests");
+        string data = Path.Combine(GameRun.Data, "level-play-tests");
         if (Directory.Exists(data))
             Directory.Delete(data, true);
         Program.Begin(data);

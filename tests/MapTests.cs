@@ -1,7 +1,6 @@
 using System;
 using System.IO;
-using System.Reflection;
-using LitJson;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -81,13 +80,15 @@ public class MapTests
         Program.RunFrames(1);
     }
 
-    // The prices as the server's config gives them (two skip tiers, one boss unlock), handed on
-    // as the server's answer would be, while the server stand-in is down.
-    private static void ConfigArrives()
+    // Frames until the condition holds, for at most ten seconds of wall clock: the server's
+    // replies take real time.
+    private static void RunUntil(Func<bool> done)
     {
-        FieldInfo handlers = typeof(ServerMan).GetField("m_AppConfigReceivedEvent", BindingFlags.NonPublic | BindingFlags.Static);
-        ((OnlineDefs.OnlineRequestCallback)handlers.GetValue(null))(200, null, JsonMapper.ToObject(
-            "{\"prices\":{\"skip_level_1\":{\"cost\":500},\"skip_level_2\":{\"cost\":1000},\"unlock_boss_1\":{\"cost\":1500}}}"));
+        for (int i = 0; i < 1000 && !done(); i++)
+        {
+            Program.RunFrames(1);
+            Thread.Sleep(10);
+        }
     }
 
     [Fact]
@@ -221,9 +222,11 @@ public class MapTests
     [Fact]
     public void SkipUnlockAndHintUseTheOneHeldAndTellTheServerOrOfferToBuyOne()
     {
-        // Offline: a purchase fails at once, and what the server is told waits in its queues.
-        Boot("items", server: "down");
-        ConfigArrives();
+        // The prices come with the sync at login; then the server goes down: a purchase fails,
+        // and what the server is told waits in its queues.
+        Boot("items");
+        Assert.Equal(3, InventoryMan.instance.MaxSkips);
+        Program.Step("server:down");
         InventoryMan items = InventoryMan.instance;
 
         // None held: a skip is offered for wool, and the server's refusal shown.
@@ -231,6 +234,7 @@ public class MapTests
         Tap("SkipButton");
         Assert.Equal("FE.Popup.ConfirmBuySkipTitle", Text("Title"));
         Tap("YesButton");
+        RunUntil(() => Active("OkayButton"));
         Assert.Equal("FE.Popup.PurchaseFailed.Generic", Text("Body"));
         Tap("OkayButton");
 
@@ -245,10 +249,14 @@ public class MapTests
         Assert.Equal(1, items.Skips);
         Assert.Equal(1, items.CountItem("skip_level_1"));
         Assert.True(Level(0).HasLevelBeenSkipped());
+        Assert.NotNull(Info());
+
+        // The popup closes once the server has answered (503, as it is down); what it was told
+        // stays queued, to be sent again 10 s later, after this test's counts.
+        RunUntil(() => Info() == null && BestHTTP.HTTPManager.NumActiveRequests == 0);
+        Program.RunFrames(1);
         Assert.Equal(general + 1, Queued(OnlineDefs.RequestType.General));
         Assert.Equal(progress + 1, Queued(OnlineDefs.RequestType.Progress));
-        Assert.NotNull(Info());
-        Program.Step("back");
         Seconds(1.5f);
         Assert.True(Active("Node1/Level/Active"));
 

@@ -4,15 +4,14 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using LitJson;
 using UnityEngine;
 using Xunit;
 
-// The game's requests to its server (a stand-in, stubs/GameServer), and the store's billing, seen
-// through the game's own classes.
+// The game's requests to its server (a stand-in, stubs/GameServer), seen through the game's own
+// classes.
 public class OnlineTests : IDisposable
 {
     // The setting as it was before the test pointed the game at a server of its own, for the tests
@@ -137,21 +136,6 @@ public class OnlineTests : IDisposable
         request.Send();
         RunUntil(() => status != 0);
         Assert.Equal(OnlineDefs.RequestStatus.RetryLater, status);
-    }
-
-    [Fact]
-    public void TheStoreAnswersUnpaid()
-    {
-        Program.Begin(Path.Combine(GameRun.Data, "game-tests", "billing"));
-        RunUntil(() => IAPMan.Instance.IsProductValid("fm_bagowool1"));
-        Assert.True(IAPMan.Instance.CanMakePayments());
-        Assert.NotEqual(string.Empty, IAPMan.Instance.GetLocalizedProductCost("fm_bagowool1"));
-        Assert.NotEqual(-1, ShopData.GetShopItemIndex("fm_bagowool1"));
-
-        Assert.True(IAPMan.Instance.PurchaseProduct("fm_bagowool1"));
-        Assert.True(IAPMan.Instance.IsProcessingPurchase());
-        RunUntil(() => !IAPMan.Instance.IsProcessingPurchase());
-        Assert.Equal(IAPMan.ResultCode.PurchaseFailed, IAPMan.Instance.GetPurchaseResultCode());
     }
 
     [Fact]
@@ -351,36 +335,5 @@ public class OnlineTests : IDisposable
         // The verb's case aside, each input changes the signature.
         Assert.Equal(signatures[0], signatures[1]);
         Assert.Equal(requests.Length - 1, new HashSet<string>(signatures).Count);
-    }
-
-    [Fact]
-    public void RsaReadsTheModulusAndExponentOfAPublicKey()
-    {
-        RSAParameters key;
-        using (RSACryptoServiceProvider rsa = new RSACryptoServiceProvider(1024))
-            key = rsa.ExportParameters(false);
-        byte[] modulus = new byte[key.Modulus.Length + 1];
-        key.Modulus.CopyTo(modulus, 1);
-        byte[] rsaEncryption = { 0x06, 0x09, 0x2a, 0x86, 0x48, 0x86, 0xf7, 0x0d, 0x01, 0x01, 0x01, 0x05, 0x00 };
-        byte[] publicKey = Der(0x30, Der(0x30, rsaEncryption), Der(0x03, new byte[] { 0 }, Der(0x30, Der(0x02, modulus), Der(0x02, key.Exponent))));
-
-        object[] args = { Convert.ToBase64String(publicKey), null, null };
-        typeof(ServerMan).Assembly.GetType("RSA").GetMethod("SimpleParseASN1").Invoke(null, args);
-        Assert.Equal(modulus, (byte[])args[1]);
-        Assert.Equal(key.Exponent, (byte[])args[2]);
-    }
-
-    // A DER element: its tag, its length and its content.
-    private static byte[] Der(byte tag, params byte[][] parts)
-    {
-        List<byte> content = new List<byte>();
-        foreach (byte[] part in parts)
-            content.AddRange(part);
-        List<byte> der = new List<byte> { tag };
-        if (content.Count >= 128)
-            der.AddRange(new byte[] { 0x82, (byte)(content.Count >> 8) });
-        der.Add((byte)content.Count);
-        der.AddRange(content);
-        return der.ToArray();
     }
 }

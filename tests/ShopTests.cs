@@ -8,11 +8,20 @@ using Xunit;
 
 // The shop, the rewards, the inventory and the wool: from the start's taps and through the game's
 // own classes, against a server stand-in of each test's own.
-public class ShopTests
+public class ShopTests : IDisposable
 {
+    // The setting as it was before the test pointed the game at a server of its own, for the tests
+    // after it.
+    private readonly string m_Directory = Environment.GetEnvironmentVariable(Program.DirectorySetting);
+
+    public void Dispose()
+    {
+        Environment.SetEnvironmentVariable(Program.DirectorySetting, m_Directory);
+    }
+
     private static GameServer Begin(string name)
     {
-        string folder = Path.Combine(Path.GetTempPath(), "shop-tests", name);
+        string folder = Path.Combine(GameRun.Data, "shop-tests", name);
         if (Directory.Exists(folder))
             Directory.Delete(folder, true);
         GameServer server = new GameServer();
@@ -109,7 +118,7 @@ public class ShopTests
             bool started = IAPMan.Instance.PurchaseProduct("fm_sackowool1");
             GoogleIAB.AnswerPaidForTests(false);
             Assert.True(started);
-            Program.Begin(Path.Combine(Path.GetTempPath(), "shop-tests", "shop"));
+            Program.Begin(Path.Combine(GameRun.Data, "shop-tests", "shop"));
             RunUntil(() => IAPMan.Instance.GetPurchaseResultCode() != 0);
             Assert.Equal(OnlineDefs.RequestStatus.BadRequest, IAPMan.Instance.GetPurchaseResultCode());
         }
@@ -236,7 +245,7 @@ public class ShopTests
             Program.Step("tap:PlayButton");
             Assert.Equal("CH_Sheep_003", SaveData.GetString("ActiveSheepTexture"));
             RunUntil(RequestsDone);
-            string folder = Path.Combine(Path.GetTempPath(), "shop-tests", "rewards-again");
+            string folder = Path.Combine(GameRun.Data, "shop-tests", "rewards-again");
             if (Directory.Exists(folder))
                 Directory.Delete(folder, true);
             Program.Begin(folder);
