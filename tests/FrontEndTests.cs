@@ -3,15 +3,21 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-public class FrontEndTests
+public class FrontEndTests : IDisposable
 {
     // The front end on its own, whichever tests ran before: its server is down, so no login or
-    // sync comes between the taps.
+    // sync comes between the taps. The setting is put back for the tests after it.
     private static readonly GameServer s_Server = new GameServer { Down = true };
+    private readonly string m_Directory = Environment.GetEnvironmentVariable(Program.DirectorySetting);
 
     public FrontEndTests()
     {
         Environment.SetEnvironmentVariable(Program.DirectorySetting, s_Server.DirectoryUrl);
+    }
+
+    public void Dispose()
+    {
+        Environment.SetEnvironmentVariable(Program.DirectorySetting, m_Directory);
     }
 
     private static void Seconds(float seconds)
