@@ -125,10 +125,7 @@ namespace UnityEngine
             {
                 Load load = s_Loads[0];
                 if (!load.operation.allowSceneActivation)
-                {
-                    load.operation.m_Progress = 0.9f;
                     return;
-                }
                 s_Loads.RemoveAt(0);
                 if (!load.additive)
                 {
@@ -140,7 +137,6 @@ namespace UnityEngine
                     Time.LevelLoaded();
                 }
                 PlayerLoop.Build(s_Levels[load.level].Value);
-                load.operation.m_Progress = 1f;
                 load.operation.m_Done = true;
             }
         }

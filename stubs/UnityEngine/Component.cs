@@ -1,5 +1,4 @@
 // Stand-in for the engine's Component: a part of a GameObject, with the lookups it forwards.
-using System;
 
 namespace UnityEngine
 {
@@ -70,11 +69,6 @@ namespace UnityEngine
             get { return GetComponent<ParticleSystem>(); }
         }
 
-        public Component GetComponent(Type type)
-        {
-            return m_GameObject.GetComponent(type);
-        }
-
         public T GetComponent<T>()
         {
             return m_GameObject.GetComponent<T>();
@@ -83,11 +77,6 @@ namespace UnityEngine
         public T[] GetComponents<T>()
         {
             return m_GameObject.GetComponents<T>();
-        }
-
-        public Component GetComponentInChildren(Type type)
-        {
-            return m_GameObject.GetComponentInChildren(type);
         }
 
         public T GetComponentInChildren<T>(bool includeInactive = false)
@@ -108,11 +97,6 @@ namespace UnityEngine
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
             m_GameObject.SendMessage(methodName, value, options);
-        }
-
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            m_GameObject.BroadcastMessage(methodName, value, options);
         }
     }
 

@@ -16,7 +16,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour m_Owner;
-        internal readonly IEnumerator m_Root;
         internal readonly string m_MethodName;
         internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
         internal object m_Waiting;
@@ -26,7 +25,6 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator root, string methodName)
         {
             m_Owner = owner;
-            m_Root = root;
             m_MethodName = methodName;
             m_Stack.Push(root);
         }
@@ -73,19 +71,8 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         internal bool m_Done;
-        internal float m_Progress;
 
         public bool allowSceneActivation = true;
-
-        public bool isDone
-        {
-            get { return m_Done; }
-        }
-
-        public float progress
-        {
-            get { return m_Progress; }
-        }
 
         internal override bool KeepWaiting
         {

@@ -17,10 +17,6 @@ namespace UnityEngine
         public string tag = "Untagged";
         public int layer;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name) : this(name, false)
         {
         }
@@ -148,13 +144,6 @@ namespace UnityEngine
             return found.ToArray();
         }
 
-        public Component GetComponentInChildren(Type type)
-        {
-            List<Component> found = new List<Component>();
-            Collect(type, found, false, false);
-            return found.Count > 0 ? found[0] : null;
-        }
-
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {
             List<T> found = new List<T>();
@@ -166,13 +155,6 @@ namespace UnityEngine
         {
             List<T> found = new List<T>();
             Collect(typeof(T), found, false, includeInactive);
-            return found.ToArray();
-        }
-
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-        {
-            List<Component> found = new List<Component>();
-            Collect(type, found, false, includeInactive);
             return found.ToArray();
         }
 

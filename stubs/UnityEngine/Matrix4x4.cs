@@ -6,7 +6,7 @@ namespace UnityEngine
         internal float m00, m01, m02, m03;
         internal float m10, m11, m12, m13;
         internal float m20, m21, m22, m23;
-        internal float m30, m31, m32, m33;
+        internal float m33;
 
         internal static Matrix4x4 identity
         {

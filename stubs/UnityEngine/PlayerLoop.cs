@@ -1,7 +1,7 @@
 // The engine's player loop, as the engine orders it: Awake and OnEnable when an object first
 // becomes active, Start before the first update, FixedUpdate and the physics step, Update,
-// coroutines and delayed calls, the engine's animations and particles, LateUpdate, OnGUI (which
-// draws nothing), then destruction and level loads at the end of the frame. The start runs it.
+// coroutines, the engine's animations and particles, LateUpdate, OnGUI (which draws nothing),
+// then destruction and level loads at the end of the frame. The start runs it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -11,17 +11,8 @@ namespace UnityEngine
 {
     internal static class PlayerLoop
     {
-        private class Delayed
-        {
-            public MonoBehaviour owner;
-            public string method;
-            public float time;
-            public float repeat;
-        }
-
         private static readonly List<GameObject> s_Objects = new List<GameObject>();
         private static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
-        private static readonly List<Delayed> s_Invokes = new List<Delayed>();
         private static readonly List<KeyValuePair<Object, float>> s_Destroys = new List<KeyValuePair<Object, float>>();
         private static readonly Dictionary<string, MethodInfo> s_Methods = new Dictionary<string, MethodInfo>();
         private static readonly HashSet<MonoBehaviour> s_EnabledState = new HashSet<MonoBehaviour>();
@@ -35,7 +26,6 @@ namespace UnityEngine
                     DestroyNow(go);
             s_Objects.Clear();
             s_Coroutines.Clear();
-            s_Invokes.Clear();
             s_Destroys.Clear();
             s_EnabledState.Clear();
             s_Deferred = null;
@@ -196,7 +186,6 @@ namespace UnityEngine
                 return;
             s_EnabledState.Remove(mb);
             StopCoroutines(mb, co => true);
-            CancelInvokes(mb, null);
         }
 
         // One frame of dt seconds of unscaled time.
@@ -216,7 +205,6 @@ namespace UnityEngine
             }
             RunStarts();
             Each("Update");
-            RunInvokes();
             ResumeCoroutines(null);
             AdvanceAnimation(Time.deltaTime);
             Each("LateUpdate");
@@ -421,38 +409,6 @@ namespace UnityEngine
                     c.m_Done = true;
                     s_Coroutines.Remove(c);
                 }
-            }
-        }
-
-        internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat)
-        {
-            s_Invokes.Add(new Delayed { owner = owner, method = method, time = Time.time + time, repeat = repeat });
-        }
-
-        internal static void CancelInvokes(MonoBehaviour owner, string method)
-        {
-            s_Invokes.RemoveAll(d => d.owner == (object)owner && (method == null || d.method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return s_Invokes.Exists(d => d.owner == (object)owner && d.method == method);
-        }
-
-        private static void RunInvokes()
-        {
-            foreach (Delayed d in s_Invokes.ToArray())
-            {
-                if (d.time > Time.time || !s_Invokes.Contains(d))
-                    continue;
-                if (d.repeat >= 0f)
-                    d.time += d.repeat;
-                else
-                    s_Invokes.Remove(d);
-                if (d.owner.m_Destroyed)
-                    s_Invokes.Remove(d);
-                else
-                    Call(d.owner, d.method);
             }
         }
     }

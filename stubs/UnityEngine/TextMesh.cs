@@ -12,7 +12,6 @@ namespace UnityEngine
 
     public enum TextAnchor
     {
-        UpperLeft = 0,
         LowerRight = 8
     }
 

@@ -1,9 +1,6 @@
 // Stands in for Google Play Games' GooglePlayGames.BasicApi.Multiplayer namespace. Nothing in src
-// plays multiplayer: src/GooglePlayGames/BasicApi/MultiplayerEvent.cs only imports it, and C#
-// knows a namespace only by a type declared in it, so it holds this one empty type.
+// plays multiplayer: src/GooglePlayGames/BasicApi/MultiplayerEvent.cs only imports it, so it is
+// declared here with nothing in it.
 namespace GooglePlayGames.BasicApi.Multiplayer
 {
-    internal static class NamespaceAnchor
-    {
-    }
 }

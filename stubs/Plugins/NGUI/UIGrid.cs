@@ -1,5 +1,5 @@
 // Stand-in for NGUI's UIGrid: lays its active children out in cells, in hierarchy order, from its
-// own origin rightwards (or downwards), starting a new line after maxPerLine cells (0: one line).
+// own origin rightwards, starting a new line after maxPerLine cells (0: one line).
 // It does so on Start and on Reposition.
 using UnityEngine;
 
@@ -8,7 +8,6 @@ public class UIGrid : MonoBehaviour
     public enum Arrangement
     {
         Horizontal,
-        Vertical,
     }
 
     public Arrangement arrangement = Arrangement.Horizontal;

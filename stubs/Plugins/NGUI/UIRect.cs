@@ -16,10 +16,6 @@ public abstract class UIRect : MonoBehaviour
         // The target's rect, found again by ResetAnchors.
         [NonSerialized] internal UIRect rect;
 
-        public AnchorPoint()
-        {
-        }
-
         public AnchorPoint(float relative)
         {
             this.relative = relative;
