@@ -150,6 +150,7 @@ public class MusicPlayerMan : MonoBehaviour
 		bool shouldPlay = m_Started && !m_Paused && IsMusicOn() && m_Source.clip != null;
 		if (shouldPlay && !m_Source.isPlaying)
 		{
+			Log.DebugOut("MusicPlayerMan - playing " + m_Source.clip.name);
 			if (m_SourcePaused)
 			{
 				m_Source.UnPause();
@@ -162,6 +163,7 @@ public class MusicPlayerMan : MonoBehaviour
 		}
 		else if (!shouldPlay && m_Source.isPlaying)
 		{
+			Log.DebugOut("MusicPlayerMan - holding " + m_Source.clip.name);
 			m_Source.Pause();
 			m_SourcePaused = true;
 		}

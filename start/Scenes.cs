@@ -48,7 +48,8 @@ public static class Scenes
         Manager<AchievementsMan>("AchievementsMan");
         Manager<GameCenterMan>("GameCenterMan");
         Manager<ChartboostMan>("ChartboostMan");
-        Manager<MusicPlayerMan>("MusicPlayerMan");
+        // The game's music, a blank placeholder of its length, as missing art is here.
+        Manager<MusicPlayerMan>("MusicPlayerMan").m_Music = new AudioClip { name = "Music", m_Length = 120f };
         Manager<MapMan>("MapMan");
 
         GameObject camera = new GameObject("UICamera");

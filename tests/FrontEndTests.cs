@@ -191,10 +191,12 @@ public class FrontEndTests
         Tap("OptionsButton");
         Assert.True(GameObject.Find("MusicToggleButton").GetComponent<ToggleButton>().IsEnabled());
         Assert.False(GameObject.Find("GoreToggleButton").GetComponent<ToggleButton>().IsEnabled());
+        Assert.True(MusicPlayerMan.Instance.GetComponent<AudioSource>().isPlaying);
         Tap("MusicToggleButton");
         Tap("SoundFXToggleButton");
         Tap("GoreToggleButton");
         Assert.False(MusicPlayerMan.Instance.IsMusicOn());
+        Assert.False(MusicPlayerMan.Instance.GetComponent<AudioSource>().isPlaying);
         Assert.Equal(0f, AudioListener.volume);
         Assert.Equal(1, SaveData.GetInt("GoreStatus"));
         Assert.Equal("GoreOn", GameObject.Find("GoreToggleButton").GetComponent<UISprite>().spriteName);
