@@ -3,17 +3,16 @@ using UnityEngine;
 public class PauseButton : MonoBehaviour {
     public void OnClicked()
     {
-        // Creates the popup only once per button; popupCreated is never reset here.
-        if (m_PopupToCreate != null && !popupCreated)
+        // Creates the popup unless the last one is still up.
+        if (m_PopupToCreate != null && popupCreated == null)
         {
-            popupCreated = true;
             // always attached to the tophat
-            NGUITools.AddChild(transform.parent.parent.gameObject, m_PopupToCreate);
+            popupCreated = NGUITools.AddChild(transform.parent.parent.gameObject, m_PopupToCreate);
         }
     }
 
     public GameObject m_PopupToCreate; // the popup we should display.
-    bool popupCreated;
+    GameObject popupCreated; // the popup shown, until it has gone
 
     /// <summary>
     /// Not read in this class.

@@ -134,6 +134,17 @@ public class LevelFlowTests
         Program.RunFrames(1);
         Assert.False(HudMan.Instance.IsSoftPaused());
 
+        // The pause button opens its popup again once the last has gone.
+        Program.Step("tap:PauseButton");
+        Seconds(0.5f);
+        Program.Step("tap:ResumeButton");
+        Seconds(0.5f);
+        Program.Step("tap:PauseButton");
+        Assert.NotNull(GameObject.Find("PausePopUp(Clone)"));
+        Seconds(0.5f);
+        Program.Step("tap:ResumeButton");
+        Seconds(0.5f);
+
         // They jump the pit to the exit; play ends and the results show, with the HUD hidden.
         Seconds(15f);
         Assert.Equal(GameStateMan.GameStateTypesEnum.Results, State());
