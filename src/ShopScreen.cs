@@ -258,8 +258,7 @@ public class ShopScreen : MonoBehaviour
 				
 				ShopData.ShopItemInformation info = ShopData.GetShopItem( item.m_ItemID );
 				
-				// Items already bought get no price label. Their m_PriceLabel stays whatever the
-				// prefab set, so UpdateText may leave the last price showing.
+				// Items already bought get no price label, so UpdateText shows no price for them.
 				if ( info.HasBeenBought() == false )
 				{
 					UILabel priceLabel = Instantiate( m_PriceLabel ) as UILabel;
@@ -413,6 +412,12 @@ public class ShopScreen : MonoBehaviour
 				m_PriceLabel = m_CurrentItemInView.m_PriceLabel;
 			
 				m_PriceLabel.gameObject.SetActive( true );
+			}
+			
+			// An item with no price label (one already bought) shows no price.
+			if ( m_PriceLabel != null )
+			{
+				m_PriceLabel.gameObject.SetActive( m_CurrentItemInView.m_PriceLabel != null );
 			}
 		}
 	}

@@ -215,6 +215,11 @@ public class ShopTests
             Program.Step("swipe:SheepStylePrefab(Clone):-300,0");
             Program.Step("frames:2");
             Assert.Equal("250", Shown("Price"));
+            Program.Step("swipe:SheepStylePrefab(Clone):300,0");
+            Program.Step("frames:2");
+            Assert.Null(Shown("Price"));
+            Program.Step("swipe:SheepStylePrefab(Clone):-300,0");
+            Program.Step("frames:2");
             Program.Step("tap:SheepStylePrefab(Clone)");
             Program.Step("tap:YesButton");
             RunUntil(() => ShopData.GetShopItem("sheepstyleblacksheep").HasBeenBought() && RequestsDone());
