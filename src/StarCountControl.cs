@@ -200,5 +200,7 @@ public class StarCountControl : MonoBehaviour
 		m_iStarsAvailable					= LevelMan.GetTotalAvailableStars();
 		
 		m_fTimeSinceLastUpdate				= timeBetweenUpdates;
+		
+		UpdateLabelText();
 	}
 }

@@ -109,6 +109,15 @@ public class MapTests
     }
 
     [Fact]
+    public void TheMapsStarCountShowsTheStarsAtOnceWhenTheSaveDataIsUpdated()
+    {
+        Boot("count");
+        Play(0, 1);
+        EventMan.OnSaveDataUpdated();
+        Assert.StartsWith("2 / ", Text("StarCounter/Count"));
+    }
+
+    [Fact]
     public void LevelsOpenInMapOrderOnAStarOrASkipAndBossesOnTheirStarsOrAnUnlock()
     {
         Boot("progress");
