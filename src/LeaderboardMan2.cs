@@ -251,6 +251,7 @@ public class LeaderboardMan2 : MonoBehaviour
         if( DecodeLeaderboardData( data))
         {
             m_CacheExpireTime = Time.realtimeSinceStartup + CacheRefreshInterval; 
+            EventMan.OnScoresUpdated();
         }
 
         ServerMan.instance.GetLeaderboard( PlayerProgressMan.Instance.GetHighestLevelAvailable(), delegate(int statusCode, string message, LitJson.JsonData data2)

@@ -304,6 +304,30 @@ public class OnlineTests : IDisposable
     }
 
     [Fact]
+    public void ALoginFromTheOpenLeaderboardShowsTheFriendsScoresOnceTheServerHasAnswered()
+    {
+        FB.SetAccount("fb-me", "Me", new Dictionary<string, string> { { "fb-friend", "Friend" } });
+        try
+        {
+            using (GameServer server = BeginWithServer("leaderboard-login"))
+            {
+                RunUntil(() => MenuScene.Exists() && Synced());
+                Send(BestHTTP.HTTPMethods.Put, "/mobile/account/fb-friend", "type", "facebook");
+                Send(BestHTTP.HTTPMethods.Put, "/mobile/progress/fb-friend", "level", 1, "highscore", 500, "star1", true);
+                Program.Step("seconds:1");
+                Program.Step("tap:Node0/Level/Active");
+                Program.Step("tap:Leaderboard");
+                RunUntil(() => OnlineAccountMan.instance.IsLoggedInToFacebook() && Synced() && BestHTTP.HTTPManager.NumActiveRequests == 0);
+                Assert.Equal("500", GameObject.Find("LevelInfoPopUp(Clone)/Leaderboard/Entry1/Name").GetComponent<UILabel>().text);
+            }
+        }
+        finally
+        {
+            FB.SetAccount(null, null, null);
+        }
+    }
+
+    [Fact]
     public void TheLeaderboardKeepsOnlyThePlayerAndTheirFriends()
     {
         Program.Begin(NewDataFolder("leaderboard"));
