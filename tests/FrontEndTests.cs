@@ -123,9 +123,11 @@ public class FrontEndTests
         Back();
         Assert.False(MenuScene.IsAPopupActive());
         Back();
+        PlayerProgressMan.Instance.GetLevelData(9).m_Unlocked = true;
         Tap("YesButton");
         Seconds(0.2f);
         Assert.True(Application.m_Quit);
+        Assert.Equal(1, SaveData.GetInt("Level9BossUnlocked"));
         Assert.Null(Camera.main);
     }
 

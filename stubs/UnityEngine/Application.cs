@@ -162,8 +162,12 @@ namespace UnityEngine
                     go.BroadcastMessage("OnApplicationPause", paused, SendMessageOptions.DontRequireReceiver);
         }
 
+        // The active objects' scripts hear OnApplicationQuit before the app goes.
         public static void Quit()
         {
+            foreach (GameObject go in PlayerLoop.SceneObjects())
+                if (go.transform.m_Parent == null && go.activeInHierarchy)
+                    go.BroadcastMessage("OnApplicationQuit", null, SendMessageOptions.DontRequireReceiver);
             m_Quit = true;
         }
     }
