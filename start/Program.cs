@@ -289,17 +289,45 @@ public static class Program
     }
 
     // Of the active objects so named (a list's items may share a name), the first that can be
-    // touched.
+    // touched: none behind the darkening of the popup in front, which takes the touches there.
     private static void Touch(string name, Func<GameObject, bool> touch)
     {
         GameObject first = GameObject.Find(name);
-        if (first != null && touch(first))
+        GameObject darken = Darkening();
+        bool behind = false;
+        Func<GameObject, bool> reach = go =>
+        {
+            bool covered = darken != null && !Under(go.transform, darken.transform.parent);
+            behind |= covered;
+            return !covered && touch(go);
+        };
+        if (first != null && reach(first))
             return;
         if (first != null)
             foreach (GameObject go in PlayerLoop.SceneObjects())
-                if (go != first && go.name == first.name && go.activeInHierarchy && touch(go))
+                if (go != first && go.name == first.name && go.activeInHierarchy && reach(go))
                     return;
-        Console.WriteLine("Start: nothing active named " + name + " can be touched");
+        Console.WriteLine(behind ? "Start: " + name + " is behind a popup's darkening, which takes the touch"
+                                 : "Start: nothing active named " + name + " can be touched");
+    }
+
+    // The darkening of the popup in front (the last shown), while its collider takes touches.
+    private static GameObject Darkening()
+    {
+        GameObject darken = null;
+        foreach (GameObject go in PlayerLoop.SceneObjects())
+            if (go.name.Replace("(Clone)", "") == "Darken" && go.activeInHierarchy && go.GetComponent<Collider>() != null &&
+                go.GetComponent<Collider>().enabled)
+                darken = go;
+        return darken;
+    }
+
+    private static bool Under(Transform t, Transform parent)
+    {
+        for (; t != null; t = t.parent)
+            if (t == parent)
+                return true;
+        return false;
     }
 
     private static void Dump(Transform t, string indent)

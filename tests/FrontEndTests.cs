@@ -116,10 +116,13 @@ public class FrontEndTests
         Assert.Null(Shown("OptionsScreen"));
         Assert.Same(map, Shown("MapScreen"));
 
-        // At the base menu the back key asks to quit; the back key again is No, Yes quits.
+        // At the base menu the back key asks to quit, and the popup's darkening takes the taps
+        // behind it; the back key again is No, Yes quits, saving the progress kept in memory.
         Back();
         Assert.Same(map, Shown("MapScreen"));
         Assert.Equal("FE.ConfirmQuitApplication", GameObject.Find("Body").GetComponent<UILabel>().text);
+        Tap("OptionsButton");
+        Assert.Null(Shown("OptionsScreen"));
         Back();
         Assert.False(MenuScene.IsAPopupActive());
         Back();

@@ -180,7 +180,9 @@ public class ShopTests
             Assert.Equal(100, VirtualCurrencyMan.Instance.GetBalance());
             Assert.Equal(0, SaveData.GetInt("HintsActive"));
 
-            // The prompt's way to the shop closes it; the wool then rolls down to the balance.
+            // Once the hint's panel has gone, the prompt's way to the shop closes it; the wool then
+            // rolls down to the balance.
+            Program.Step("frames:1");
             Program.Step("tap:BuyWoolButton");
             Program.Step("seconds:5");
             Assert.False(MenuScene.IsAPopupActive());
