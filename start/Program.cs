@@ -135,7 +135,7 @@ public static class Program
     }
 
     // One step of the script: seconds:N, frames:N, back, key:NAME, tap:OBJECT, swipe:OBJECT:DX,DY,
-    // drag:X1,Y1:X2,Y2, pause:N, server:STATE, billing:STATE, open:VIEW, dump.
+    // drag:X1,Y1:X2,Y2, pause:N, server:STATE, billing:STATE, open:VIEW[:LEVEL], dump.
     public static bool Step(string step)
     {
         string[] parts = step.Split(new[] { ':' }, 2);
@@ -214,13 +214,26 @@ public static class Program
     }
 
     // A view that nothing in the game opens (a status popup, a panel, the developer's level
-    // picker), opened as the game opens its popups, above the menus.
-    private static bool Open(string path)
+    // picker), opened as the game opens its popups, above the menus. VIEW:LEVEL gives a panel
+    // that level (SetLevel), and the hints' panel the level's scene from the level table too.
+    private static bool Open(string arg)
     {
-        if (!MenuScene.Exists())
-            Console.WriteLine("Start: no menu scene to open " + path + " in");
-        else if (MenuScene.Instance.CreatePopup(path) < 0)
+        string[] parts = (arg ?? "").Split(':');
+        int level = -1, id;
+        if (parts.Length > 2 || (parts.Length == 2 && !int.TryParse(parts[1], out level)))
             return false;
+        if (!MenuScene.Exists())
+            Console.WriteLine("Start: no menu scene to open " + parts[0] + " in");
+        else if ((id = MenuScene.Instance.CreatePopup(parts[0])) < 0)
+            return false;
+        else if (parts.Length == 2)
+        {
+            GameObject view = MenuScene.Instance.GetPopupObject(id);
+            if (view.GetComponent<BuyHintsPanel>() != null)
+                view.GetComponent<BuyHintsPanel>().SetLevel(level, LevelMan.GetLevelScene(level));
+            if (view.GetComponent<UnlockLevelPanel>() != null)
+                view.GetComponent<UnlockLevelPanel>().SetLevel(level);
+        }
         RunFrames(1);
         return true;
     }

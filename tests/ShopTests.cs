@@ -187,6 +187,18 @@ public class ShopTests
             Program.Step("seconds:5");
             Assert.False(MenuScene.IsAPopupActive());
             Assert.Equal("100", GameObject.Find("ShopScreen(Clone)/Wool/Amount").GetComponent<UILabel>().text);
+
+            // The panels as the start's open: gives them their level: the unlock is short of wool,
+            // and a hint for level 0 takes the last 100 and starts the level's scene.
+            Program.Step("open:Popups/UnlockLevelPanel:3");
+            Program.Step("tap:AcceptButton");
+            Assert.NotNull(GameObject.Find("NotEnoughWoolPanel(Clone)"));
+            Program.Step("tap:CloseButton");
+            Program.Step("open:Popups/BuyHintsPanel:0");
+            Program.Step("tap:AcceptButton");
+            Program.Step("frames:1");
+            Assert.Equal(0, VirtualCurrencyMan.Instance.GetBalance());
+            Assert.Equal("Level01", Application.loadedLevelName);
         }
     }
 
