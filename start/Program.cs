@@ -135,7 +135,7 @@ public static class Program
     }
 
     // One step of the script: seconds:N, frames:N, back, key:NAME, tap:OBJECT, swipe:OBJECT:DX,DY,
-    // drag:X1,Y1:X2,Y2, pause:N, server:STATE, billing:STATE, open:VIEW, dump.
+    // drag:X1,Y1:X2,Y2, pause:N, server:STATE, billing:STATE, open:VIEW[:LEVEL], dump.
     public static bool Step(string step)
     {
         string[] parts = step.Split(new[] { ':' }, 2);
@@ -214,13 +214,26 @@ public static class Program
     }
 
     // A view that nothing in the game opens (a status popup, a panel, the developer's level
-    // picker), opened as the game opens its popups, above the menus.
-    private static bool Open(string path)
+    // picker), opened as the game opens its popups, above the menus. VIEW:LEVEL gives a panel
+    // that level (SetLevel), and the hints' panel the level's scene from the level table too.
+    private static bool Open(string arg)
     {
-        if (!MenuScene.Exists())
-            Console.WriteLine("Start: no menu scene to open " + path + " in");
-        else if (MenuScene.Instance.CreatePopup(path) < 0)
+        string[] parts = (arg ?? "").Split(':');
+        int level = -1, id;
+        if (parts.Length > 2 || (parts.Length == 2 && !int.TryParse(parts[1], out level)))
             return false;
+        if (!MenuScene.Exists())
+            Console.WriteLine("Start: no menu scene to open " + parts[0] + " in");
+        else if ((id = MenuScene.Instance.CreatePopup(parts[0])) < 0)
+            return false;
+        else if (parts.Length == 2)
+        {
+            GameObject view = MenuScene.Instance.GetPopupObject(id);
+            if (view.GetComponent<BuyHintsPanel>() != null)
+                view.GetComponent<BuyHintsPanel>().SetLevel(level, LevelMan.GetLevelScene(level));
+            if (view.GetComponent<UnlockLevelPanel>() != null)
+                view.GetComponent<UnlockLevelPanel>().SetLevel(level);
+        }
         RunFrames(1);
         return true;
     }
@@ -289,17 +302,45 @@ public static class Program
     }
 
     // Of the active objects so named (a list's items may share a name), the first that can be
-    // touched.
+    // touched: none behind the darkening of the popup in front, which takes the touches there.
     private static void Touch(string name, Func<GameObject, bool> touch)
     {
         GameObject first = GameObject.Find(name);
-        if (first != null && touch(first))
+        GameObject darken = Darkening();
+        bool behind = false;
+        Func<GameObject, bool> reach = go =>
+        {
+            bool covered = darken != null && !Under(go.transform, darken.transform.parent);
+            behind |= covered;
+            return !covered && touch(go);
+        };
+        if (first != null && reach(first))
             return;
         if (first != null)
             foreach (GameObject go in PlayerLoop.SceneObjects())
-                if (go != first && go.name == first.name && go.activeInHierarchy && touch(go))
+                if (go != first && go.name == first.name && go.activeInHierarchy && reach(go))
                     return;
-        Console.WriteLine("Start: nothing active named " + name + " can be touched");
+        Console.WriteLine(behind ? "Start: " + name + " is behind a popup's darkening, which takes the touch"
+                                 : "Start: nothing active named " + name + " can be touched");
+    }
+
+    // The darkening of the popup in front (the last shown), while its collider takes touches.
+    private static GameObject Darkening()
+    {
+        GameObject darken = null;
+        foreach (GameObject go in PlayerLoop.SceneObjects())
+            if (go.name.Replace("(Clone)", "") == "Darken" && go.activeInHierarchy && go.GetComponent<Collider>() != null &&
+                go.GetComponent<Collider>().enabled)
+                darken = go;
+        return darken;
+    }
+
+    private static bool Under(Transform t, Transform parent)
+    {
+        for (; t != null; t = t.parent)
+            if (t == parent)
+                return true;
+        return false;
     }
 
     private static void Dump(Transform t, string indent)

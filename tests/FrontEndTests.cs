@@ -122,16 +122,21 @@ public class FrontEndTests : IDisposable
         Assert.Null(Shown("OptionsScreen"));
         Assert.Same(map, Shown("MapScreen"));
 
-        // At the base menu the back key asks to quit; the back key again is No, Yes quits.
+        // At the base menu the back key asks to quit, and the popup's darkening takes the taps
+        // behind it; the back key again is No, Yes quits, saving the progress kept in memory.
         Back();
         Assert.Same(map, Shown("MapScreen"));
         Assert.Equal("FE.ConfirmQuitApplication", GameObject.Find("Body").GetComponent<UILabel>().text);
+        Tap("OptionsButton");
+        Assert.Null(Shown("OptionsScreen"));
         Back();
         Assert.False(MenuScene.IsAPopupActive());
         Back();
+        PlayerProgressMan.Instance.GetLevelData(9).m_Unlocked = true;
         Tap("YesButton");
         Seconds(0.2f);
         Assert.True(Application.m_Quit);
+        Assert.Equal(1, SaveData.GetInt("Level9BossUnlocked"));
         Assert.Null(Camera.main);
     }
 
@@ -197,10 +202,12 @@ public class FrontEndTests : IDisposable
         Tap("OptionsButton");
         Assert.True(GameObject.Find("MusicToggleButton").GetComponent<ToggleButton>().IsEnabled());
         Assert.False(GameObject.Find("GoreToggleButton").GetComponent<ToggleButton>().IsEnabled());
+        Assert.True(MusicPlayerMan.Instance.GetComponent<AudioSource>().isPlaying);
         Tap("MusicToggleButton");
         Tap("SoundFXToggleButton");
         Tap("GoreToggleButton");
         Assert.False(MusicPlayerMan.Instance.IsMusicOn());
+        Assert.False(MusicPlayerMan.Instance.GetComponent<AudioSource>().isPlaying);
         Assert.Equal(0f, AudioListener.volume);
         Assert.Equal(1, SaveData.GetInt("GoreStatus"));
         Assert.Equal("GoreOn", GameObject.Find("GoreToggleButton").GetComponent<UISprite>().spriteName);

@@ -189,11 +189,25 @@ public class ShopTests : IDisposable
             Assert.Equal(100, VirtualCurrencyMan.Instance.GetBalance());
             Assert.Equal(0, SaveData.GetInt("HintsActive"));
 
-            // The prompt's way to the shop closes it; the wool then rolls down to the balance.
+            // Once the hint's panel has gone, the prompt's way to the shop closes it; the wool then
+            // rolls down to the balance.
+            Program.Step("frames:1");
             Program.Step("tap:BuyWoolButton");
             Program.Step("seconds:5");
             Assert.False(MenuScene.IsAPopupActive());
             Assert.Equal("100", GameObject.Find("ShopScreen(Clone)/Wool/Amount").GetComponent<UILabel>().text);
+
+            // The panels as the start's open: gives them their level: the unlock is short of wool,
+            // and a hint for level 0 takes the last 100 and starts the level's scene.
+            Program.Step("open:Popups/UnlockLevelPanel:3");
+            Program.Step("tap:AcceptButton");
+            Assert.NotNull(GameObject.Find("NotEnoughWoolPanel(Clone)"));
+            Program.Step("tap:CloseButton");
+            Program.Step("open:Popups/BuyHintsPanel:0");
+            Program.Step("tap:AcceptButton");
+            Program.Step("frames:1");
+            Assert.Equal(0, VirtualCurrencyMan.Instance.GetBalance());
+            Assert.Equal("Level01", Application.loadedLevelName);
         }
     }
 
@@ -224,6 +238,11 @@ public class ShopTests : IDisposable
             Program.Step("swipe:SheepStylePrefab(Clone):-300,0");
             Program.Step("frames:2");
             Assert.Equal("250", Shown("Price"));
+            Program.Step("swipe:SheepStylePrefab(Clone):300,0");
+            Program.Step("frames:2");
+            Assert.Null(Shown("Price"));
+            Program.Step("swipe:SheepStylePrefab(Clone):-300,0");
+            Program.Step("frames:2");
             Program.Step("tap:SheepStylePrefab(Clone)");
             Program.Step("tap:YesButton");
             RunUntil(() => ShopData.GetShopItem("sheepstyleblacksheep").HasBeenBought() && RequestsDone());
