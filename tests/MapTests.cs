@@ -238,7 +238,7 @@ public class MapTests
         Program.Step("server:down");
         InventoryMan items = InventoryMan.instance;
 
-        // None held: a skip is offered for wool, and the server's refusal shown.
+        // None held: a skip is offered for wool, and the failed purchase shown.
         Tap("Node0/Level/Active");
         Tap("SkipButton");
         Assert.Equal("FE.Popup.ConfirmBuySkipTitle", Text("Title"));
