@@ -3,21 +3,15 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-public class FrontEndTests : IDisposable
+public class FrontEndTests : OwnServerTests
 {
     // The front end on its own, whichever tests ran before: its server is down, so no login or
-    // sync comes between the taps. The setting is put back for the tests after it.
+    // sync comes between the taps.
     private static readonly GameServer s_Server = new GameServer { Down = true };
-    private readonly string m_Directory = Environment.GetEnvironmentVariable(Program.DirectorySetting);
 
     public FrontEndTests()
     {
         Environment.SetEnvironmentVariable(Program.DirectorySetting, s_Server.DirectoryUrl);
-    }
-
-    public void Dispose()
-    {
-        Environment.SetEnvironmentVariable(Program.DirectorySetting, m_Directory);
     }
 
     private static void Seconds(float seconds)

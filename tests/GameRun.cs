@@ -29,3 +29,15 @@ internal static class GameRun
                BestHTTP.HTTPManager.NumActiveRequests == 0;
     }
 }
+
+// A test class whose tests point the game at a server of their own: the setting as it was before,
+// put back for the tests after each.
+public abstract class OwnServerTests : IDisposable
+{
+    private readonly string m_Directory = Environment.GetEnvironmentVariable(Program.DirectorySetting);
+
+    public void Dispose()
+    {
+        Environment.SetEnvironmentVariable(Program.DirectorySetting, m_Directory);
+    }
+}

@@ -83,6 +83,15 @@ public class LevelPlayTests
         Lift();
     }
 
+    // The start, from a new data folder.
+    private static void Begin(string name)
+    {
+        string data = Path.Combine(GameRun.Data, name);
+        if (Directory.Exists(data))
+            Directory.Delete(data, true);
+        Program.Begin(data);
+    }
+
     private static void Choose(Ability ability)
     {
         UICamera.Tap(GameObject.Find(ability.ToString()));
@@ -92,10 +101,7 @@ public class LevelPlayTests
     [Fact]
     public void ALevelReleasesItsSheepThroughTheFleeceToTheExitAndRecordsBothWhenAllAreSaved()
     {
-        string data = Path.Combine(GameRun.Data, "level-play-tests");
-        if (Directory.Exists(data))
-            Directory.Delete(data, true);
-        Program.Begin(data);
+        Begin("level-play-tests");
         GoldenFleece fleece = null;
         Application.AddLevel("PhysicsTestLevel", () =>
         {
@@ -179,10 +185,7 @@ public class LevelPlayTests
     [Fact]
     public void TheStartsLevelsOfferEveryAbilityAndHoldTheirObjectsOnTheSheepsWay()
     {
-        string data = Path.Combine(GameRun.Data, "start-levels");
-        if (Directory.Exists(data))
-            Directory.Delete(data, true);
-        Program.Begin(data);
+        Begin("start-levels");
         SaveData.SetInt("CurrentLevel", 2, false);
         Application.LoadLevel(LevelMan.GetLevelScene(2));
         PhysicsTests.Seconds(9f);
@@ -198,7 +201,7 @@ public class LevelPlayTests
         Assert.Equal(0, PlayerProgressMan.Instance.LastLevelResult.m_SheepSaved);
         Assert.False(PlayerProgressMan.Instance.LastLevelResult.m_AchievedStars[0]);
 
-        Program.Begin(data);
+        Begin("start-levels");
         SaveData.SetInt("CurrentLevel", 4, false);
         Application.LoadLevel(LevelMan.GetLevelScene(4));
         PhysicsTests.Seconds(24f);

@@ -12,17 +12,8 @@ using Xunit;
 
 // The game's requests to its server (a stand-in, stubs/GameServer), seen through the game's own
 // classes.
-public class OnlineTests : IDisposable
+public class OnlineTests : OwnServerTests
 {
-    // The setting as it was before the test pointed the game at a server of its own, for the tests
-    // after it.
-    private readonly string m_Directory = Environment.GetEnvironmentVariable(Program.DirectorySetting);
-
-    public void Dispose()
-    {
-        Environment.SetEnvironmentVariable(Program.DirectorySetting, m_Directory);
-    }
-
     private static string NewDataFolder(string name)
     {
         string path = Path.Combine(GameRun.Data, "game-tests", name);

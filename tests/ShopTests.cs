@@ -8,17 +8,8 @@ using Xunit;
 
 // The shop, the rewards, the inventory and the wool: from the start's taps and through the game's
 // own classes, against a server stand-in of each test's own.
-public class ShopTests : IDisposable
+public class ShopTests : OwnServerTests
 {
-    // The setting as it was before the test pointed the game at a server of its own, for the tests
-    // after it.
-    private readonly string m_Directory = Environment.GetEnvironmentVariable(Program.DirectorySetting);
-
-    public void Dispose()
-    {
-        Environment.SetEnvironmentVariable(Program.DirectorySetting, m_Directory);
-    }
-
     private static GameServer Begin(string name)
     {
         string folder = Path.Combine(GameRun.Data, "shop-tests", name);
