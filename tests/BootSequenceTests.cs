@@ -1,6 +1,7 @@
 using System.IO;
 using UnityEngine;
 using Xunit;
+using static GameRun;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -33,11 +34,6 @@ public class BootSequenceTests
         {
             return done;
         }
-    }
-
-    private static void Seconds(float seconds)
-    {
-        Program.RunFrames((int)System.Math.Ceiling(seconds / Program.FrameTime));
     }
 
     [Fact]

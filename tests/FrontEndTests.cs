@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using UnityEngine;
 using Xunit;
+using static GameRun;
 
 public class FrontEndTests : OwnServerTests
 {
@@ -12,19 +13,6 @@ public class FrontEndTests : OwnServerTests
     public FrontEndTests()
     {
         Environment.SetEnvironmentVariable(Program.DirectorySetting, s_Server.DirectoryUrl);
-    }
-
-    private static void Seconds(float seconds)
-    {
-        Program.RunFrames((int)Math.Ceiling(seconds / Program.FrameTime));
-    }
-
-    private static string Folder(string name)
-    {
-        string folder = Path.Combine(GameRun.Data, "frontend-tests", name);
-        if (Directory.Exists(folder))
-            Directory.Delete(folder, true);
-        return folder;
     }
 
     // The start from a data folder, run until the front end is up and idle.
@@ -59,7 +47,7 @@ public class FrontEndTests : OwnServerTests
     [Fact]
     public void TheStartBootsThroughThePreloadAndTheMenuSceneToTheMapScreen()
     {
-        Program.Begin(Folder("boot"));
+        Program.Begin(NewFolder("frontend-tests", "boot"));
         Seconds(3f);
         Assert.Equal(GameStateMan.GameStateTypesEnum.Preload, GameStateMan.instance.GetCurrentStateType());
         Assert.True(GameObject.Find("LoadingAnimation").activeSelf);
@@ -78,7 +66,7 @@ public class FrontEndTests : OwnServerTests
     [Fact]
     public void MenusStackAndTheBackKeyClosesPopupThenMenuButNeverTheBaseMenu()
     {
-        MenuScene scene = Boot(Folder("menus"));
+        MenuScene scene = Boot(NewFolder("frontend-tests", "menus"));
         GameObject map = MapMan.instance.GetMenu();
 
         // An exclusive menu from the bottom bar clears the stack; the map goes back to MapMan.
@@ -137,7 +125,7 @@ public class FrontEndTests : OwnServerTests
     [Fact]
     public void PopupsStackByDepthWithIdsAndAreRemovedByIdTopOrAll()
     {
-        MenuScene scene = Boot(Folder("popups"));
+        MenuScene scene = Boot(NewFolder("frontend-tests", "popups"));
         int yes = 0, no = 0;
         int first = scene.CreatePopup("Popups/ConnectionSuccessPopUp");
         int second = scene.CreateGenericPopup("Title", "Body", GenericPopupScript.PopupStyle.YesNo, () => yes++, () => no++, GenericPopupScript.CloseFlags.NoButton);
@@ -191,7 +179,7 @@ public class FrontEndTests : OwnServerTests
     [Fact]
     public void TheOptionsTogglesAreKeptBetweenRuns()
     {
-        string folder = Folder("options");
+        string folder = NewFolder("frontend-tests", "options");
         Boot(folder);
         Tap("OptionsButton");
         Assert.True(GameObject.Find("MusicToggleButton").GetComponent<ToggleButton>().IsEnabled());
@@ -207,7 +195,7 @@ public class FrontEndTests : OwnServerTests
         Assert.Equal("GoreOn", GameObject.Find("GoreToggleButton").GetComponent<UISprite>().spriteName);
 
         // A new run from a copy of the saved data shows the same settings.
-        string copy = Folder("options-again");
+        string copy = NewFolder("frontend-tests", "options-again");
         Directory.CreateDirectory(copy);
         File.Copy(Path.Combine(folder, "SaveData.json"), Path.Combine(copy, "SaveData.json"));
         Boot(copy);
@@ -223,7 +211,7 @@ public class FrontEndTests : OwnServerTests
     [Fact]
     public void TextsFallBackToTheBuiltInTextsInTheDeviceLanguageThenToTheId()
     {
-        Program.Begin(Folder("texts"));
+        Program.Begin(NewFolder("frontend-tests", "texts"));
         TextMan texts = TextMan.Instance;
         try
         {
@@ -251,7 +239,7 @@ public class FrontEndTests : OwnServerTests
     [Fact]
     public void TheRateAppPromptComesAWeekOnAndNoPutsItOffAnotherWeek()
     {
-        MenuScene scene = Boot(Folder("rate"));
+        MenuScene scene = Boot(NewFolder("frontend-tests", "rate"));
         Assert.InRange(RateAppTime(), DateTime.Now.AddDays(6.99), DateTime.Now.AddDays(7));
         Assert.False(MenuScene.IsAPopupActive());
 

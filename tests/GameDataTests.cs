@@ -5,18 +5,10 @@ using Xunit;
 // The game's local store and the player's progress, run in the start's first scene.
 public class GameDataTests
 {
-    private static string NewDataFolder(string name)
-    {
-        string path = Path.Combine(GameRun.Data, "game-tests", name);
-        if (Directory.Exists(path))
-            Directory.Delete(path, true);
-        return path;
-    }
-
     [Fact]
     public void SaveDataKeepsWhatIsCommittedBetweenRuns()
     {
-        string first = NewDataFolder("save-a"), second = NewDataFolder("save-b");
+        string first = GameRun.NewFolder("game-tests", "save-a"), second = GameRun.NewFolder("game-tests", "save-b");
         Program.Begin(first);
         SaveData.SetInt("GoreStatus", 1);
         SaveData.SetString("ActiveSheepTexture", "CH_Sheep_003", false);
@@ -50,7 +42,7 @@ public class GameDataTests
     [Fact]
     public void ALevelsResultGivesItsStarsAndKeepsTheBest()
     {
-        Program.Begin(NewDataFolder("progress"));
+        Program.Begin(GameRun.NewFolder("game-tests", "progress"));
         PlayerProgressMan progress = PlayerProgressMan.Instance;
         int pass = LevelMan.GetSheepToPass(0), star = LevelMan.GetSheepForStar(0);
         Assert.True(star > pass);

@@ -23,6 +23,21 @@ internal static class GameRun
         }
     }
 
+    // A data folder of a class of tests, emptied.
+    public static string NewFolder(string tests, string name)
+    {
+        string folder = Path.Combine(Data, tests, name);
+        if (Directory.Exists(folder))
+            Directory.Delete(folder, true);
+        return folder;
+    }
+
+    // The game run that long through the start's frame loop.
+    public static void Seconds(float seconds)
+    {
+        Program.RunFrames((int)Math.Ceiling(seconds / Program.FrameTime));
+    }
+
     private static bool Idle(bool login)
     {
         return (!login || OnlineAccountMan.IsLoggedIn()) && !ServerMan.instance.IsSyncingServerData() &&

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using UnityEngine;
 using Xunit;
+using static GameRun;
 
 // A level's flow: a level played from the map through the start, then the rules that the flow
 // rests on, in small levels built from the game's classes: a floor with its top at y 0, a
@@ -29,19 +30,6 @@ public class LevelFlowTests
 
     private static Hold s_Intro;
 
-    private static void Seconds(float seconds)
-    {
-        Program.RunFrames((int)Math.Ceiling(seconds / Program.FrameTime));
-    }
-
-    private static string Folder(string name)
-    {
-        string folder = Path.Combine(GameRun.Data, "level-tests", name);
-        if (Directory.Exists(folder))
-            Directory.Delete(folder, true);
-        return folder;
-    }
-
     private static GameStateMan.GameStateTypesEnum State()
     {
         return GameStateMan.instance.GetCurrentStateType();
@@ -50,7 +38,7 @@ public class LevelFlowTests
     private static void Level(string name, float timeLimit, int sheep, bool exit)
     {
         PlayerLoop.Reset();
-        Application.persistentDataPath = Folder(name);
+        Application.persistentDataPath = NewFolder("level-tests", name);
         SaveData.SetInt("CurrentLevel", 1, false);
         PlayerLoop.Build(() =>
         {
@@ -104,7 +92,7 @@ public class LevelFlowTests
     [Fact]
     public void ALevelPlayedFromTheMapRunsThroughItsStatesToTheResults()
     {
-        GameRun.Boot(Folder("flow"));
+        GameRun.Boot(NewFolder("level-tests", "flow"));
         Program.Step("tap:Node0/Level/Active");
         Program.Step("tap:PlayLevelButton");
         Seconds(4f);
@@ -256,7 +244,7 @@ public class LevelFlowTests
     [Fact]
     public void TheArrowKeysPanTheBackgroundLayersAtTheirDepthsSpeeds()
     {
-        GameRun.Boot(Folder("layers"));
+        GameRun.Boot(NewFolder("level-tests", "layers"));
         Program.Step("open:Debug/BackgroundLayers");
         Transform far = GameObject.Find("BackgroundLayers(Clone)/Far").transform;
         Transform near = GameObject.Find("BackgroundLayers(Clone)/Near").transform;

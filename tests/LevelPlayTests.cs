@@ -83,15 +83,6 @@ public class LevelPlayTests
         Lift();
     }
 
-    // The start, from a new data folder.
-    private static void Begin(string name)
-    {
-        string data = Path.Combine(GameRun.Data, name);
-        if (Directory.Exists(data))
-            Directory.Delete(data, true);
-        Program.Begin(data);
-    }
-
     private static void Choose(Ability ability)
     {
         UICamera.Tap(GameObject.Find(ability.ToString()));
@@ -101,7 +92,7 @@ public class LevelPlayTests
     [Fact]
     public void ALevelReleasesItsSheepThroughTheFleeceToTheExitAndRecordsBothWhenAllAreSaved()
     {
-        Begin("level-play-tests");
+        Program.Begin(GameRun.NewFolder("level-play-tests", "fleece"));
         GoldenFleece fleece = null;
         Application.AddLevel("PhysicsTestLevel", () =>
         {
@@ -185,7 +176,7 @@ public class LevelPlayTests
     [Fact]
     public void TheStartsLevelsOfferEveryAbilityAndHoldTheirObjectsOnTheSheepsWay()
     {
-        Begin("start-levels");
+        Program.Begin(GameRun.NewFolder("level-play-tests", "start-levels"));
         SaveData.SetInt("CurrentLevel", 2, false);
         Application.LoadLevel(LevelMan.GetLevelScene(2));
         PhysicsTests.Seconds(9f);
@@ -201,7 +192,7 @@ public class LevelPlayTests
         Assert.Equal(0, PlayerProgressMan.Instance.LastLevelResult.m_SheepSaved);
         Assert.False(PlayerProgressMan.Instance.LastLevelResult.m_AchievedStars[0]);
 
-        Begin("start-levels");
+        Program.Begin(GameRun.NewFolder("level-play-tests", "start-levels"));
         SaveData.SetInt("CurrentLevel", 4, false);
         Application.LoadLevel(LevelMan.GetLevelScene(4));
         PhysicsTests.Seconds(24f);

@@ -3,15 +3,11 @@ using System.IO;
 using System.Threading;
 using UnityEngine;
 using Xunit;
+using static GameRun;
 
 // The map screen, the player's progress and the level info popup, driven from the start.
 public class MapTests
 {
-    private static void Seconds(float seconds)
-    {
-        Program.RunFrames((int)Math.Ceiling(seconds / Program.FrameTime));
-    }
-
     // The start from a new data folder (or the one of an earlier run), up to the idle map screen.
     private static string Boot(string name, bool fresh = true, string server = "up")
     {

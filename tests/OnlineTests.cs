@@ -14,20 +14,12 @@ using Xunit;
 // classes.
 public class OnlineTests : OwnServerTests
 {
-    private static string NewDataFolder(string name)
-    {
-        string path = Path.Combine(GameRun.Data, "game-tests", name);
-        if (Directory.Exists(path))
-            Directory.Delete(path, true);
-        return path;
-    }
-
     // A run of the game from the start, with a new data folder, against a server stand-in of its own.
     private static GameServer BeginWithServer(string folder, bool down = false)
     {
         GameServer server = new GameServer { Down = down };
         Environment.SetEnvironmentVariable(Program.DirectorySetting, server.DirectoryUrl);
-        Program.Begin(NewDataFolder(folder));
+        Program.Begin(GameRun.NewFolder("game-tests", folder));
         return server;
     }
 
@@ -153,7 +145,7 @@ public class OnlineTests : OwnServerTests
 
             // Installed anew, the game gets back the wool (300 for the rating, 50 a star), the
             // progress, the values saved as each merge rule says, and the server's config.
-            Program.Begin(NewDataFolder("sync-b"));
+            Program.Begin(GameRun.NewFolder("game-tests", "sync-b"));
             RunUntil(Synced);
             Assert.Equal(400, VirtualCurrencyMan.Instance.GetBalance());
             Assert.Equal(1200, PlayerProgressMan.Instance.GetLevelData(0).GetBestScore());
@@ -305,7 +297,7 @@ public class OnlineTests : OwnServerTests
     [Fact]
     public void TheLeaderboardKeepsOnlyThePlayerAndTheirFriends()
     {
-        Program.Begin(NewDataFolder("leaderboard"));
+        Program.Begin(GameRun.NewFolder("game-tests", "leaderboard"));
         OnlineAccountMan.instance.friends.Add(new OnlineUserProfile("friend", "Friend"));
         string me = OnlineAccountMan.instance.player.id;
         JsonData data = JsonMapper.ToObject("{\"rankings\":{\"campaign\":{\"2\":{\"friend\":\"900\",\"stranger\":800,\"" + me +

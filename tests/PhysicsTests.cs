@@ -13,10 +13,7 @@ public class PhysicsTests
     internal static void Layout(System.Action build)
     {
         PlayerLoop.Reset();
-        string data = Path.Combine(GameRun.Data, "physics-tests", (s_Layouts++).ToString());
-        if (Directory.Exists(data))
-            Directory.Delete(data, true);
-        Application.persistentDataPath = data;
+        Application.persistentDataPath = GameRun.NewFolder("physics-tests", (s_Layouts++).ToString());
         PlayerLoop.Build(() =>
         {
             LevelManagers();

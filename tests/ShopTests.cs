@@ -12,12 +12,9 @@ public class ShopTests : OwnServerTests
 {
     private static GameServer Begin(string name)
     {
-        string folder = Path.Combine(GameRun.Data, "shop-tests", name);
-        if (Directory.Exists(folder))
-            Directory.Delete(folder, true);
         GameServer server = new GameServer();
         Environment.SetEnvironmentVariable(Program.DirectorySetting, server.DirectoryUrl);
-        Program.Begin(folder);
+        Program.Begin(GameRun.NewFolder("shop-tests", name));
         return server;
     }
 
@@ -255,10 +252,7 @@ public class ShopTests : OwnServerTests
             Program.Step("tap:PlayButton");
             Assert.Equal("CH_Sheep_003", SaveData.GetString("ActiveSheepTexture"));
             RunUntil(RequestsDone);
-            string folder = Path.Combine(GameRun.Data, "shop-tests", "rewards-again");
-            if (Directory.Exists(folder))
-                Directory.Delete(folder, true);
-            Program.Begin(folder);
+            Program.Begin(GameRun.NewFolder("shop-tests", "rewards-again"));
             RunUntil(() => OnlineAccountMan.IsLoggedIn() && RequestsDone() && SaveData.GetString("ActiveSheepTexture") == "CH_Sheep_003");
             Assert.Equal("CH_Sheep_003", SaveData.GetString("ActiveSheepTexture"));
         }
