@@ -325,7 +325,7 @@ public static class Program
     }
 
     // The darkening of the popup in front (the last shown), while its collider takes touches.
-    private static GameObject Darkening()
+    public static GameObject Darkening()
     {
         GameObject darken = null;
         foreach (GameObject go in PlayerLoop.SceneObjects())

@@ -15,10 +15,10 @@ public class FrontEndTests : OwnServerTests
         Environment.SetEnvironmentVariable(Program.DirectorySetting, s_Server.DirectoryUrl);
     }
 
-    // The start from a data folder, run until the front end is up and idle.
+    // The start from a data folder, with its server down, run until the front end takes taps.
     private static MenuScene Boot(string folder)
     {
-        GameRun.Boot(folder);
+        GameRun.Boot(folder, "down");
         return MenuScene.Instance;
     }
 

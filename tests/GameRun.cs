@@ -1,26 +1,29 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Threading;
+using Xunit;
 
 // What the tests' runs of the game share: their data folders, under the test build's own folder so
 // that checkouts tested at once on one machine keep apart, and the start run until the front end
-// is up and idle. With the server stand-in up, the login and the sync after it take the server's
-// real time, and the sync's popup would take the taps meant for the menus: so frames run on (for
-// at most ten seconds of wall clock) until the game is logged in, its sync over and no request on
-// the wire.
+// takes taps. With the server stand-in up, the login and the sync after it take the server's real
+// time, and the sync's popup would take the taps meant for the menus: so frames run on until the
+// game is logged in, its sync over, no request on the wire and no popup's darkening up, for at
+// most a minute of wall clock, which a cold first run on a slow, busy machine stays well within.
 internal static class GameRun
 {
     public static readonly string Data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "test-data");
 
+    // The start from a data folder, with the game's server in that state.
     public static void Boot(string folder, string server = "up")
     {
         Program.Begin(folder, server);
         Program.RunFrames(150);
-        for (int i = 0; i < 1000 && !Idle(server == "up"); i++)
-        {
+        Stopwatch clock = Stopwatch.StartNew();
+        for (; Pending(server == "up") != null && clock.Elapsed.TotalSeconds < 60; Thread.Sleep(10))
             Program.RunFrames(1);
-            Thread.Sleep(10);
-        }
+        Assert.True(Pending(server == "up") == null,
+                    "The front end takes no taps after a minute of boot: " + Pending(server == "up"));
     }
 
     // A data folder of a class of tests, emptied.
@@ -38,21 +41,31 @@ internal static class GameRun
         Program.RunFrames((int)Math.Ceiling(seconds / Program.FrameTime));
     }
 
-    private static bool Idle(bool login)
+    // What the front end still waits for before it takes taps, or null.
+    private static string Pending(bool login)
     {
-        return (!login || OnlineAccountMan.IsLoggedIn()) && !ServerMan.instance.IsSyncingServerData() &&
-               BestHTTP.HTTPManager.NumActiveRequests == 0;
+        if (login && !OnlineAccountMan.IsLoggedIn())
+            return "the login";
+        if (ServerMan.instance.IsSyncingServerData())
+            return "the sync";
+        if (BestHTTP.HTTPManager.NumActiveRequests > 0)
+            return BestHTTP.HTTPManager.NumActiveRequests + " request(s) on the wire";
+        if (Program.Darkening() != null)
+            return "the darkening of " + Program.Darkening().transform.parent.name;
+        return null;
     }
 }
 
-// A test class whose tests point the game at a server of their own: the setting as it was before,
-// put back for the tests after each.
+// A test class whose tests point the game at a server of their own: the setting put back for the
+// tests after each, at the start's stand-in as it is now. A test's own start may have replaced the
+// stand-in that the setting named before, and off its fixed port when that was taken: the old
+// address then leads to no server, or to another process's.
 public abstract class OwnServerTests : IDisposable
 {
     private readonly string m_Directory = Environment.GetEnvironmentVariable(Program.DirectorySetting);
 
     public void Dispose()
     {
-        Environment.SetEnvironmentVariable(Program.DirectorySetting, m_Directory);
+        Environment.SetEnvironmentVariable(Program.DirectorySetting, Program.Server != null ? Program.Server.DirectoryUrl : m_Directory);
     }
 }
