@@ -20,10 +20,10 @@ internal static class GameRun
         Program.Begin(folder, server);
         Program.RunFrames(150);
         Stopwatch clock = Stopwatch.StartNew();
-        for (; Pending(server == "up") != null && clock.Elapsed.TotalSeconds < 60; Thread.Sleep(10))
+        string pending;
+        for (; (pending = Pending(server == "up")) != null && clock.Elapsed.TotalSeconds < 60; Thread.Sleep(10))
             Program.RunFrames(1);
-        Assert.True(Pending(server == "up") == null,
-                    "The front end takes no taps after a minute of boot: " + Pending(server == "up"));
+        Assert.True(pending == null, "The front end takes no taps after a minute of boot: " + pending);
     }
 
     // A data folder of a class of tests, emptied.
@@ -50,9 +50,8 @@ internal static class GameRun
             return "the sync";
         if (BestHTTP.HTTPManager.NumActiveRequests > 0)
             return BestHTTP.HTTPManager.NumActiveRequests + " request(s) on the wire";
-        if (Program.Darkening() != null)
-            return "the darkening of " + Program.Darkening().transform.parent.name;
-        return null;
+        UnityEngine.GameObject darken = Program.Darkening();
+        return darken != null ? "the darkening of " + darken.transform.parent.name : null;
     }
 }
 
