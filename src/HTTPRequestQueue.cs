@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using BestHTTP;
 using LitJson;
@@ -26,7 +27,7 @@ public class HTTPRequestQueue
     /// </summary>
     private LinkedList<T17HTTPRequest> m_RequestList = new LinkedList<T17HTTPRequest>();
     private LinkedList<T17HTTPRequest> m_RequestsInProgress = new LinkedList<T17HTTPRequest>();
-    private BinaryFormatter m_SerialisationFormatter = new BinaryFormatter();
+    private BinaryFormatter m_SerialisationFormatter = new BinaryFormatter { Binder = new RequestTypesBinder() };
     private String m_DataFilename;
     private float m_QueueRetryTime;
     private float m_QueueRetryTimer;
@@ -389,5 +390,55 @@ public class HTTPRequestQueue
             return false;
         }
         return true;
+    }
+
+    /// <summary>
+    /// The queue files bring back only what a queued request holds: the request, its enums, and
+    /// payload values of numbers, strings, bools, lists and dictionaries. Any other type in a file
+    /// stops the loading there.
+    /// </summary>
+    private sealed class RequestTypesBinder : SerializationBinder
+    {
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            Type type = Type.GetType(typeName + ", " + assemblyName);
+            if (type == null || !IsAllowed(type))
+            {
+                throw new SerializationException("Type not allowed in the request queue cache: " + typeName);
+            }
+            return type;
+        }
+
+        private static bool IsAllowed(Type type)
+        {
+            if (type.IsArray)
+            {
+                return IsAllowed(type.GetElementType());
+            }
+            if (type == typeof(T17HTTPRequest) || type == typeof(T17HTTPRequest.State) || type == typeof(HTTPMethods))
+            {
+                return true;
+            }
+            if (type.Assembly != typeof(object).Assembly)
+            {
+                return false;
+            }
+            if (type.IsPrimitive || type == typeof(string) || type == typeof(decimal) || type == typeof(object))
+            {
+                return true;
+            }
+            if (!type.IsGenericType || type.Namespace != "System.Collections.Generic")
+            {
+                return false;
+            }
+            foreach (Type argument in type.GetGenericArguments())
+            {
+                if (!IsAllowed(argument))
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
     }
 }

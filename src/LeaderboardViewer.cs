@@ -87,8 +87,15 @@ public class LeaderboardViewer : MonoBehaviour {
             return;
         }
     
+        int levelNumber = m_LevelNumber;
         LeaderboardMan2.instance.GetLeaderboard( m_LevelNumber, delegate( List<LeaderboardMan2.LeaderboardEntry> Leaderboard)
             {
+                // a reply for a level shown before this one
+                if( levelNumber != m_LevelNumber)
+                {
+                    return;
+                }
+
                 // nothing returned - how we show the default bots
                 if( Leaderboard == null)
                 {

@@ -66,14 +66,14 @@ public class OnlineDirectoryService : MonoBehaviour
             bool BParsed = false;
             if (statusCode == OnlineDefs.RequestStatus.Success && JSONData != null)
             {
-                if (JSONData["game"] != null && JSONData["game"]["url"] != null)
+                if (JSONData.Keys.Contains("game") && JSONData["game"] != null && JSONData["game"].Keys.Contains("url") && JSONData["game"]["url"] != null)
                 {
                     m_GameURL = JSONData["game"]["url"].ToString();
                     BParsed = true;
                 }
 
                 // The analytics URL is optional. Without it the fetch still counts as a success.
-                if (JSONData["analytics"] != null && JSONData["analytics"]["url"] != null)
+                if (JSONData.Keys.Contains("analytics") && JSONData["analytics"] != null && JSONData["analytics"].Keys.Contains("url") && JSONData["analytics"]["url"] != null)
                 {
                     m_AnalyticsURL = JSONData["analytics"]["url"].ToString();
                 }

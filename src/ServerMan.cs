@@ -135,7 +135,7 @@ public class ServerMan : MonoBehaviour
                 }
 
                 // Inform other systems that we're logged in
-                if( m_LoggedInEvent != null )
+                if( m_LoggedInEvent != null && statusCode == 200 )
                     m_LoggedInEvent();
 
                 if (statusCode == 200)
@@ -143,6 +143,13 @@ public class ServerMan : MonoBehaviour
                     m_SeenLoginFailedMsg = false;
                     m_FirstLogin = false;
                     OnBeginSyncServerData();
+                    // Without the directory or the login at this point no sync begins, and this
+                    // login is over all the same.
+                    if( !IsSyncingServerData() )
+                    {
+                        m_LoggingIn = false;
+                        m_SyncingDataState = SyncingState.Done;
+                    }
                 }
                 else
                 {

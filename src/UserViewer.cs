@@ -69,17 +69,18 @@ public class UserViewer : MonoBehaviour
 		}
 
 		// The picture may arrive after this method returns. A null result restores the default.
+		UITexture picture = m_picture;
 		OnlineAccountMan.instance.GetUserPicture( id, result =>
 		{
-			if(m_picture != null)
+			if(picture != null)
 			{
 				if(result == null)
 				{
-					m_picture.mainTexture = m_defaultPicture;
+					picture.mainTexture = m_defaultPicture;
 				}
 				else
 				{
-					m_picture.mainTexture = result;
+					picture.mainTexture = result;
 				}
 			}
 		});
@@ -106,9 +107,8 @@ public class UserViewer : MonoBehaviour
 					if(user == null)
 					{
 						m_label.text = null;
-						// This clears m_picture for this component, so this picture result and
-						// later ones are ignored.
-						m_picture = null;		// hack
+						// This picture result is ignored.
+						picture = null;		// hack
 					}
 					else
 					{

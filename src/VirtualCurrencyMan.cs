@@ -2,6 +2,7 @@ using UnityEngine;
 using SimpleJSON;
 using LitJson;
 using System;
+using System.Globalization;
 /// <summary>
 /// This class is supposed to be the front-end for all functions of currency management. Meaning that other managers will update through and store here.
 /// 
@@ -67,10 +68,9 @@ public class VirtualCurrencyMan : MonoBehaviour
   public void OnBalanceReceived(JsonData data)
   {
     int newBalance = 0;
-    // The decode result is ignored, so a reply with no readable balance sets the balance to 0.
-    DecodeBalance(data, out newBalance);
-
-    SetBalance(newBalance);
+    // A reply with no readable balance leaves the balance as it is.
+    if(DecodeBalance(data, out newBalance))
+      SetBalance(newBalance);
 
     // Finally tell everyone that the balance update is done
     EventMan.OnBalanceUpdated();
@@ -123,7 +123,7 @@ public class VirtualCurrencyMan : MonoBehaviour
           {
             float floatBalance = 0.0f;
             string stringBalance = (string)woolData;
-            if(float.TryParse(stringBalance, out floatBalance))
+            if(float.TryParse(stringBalance, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out floatBalance))
             {
               newBalance = (int)floatBalance;
               hasBalance = true;

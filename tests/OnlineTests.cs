@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -161,6 +162,62 @@ public class OnlineTests : OwnServerTests
             Program.Step("pause:61");
             Assert.True(ServerMan.instance.IsSyncingServerData());
         }
+    }
+
+    [Fact]
+    public void ADirectoryWithoutAnalyticsServesAndALoginAskedAsAnotherEndsIsSent()
+    {
+        using (GameServer server = new GameServer())
+        {
+            int port = FreePort();
+            HttpListener directory = new HttpListener();
+            directory.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            directory.Start();
+            directory.BeginGetContext(result =>
+            {
+                HttpListenerContext context = directory.EndGetContext(result);
+                byte[] reply = Encoding.UTF8.GetBytes("{\"game\":{\"url\":\"" + server.Address + "\"}}");
+                context.Response.OutputStream.Write(reply, 0, reply.Length);
+                context.Response.Close();
+            }, null);
+            Environment.SetEnvironmentVariable(Program.DirectorySetting, "http://127.0.0.1:" + port + "/directory");
+            Program.Begin(GameRun.NewFolder("game-tests", "directory"));
+            RunUntil(Synced);
+            directory.Stop();
+            Assert.True(Synced());
+
+            // A second login, asked as the first ends, is sent once that one is over.
+            int logins = 0;
+            OnlineAccountMan.instance.LoginUsingDeviceId((code, text) =>
+            {
+                if (++logins == 1)
+                    OnlineAccountMan.instance.LoginUsingDeviceId((again, message) => logins++);
+            });
+            RunUntil(() => logins == 2 && Synced());
+            Assert.Equal(2, logins);
+            Assert.True(Synced());
+        }
+    }
+
+    [Fact]
+    public void TheBalanceTakesOnlyAReadableWoolValueInAnyLocale()
+    {
+        Program.Begin(GameRun.NewFolder("game-tests", "balance"));
+        VirtualCurrencyMan.Instance.SetBalance(250);
+        VirtualCurrencyMan.Instance.OnBalanceReceived(JsonMapper.ToObject("{\"currencies\":{}}"));
+        Assert.Equal(250, VirtualCurrencyMan.Instance.GetBalance());
+
+        CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+        Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            VirtualCurrencyMan.Instance.OnBalanceReceived(JsonMapper.ToObject("{\"currencies\":{\"wool\":\"12.7\"}}"));
+        }
+        finally
+        {
+            Thread.CurrentThread.CurrentCulture = culture;
+        }
+        Assert.Equal(12, VirtualCurrencyMan.Instance.GetBalance());
     }
 
     [Fact]
