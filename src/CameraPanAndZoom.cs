@@ -186,7 +186,7 @@ public class CameraPanAndZoom : MonoBehaviour
 			// Check for mouse snap zoom n pan
 			if ( Input.GetMouseButtonDown( 2 ) ) 
 			{
-				TouchPosition = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+				TouchPosition = camera.ScreenToWorldPoint(Input.mousePosition);
 				// Snap n zoom can't happen while the player is messing with sheep.
 				// Ignore ability bar status.
 				
@@ -209,7 +209,7 @@ public class CameraPanAndZoom : MonoBehaviour
 					if(Input.GetTouch(0).tapCount == 2)
 					{
 						// on touch, we need to move our focal point to that spot
-						TouchPosition = Camera.main.ScreenToWorldPoint((Vector3)Input.GetTouch(0).position);
+						TouchPosition = camera.ScreenToWorldPoint((Vector3)Input.GetTouch(0).position);
 							
 						// Snap n zoom can't happen while the player is messing with sheep.
 						// Ignore ability bar status.
@@ -268,8 +268,8 @@ public class CameraPanAndZoom : MonoBehaviour
                     Vector3 touchOnePrevPos = touchOne.position - touchOne.deltaPosition;
 
                     // compare sqr dist to avoid expensive magnitude calls
-                    float prevTouchSqrDist = (Camera.main.ScreenToWorldPoint(touchZeroPrevPos) - Camera.main.ScreenToWorldPoint(touchOnePrevPos)).sqrMagnitude;
-                    float dist = (Camera.main.ScreenToWorldPoint(touchZero.position) - Camera.main.ScreenToWorldPoint(touchOne.position)).sqrMagnitude;
+                    float prevTouchSqrDist = (camera.ScreenToWorldPoint(touchZeroPrevPos) - camera.ScreenToWorldPoint(touchOnePrevPos)).sqrMagnitude;
+                    float dist = (camera.ScreenToWorldPoint(touchZero.position) - camera.ScreenToWorldPoint(touchOne.position)).sqrMagnitude;
 
                     // A positive diff means the fingers moved together, which increases the
                     // orthographic size and zooms out. Squared world distances make the response
@@ -328,7 +328,7 @@ public class CameraPanAndZoom : MonoBehaviour
 						}
 	                    else // We need to reset the current drag position, because we don't want to do anything right now.
 	                    {
-	                        m_lastDragWorldPos = Camera.main.ScreenToWorldPoint(t.position); 
+	                        m_lastDragWorldPos = camera.ScreenToWorldPoint(t.position); 
 	                    }
 	                }
 	            }
@@ -367,7 +367,7 @@ public class CameraPanAndZoom : MonoBehaviour
 					}
 	                else // We need to reset the current drag position, because we don't want to do anything right now.
 	                {
-	                    m_lastDragWorldPos = Camera.main.ScreenToWorldPoint(Input.mousePosition); 
+	                    m_lastDragWorldPos = camera.ScreenToWorldPoint(Input.mousePosition); 
 	                }
 	            }
 	        
@@ -406,13 +406,13 @@ public class CameraPanAndZoom : MonoBehaviour
         if (!m_bHudInUse)
         {
 		    m_bDragging = true;
-		    m_lastDragWorldPos = Camera.main.ScreenToWorldPoint(screenPos);
+		    m_lastDragWorldPos = camera.ScreenToWorldPoint(screenPos);
         }
 	}
 	
 	private void UpdateDestinationWithDrag(Vector3 screenPos)
 	{
-		Vector3 newPos = Camera.main.ScreenToWorldPoint(screenPos);
+		Vector3 newPos = camera.ScreenToWorldPoint(screenPos);
 		Vector3 deltaPos = newPos - m_lastDragWorldPos;
 		// World delta opposes the drag so the scene follows the finger. It is multiplied by the
 		// pan sensitivity, e.g. a 0.1 unit move shifts the destination 1.2 units at 12.
@@ -550,8 +550,9 @@ public class CameraPanAndZoom : MonoBehaviour
 		m_zoomLerpCurrent 		= m_zoomLerpCurrent 		< 0 ? 0 : m_zoomLerpCurrent;
 
 		// The maximum zoom is kept one unit below half of each level dimension. Height is the
-		// direct limit for orthographic size; width is checked without the aspect.
-		float maxZoomForCameraBounds = m_levelBounds.size.x * 0.5f;
+		// direct limit for orthographic size; width is divided by the aspect, as the view is
+		// orthographic size times the aspect wide on each side.
+		float maxZoomForCameraBounds = m_levelBounds.size.x * 0.5f / camera.aspect;
 		float maxZoomForScreenBounds = m_levelBounds.size.y * 0.5f;
 
 		if (m_maximumZoom > maxZoomForCameraBounds)

@@ -61,8 +61,9 @@ public class GameStateMan : MonoBehaviour
   // Called when this node is destroyed
   void OnDestroy()
   {
-    // Remove singleton
-    m_instance = null;
+    // Remove singleton, unless it is the surviving manager's
+    if (m_instance == this)
+      m_instance = null;
   }
 
   // Called once per frame

@@ -103,14 +103,14 @@ public class InteractiveTutorialText : MonoBehaviour
 
 	public void Restart()
 	{
-		// StopCoroutine leaves m_CoroutineActive true, so the second check passes and the text
-		// restarts from the first stage.
+		// Stops the text if it is still running, then starts it again from the first stage, also
+		// after a sequence that has finished.
 		if (m_TextMesh != null && m_CoroutineActive)
 		{
 			StopCoroutine("UpdateText");
 		}
 
-		if (m_TextMesh != null && m_CoroutineActive)
+		if (m_TextMesh != null)
 		{
 			StartCoroutine("UpdateText");
 		}

@@ -332,7 +332,7 @@ public class ResultsScreen : MonoBehaviour, MenuScene.IBackButton
 		{
 			// Each star's spacing is kTimeBetweenStars plus its lit sprite tween's duration.
 			this.m_Timer = RealTime.time + this.kTimeBetweenStars;
-			UITweener component = this.m_StarSprites[this.m_StarShowIndex].m_LitSprite.gameObject.GetComponent<UITweener>();
+			UITweener component = (this.m_StarSprites != null && this.m_StarShowIndex < this.m_StarSprites.Length) ? this.m_StarSprites[this.m_StarShowIndex].m_LitSprite.gameObject.GetComponent<UITweener>() : null;
 			if (component)
 			{
 				this.m_Timer += component.duration;

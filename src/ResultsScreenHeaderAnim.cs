@@ -7,6 +7,7 @@ public class ResultsScreenHeaderAnim : MonoBehaviour
 {
 	public Animation m_ImpactAnim;
 	private MeshRenderer[] m_Renderers;
+	private float[] m_Alphas;
 	private float alphaStep;
 	public float alphaDuration = 0.6f;
 	private bool m_bPlayed;
@@ -14,6 +15,11 @@ public class ResultsScreenHeaderAnim : MonoBehaviour
 	private void Awake()
 	{
 		this.m_Renderers = this.m_ImpactAnim.GetComponentsInChildren<MeshRenderer>(true);
+		this.m_Alphas = new float[this.m_Renderers.Length];
+		for (int i = 0; i < this.m_Renderers.Length; i++)
+		{
+			this.m_Alphas[i] = this.m_Renderers[i].material.GetColor("_Color").a;
+		}
 		this.m_ImpactAnim["Take 001"].speed = 0.75f;
 		// The fade is stretched by 1.5 to match the slowed animation, e.g. 0.6 s becomes 0.9 s,
 		// fading about 1.11 alpha per second.
@@ -35,8 +41,7 @@ public class ResultsScreenHeaderAnim : MonoBehaviour
 			{
 				Color color = this.m_Renderers[i].material.GetColor("_Color");
 				float a = color.a - this.alphaStep * RealTime.deltaTime;
-				// Alpha is clamped at zero; it is never restored, so replays start from the faded
-				// value.
+				// Alpha is clamped at zero; PlayAnim restores it for a replay.
 				a = ((a >= 0f) ? a : 0f);
 				this.m_Renderers[i].material.SetColor("_Color", new Color(color.r, color.g, color.b, a));
 			}
@@ -47,6 +52,11 @@ public class ResultsScreenHeaderAnim : MonoBehaviour
 	{
 		if (!this.m_bPlayed)
 		{
+			for (int i = 0; i < this.m_Renderers.Length; i++)
+			{
+				Color color = this.m_Renderers[i].material.GetColor("_Color");
+				this.m_Renderers[i].material.SetColor("_Color", new Color(color.r, color.g, color.b, this.m_Alphas[i]));
+			}
 			this.m_ImpactAnim.gameObject.SetActive(true);
 			this.m_ImpactAnim.Play();
 			this.m_bPlayed = true;

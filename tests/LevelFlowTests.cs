@@ -145,6 +145,13 @@ public class LevelFlowTests
         Assert.False(AbilityBar.Instance.gameObject.activeSelf);
         Assert.False(PauseButtonHandler.Instance.gameObject.activeSelf);
 
+        // The header's impact faded out as it played; played again, it shows from full alpha.
+        ResultsScreenHeaderAnim header = MenuScene.Instance.transform.Find("ResultsScreen(Clone)/Header").GetComponent<ResultsScreenHeaderAnim>();
+        Material impact = header.m_ImpactAnim.GetComponent<MeshRenderer>().material;
+        Assert.Equal(0f, impact.color.a);
+        header.PlayAnim();
+        Assert.Equal(1f, impact.color.a);
+
         // Restart plays the level again from its start.
         Program.Step("tap:RestartButton");
         Program.RunFrames(1);
@@ -190,6 +197,26 @@ public class LevelFlowTests
         Seconds(2.5f);
         Assert.Equal(GameStateMan.GameStateTypesEnum.Results, State());
         Assert.Same(result, PlayerProgressMan.Instance.LastLevelResult);
+    }
+
+    [Fact]
+    public void AStateObjectThatStartsInactiveRunsWhenItsTurnComes()
+    {
+        PlayerLoop.Reset();
+        Launcher launcher = null;
+        PlayerLoop.Build(() =>
+        {
+            GameObject states = new GameObject("GameStateMan");
+            states.AddComponent<GameStateMan>();
+            launcher = Child<Launcher>(states);
+            launcher.gameObject.SetActive(false);
+            Child<Hold>(states).type = GameStateMan.GameStateTypesEnum.Results;
+        });
+        Seconds(1f);
+        Assert.Equal(GameStateMan.GameStateTypesEnum.LaunchingApp, State());
+        Assert.True(launcher.gameObject.activeSelf);
+        Seconds(1.2f);
+        Assert.Equal(GameStateMan.GameStateTypesEnum.Results, State());
     }
 
     [Fact]
