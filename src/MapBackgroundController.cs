@@ -104,8 +104,10 @@ public class MapBackgroundController : MonoBehaviour
 					currentColour = m_ColourLevelMap[left].BackgroundColour;
 				}
 			}
-			// This runs even when textureToScroll is null, unlike the position call above.
-			textureToScroll.SetTextureColourTint(currentColour);
+			if(textureToScroll!=null)
+			{
+				textureToScroll.SetTextureColourTint(currentColour);
+			}
 			m_CurrentColor = currentColour;
 		}
 	}

@@ -20,12 +20,11 @@ public class MapLevelStar : MapNodeAward
 	{
 		base.Start();
 		
-		// The object is destroyed, but the code below still runs this frame and uses m_On and
-		// m_Off.
 		if(m_On == null || m_Off == null)
 		{
 			Log.ErrorOut("ERROR: You have not specified the on and off objects for level "+m_MyLevelNumber);
 			Destroy(gameObject);
+			return;
 		}
 		
 		PlayerProgressMan.LevelData myLevelData = PlayerProgressMan.Instance.GetLevelData(m_MyLevelNumber);
@@ -65,7 +64,7 @@ public class MapLevelStar : MapNodeAward
 		PlayStandardShowEffects();
 		
 		// A non-zero value makes UpdateNodes wait this long before the next award; the next call
-		// returns 0 once ShowStartingState has marked the star as shown.
+		// returns 0, as PlayStandardShowEffects has marked the star as shown.
 		return m_TimeBetweenAwards;
 	}
 	

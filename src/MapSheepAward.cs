@@ -26,8 +26,8 @@ public class MapSheepAward : MapNodeAward {
         if(m_TheObjectToDisplay == null)
         {
             Log.ErrorOut("ERROR: Haven't been told what to display for the sheep award in level " + m_MyLevelNumber.ToString());
-            // Destroy is deferred, so the code below still runs this frame with a null object.
             Destroy(this.gameObject);
+            return;
         }
         
         // Have a gander in the data manager

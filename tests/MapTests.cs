@@ -105,6 +105,18 @@ public class MapTests
         Assert.False(MenuScene.IsAPopupActive());
     }
 
+    // A drag of the map moves the background's colour on from Node0's, with no texture to scroll as well.
+    [Fact]
+    public void TheBackgroundsColourFollowsADragWithoutATextureToScroll()
+    {
+        Boot("background");
+        MapBackgroundController background = UnityEngine.Object.FindObjectOfType<MapBackgroundController>();
+        background.textureToScroll = null;
+        Program.Step("drag:900,300:300,300");
+        Seconds(2f);
+        Assert.InRange(background.m_CurrentColor.g, 0.2f, 0.8f);
+    }
+
     [Fact]
     public void TheMapsStarCountShowsTheStarsAtOnceWhenTheSaveDataIsUpdated()
     {
