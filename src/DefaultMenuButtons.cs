@@ -90,6 +90,7 @@ public class DefaultMenuButtons : MonoBehaviour
 			}
 		
 			ActivateButton(m_PendingButtonHighlight);
+			m_PendingButtonHighlight = DefaultMenuButton.ButtonType.Unknown;
 		}
 	}
 }

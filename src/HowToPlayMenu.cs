@@ -64,8 +64,8 @@ public class HowToPlayMenu : MonoBehaviour, MenuScene.IBackButton {
 		if(m_LastPanelXPos != panelX){
 			for(int i=0;i<m_Pages.Length;i++){
 				float diff = Mathf.Abs(m_Pages[i].transform.localPosition.x - panelX*-1);
-				// The first page within one page width of the view is treated as the current page.
-				if (diff < m_PageWidth) {
+				// The page within half a page width of the view is treated as the current page.
+				if (diff < m_PageWidth * 0.5f) {
 					if(i != m_CurrentPage) {
 						SetPipActive(m_CurrentPage,false);
 						SetPipActive(i,true);

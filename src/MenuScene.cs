@@ -794,7 +794,8 @@ public class MenuScene : MonoBehaviour {
 	{
 		SaveData.CommitToDisk();
 
-		Camera.main.enabled = false;
+		if (Camera.main != null)
+			Camera.main.enabled = false;
         UICamera.currentCamera.enabled = false; // turn off this since the camera is getting turned off. Not ideal - but needed.
         // Gives the save and server update at least a frame before exiting.
         yield return new WaitForSeconds(0.1f);	//	we just need one frame to update the server but we'll give it a little breathing room anyway

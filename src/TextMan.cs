@@ -63,9 +63,9 @@ public class TextMan : MonoBehaviour
 			case SystemLanguage.Spanish:
 				return "Espera mientras comprobamos los recursos...";
 			case SystemLanguage.Polish:
-				return "Czekaj... Sprawdzanie licencji...";
+				return "Czekaj... Sprawdzanie zasobów...";
 			case SystemLanguage.Russian:
-				return "Пожалуйста, подождите... Идет проверка лицензии...";
+				return "Пожалуйста, подождите... Идет проверка ресурсов...";
 			default:
 				return "Please Wait... Checking Resources...";
 			}

@@ -42,14 +42,14 @@ public class UICenterOnSelected : MonoBehaviour
 		// Otherwise, default to center on child
 		else if ( panel != null && panel.clipping != UIDrawCall.Clipping.None)
 		{
-			// Assumes a clipped panel also carries a UIScrollView; without one this fails.
+			// A clipped panel without a UIScrollView is centred on both axes.
 			UIScrollView so = panel.GetComponent<UIScrollView>();
 			
 			// Transition to the specified position
 			Vector3 center = -panel.cachedTransform.InverseTransformPoint(transform.position);
-			if ( !so.canMoveHorizontally) 
+			if ( so != null && !so.canMoveHorizontally) 
 				center.x = panel.cachedTransform.localPosition.x;
-			if ( !so.canMoveVertically)
+			if ( so != null && !so.canMoveVertically)
 				center.y = panel.cachedTransform.localPosition.y;
 			
 			// Spring strength 6 sets how fast the panel settles.

@@ -96,6 +96,9 @@ public class UIPlaySoundRandom : MonoBehaviour
 				}
 			}
 		}
+		// The last played clip plays again when no other clip is set.
+		if (index == 0 && lastCliplayed >= 0 && lastCliplayed < clips && audioClips[lastCliplayed] != null)
+			sounds[index++] = lastCliplayed;
 		// If every clip is null nothing plays.
 		if (index > 0)
 		{

@@ -123,6 +123,42 @@ public class FrontEndTests : OwnServerTests
     }
 
     [Fact]
+    public void EachHighlightAskedForWhileTheBottomBarSlidesInComesOnceItIsShown()
+    {
+        Boot(NewFolder("frontend-tests", "highlight"));
+        GameObject bar = GameObject.Find("BottomBar");
+        // A bar kept when hidden slides in again each time: not only the first highlight comes.
+        bar.GetComponent<UITransition>().destroyAfterHiding = false;
+        foreach (var ask in new[] { ("OptionsButton", DefaultMenuButton.ButtonType.Settings), ("ShopButton", DefaultMenuButton.ButtonType.Shop) })
+        {
+            bar.GetComponent<UITransition>().Hide();
+            Seconds(0.5f);
+            bar.GetComponent<UITransition>().Show();
+            bar.GetComponent<DefaultMenuButtons>().DelayedHighlightButton(ask.Item2);
+            Assert.Equal(ask.Item1, GameObject.Find(ask.Item1).GetComponent<UIButton>().normalSprite);
+            Seconds(1f);
+            Assert.Equal(ask.Item1 + "Highlighted", GameObject.Find(ask.Item1).GetComponent<UIButton>().normalSprite);
+        }
+    }
+
+    [Fact]
+    public void AnItemSelectedInAClippedPanelWithoutAScrollViewIsCentred()
+    {
+        Program.Begin(NewFolder("frontend-tests", "centre"));
+        GameObject panel = new GameObject("Panel");
+        panel.AddComponent<UIPanel>().clipping = UIDrawCall.Clipping.SoftClip;
+        GameObject item = new GameObject("Item");
+        item.transform.parent = panel.transform;
+        item.transform.localPosition = new Vector3(300f, 0f, 0f);
+        item.AddComponent<UICenterOnSelected>();
+        // Selected, it springs the panel to centre it on both axes.
+        UICamera.selectedObject = item;
+        Seconds(3f);
+        UICamera.selectedObject = null;
+        Assert.Equal(-300f, panel.transform.localPosition.x, 0);
+    }
+
+    [Fact]
     public void PopupsStackByDepthWithIdsAndAreRemovedByIdTopOrAll()
     {
         MenuScene scene = Boot(NewFolder("frontend-tests", "popups"));
