@@ -165,8 +165,9 @@ public static class Scenes
         camera.AddComponent<Camera>().orthographicSize = 9f;
         CameraPanAndZoom zoom = camera.AddComponent<CameraPanAndZoom>();
         zoom.m_levelExtents = new CameraPanAndZoom.Extents2D { min = new Vector2(-30f, -12f), max = new Vector2(30f, 22f) };
-        // What the game's OnValidate (an editor step) makes of the zoom for these 60 by 34 extents.
-        zoom.m_maximumZoom = 16f;
+        // What the game's OnValidate (an editor step) makes of the zoom for these 60 by 34 extents
+        // on the start's 16:9 screen.
+        zoom.m_maximumZoom = 15.875f;
         GameObject background = new GameObject("Background");
         background.AddComponent<BackgroundMan>();
         Child(background, "Far").AddComponent<SpriteRenderer>().transform.localPosition = new Vector3(0f, 0f, 4f);

@@ -185,7 +185,7 @@ public class LevelPlayTests
         foreach (Transform button in AbilityBar.Instance.m_Grid.transform)
             buttons += button.gameObject.activeSelf ? 1 : 0;
         Assert.Equal(8, buttons);
-        Assert.Equal(16f, Object.FindObjectOfType<CameraPanAndZoom>().m_maximumZoom);
+        Assert.Equal(15.875f, Object.FindObjectOfType<CameraPanAndZoom>().m_maximumZoom);
 
         PhysicsTests.Seconds(12f);
         Assert.Equal(0, SheepMan.Instance.GetNumInPlaySheep());
