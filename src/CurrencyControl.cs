@@ -13,6 +13,7 @@ public class CurrencyControl : MonoBehaviour
 	[Tooltip("The length of time that the rolling should take")]
 	public static float m_Duration = 2.0f;
 	private static float m_fTimeSinceLastUpdate = 0.0f;
+	private static int m_iLastFrameTimed = -1;
 	private UILabel m_WoolLabel;
 	private static int m_WoolAmount = 0;
 	private static int m_WoolAmountShown = 0;
@@ -39,7 +40,12 @@ public class CurrencyControl : MonoBehaviour
 	// Update is called once per frame
 	void Update ()
 	{
-		m_fTimeSinceLastUpdate += RealTime.deltaTime;
+		// The timer is shared, so it advances once a frame however many counters are enabled.
+		if(m_iLastFrameTimed != Time.frameCount)
+		{
+			m_iLastFrameTimed = Time.frameCount;
+			m_fTimeSinceLastUpdate += RealTime.deltaTime;
+		}
 		
 		if(m_fTimeSinceLastUpdate >= timeBetweenUpdates)
 		{

@@ -285,8 +285,8 @@ public class ShopItem : MonoBehaviour
 	}
 		
 	/// <summary>
-	/// Only the collider is toggled here. The next SetButtonEnabledState call turns the collider
-	/// back on from the centre and price flags, whatever Purchasing says.
+	/// Only the collider is toggled here. SetButtonEnabledState keeps it off while Purchasing is
+	/// set.
 	/// </summary>
 	public void SetPurchasingState( bool purchasing )
 	{
@@ -304,7 +304,8 @@ public class ShopItem : MonoBehaviour
 	//
 	private void SetButtonEnabledState()
 	{
-		// The item is clickable only when it is in range of the centre and its cost is known.
+		// The item is clickable only when it is in range of the centre, its cost is known and it is
+		// not being purchased.
 		bool canBeClicked = true;
 				
 		//	Buttons can't be clicked if they're not in the center of the screen
@@ -313,6 +314,12 @@ public class ShopItem : MonoBehaviour
 			canBeClicked = false;
 		}
 	
+		//	Buttons can't be clicked while their purchase is in progress
+		if ( m_ShopItemStatus.IsFlagSet( ( int ) ShopItemStatusFlags.Purchasing ) == true )
+		{
+			canBeClicked = false;
+		}
+		
 		//	If the cost has not arrived yet, then the button can't be clicked
 		if ( m_ShopItemStatus.IsFlagSet( ( int ) ShopItemStatusFlags.WaitingForCost ) == true )
 		{
@@ -418,6 +425,12 @@ public class ShopItem : MonoBehaviour
 				if ( m_WaitingPrice != null )
 				{
 					m_WaitingPrice.SetActive( false );
+				}
+				
+				// The price label was made with the empty cost, so it gets the price now
+				if ( m_PriceLabel != null )
+				{
+					m_PriceLabel.text = m_DisplayCost;
 				}
 				
 				return true;

@@ -6,9 +6,6 @@ using UnityEngine;
 /// </summary>
 public class UnlockLevelPanel : MonoBehaviour
 {
-	private static string kTotalHintsUsed {get {return "kTotalHintsUsed"; }}
-    private int m_iTotalHintsUsed = 0;
-
     int m_LevelNumber = -1;
     int m_iLevelUnlockCost = 200;
 
@@ -23,16 +20,11 @@ public class UnlockLevelPanel : MonoBehaviour
                 // Debit virtual currency balance
                 VirtualCurrencyMan.Instance.SetBalance(VirtualCurrencyMan.Instance.GetBalance() - m_iLevelUnlockCost);
 
-                // The stored count is read first so the total carries across sessions.
-                // Achievements get the new total before it is written.
-                m_iTotalHintsUsed = SaveData.GetInt( kTotalHintsUsed, 0 );
-                m_iTotalHintsUsed++;
-                if( AchievementsMan.Instance != null )
+                // Unlock the level, as a boss unlock from the level info popup does
+                if( PlayerProgressMan.Instance != null )
                 {
-                    AchievementsMan.Instance.ReportHintsUsed( m_iTotalHintsUsed );
+                    PlayerProgressMan.Instance.GetLevelData(m_LevelNumber).m_Unlocked = true;
                 }
-                //Save number of hints used on disk
-                SaveData.SetInt( kTotalHintsUsed, m_iTotalHintsUsed, true );
                 OnCancel();
             }
             else

@@ -115,16 +115,28 @@ public class ShopTests : OwnServerTests
     [Fact]
     public void AFailedStoreQueryIsAskedAgain30sLaterAndWithTheStoreGoneTheShopButtonSaysSo()
     {
+        using (Begin("store"))
+        {
+            // A start with the store up puts its wool in the shop's list.
+            BootToMenus();
+            RunUntil(() => IAPMan.Instance.IsProductValid("fm_bagowool1"));
+        }
         GoogleIAB.State = "down";
         try
         {
-            using (Begin("store"))
+            using (Begin("store-down"))
             {
                 BootToMenus();
                 Assert.False(IAPMan.Instance.IsProductValid("fm_bagowool1"));
+                // The list kept from the first start shows, its prices still to come.
+                Program.Step("tap:ShopButton");
+                Program.Step("frames:2");
+                Assert.Equal("", Shown("Price"));
                 GoogleIAB.State = "up";
                 Program.Step("seconds:30");
                 Assert.True(IAPMan.Instance.IsProductValid("fm_bagowool1"));
+                Assert.Equal("£0.99", Shown("Price"));
+                Program.Step("tap:PlayButton");
 
                 GoogleIAB.State = "none";
                 Program.Step("frames:2");
@@ -150,13 +162,16 @@ public class ShopTests : OwnServerTests
             RunUntil(() => RequestsDone() && GameObject.Find("ShopScreen(Clone)/Wool/Amount").GetComponent<UILabel>().text == "300");
             MenuScene scene = MenuScene.Instance;
 
-            // Unlocking a level takes 200 of the 300 and counts a hint used; the panel closes.
+            // Unlocking the first boss takes 200 of the 300 and unlocks it, not a hint used; the
+            // panel closes.
+            Assert.False(PlayerProgressMan.Instance.GetLevelData(9).HasLevelBeenUnlocked());
             int first = scene.CreateGenericPopup("", "", GenericPopupScript.PopupStyle.Okay);
             UnlockLevelPanel unlock = scene.GetPopupObject(first).AddComponent<UnlockLevelPanel>();
-            unlock.SetLevel(3);
+            unlock.SetLevel(9);
             unlock.OnAccept();
             Assert.Equal(100, VirtualCurrencyMan.Instance.GetBalance());
-            Assert.Equal(1, SaveData.GetInt("kTotalHintsUsed"));
+            Assert.True(PlayerProgressMan.Instance.GetLevelData(9).HasLevelBeenUnlocked());
+            Assert.Equal(0, SaveData.GetInt("kTotalHintsUsed"));
             Assert.Null(scene.GetPopupObject(first));
 
             // Again, short of wool: nothing spent, the prompt to buy more, showing the wool last
