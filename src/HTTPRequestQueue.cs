@@ -149,7 +149,7 @@ public class HTTPRequestQueue
 
                     // A request that completed and is still queued failed with a retryable code,
                     // so it is sent again rather than sent fresh.
-                    if (request.state == T17HTTPRequest.State.Complete && request.ResponseCode == 503)
+                    if (request.state == T17HTTPRequest.State.Complete && request.ResponseCode == OnlineDefs.RequestStatus.RetryLater)
                     {
                         request.Resend();
                     }

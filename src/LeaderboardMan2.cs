@@ -162,7 +162,7 @@ public class LeaderboardMan2 : MonoBehaviour
             // served from the existing cache instead of starting more requests.
             ServerMan.instance.GetAllLeaderboards( delegate(int statusCode, string message, LitJson.JsonData data)
             {
-                if( statusCode != 200)
+                if( statusCode != OnlineDefs.RequestStatus.Success)
                 {
                     // Zeroing the expiry makes the next call retry the server straight away.
                     m_CacheExpireTime = 0.0f;
@@ -228,7 +228,7 @@ public class LeaderboardMan2 : MonoBehaviour
         
         ServerMan.instance.GetLeaderboard( requestedLevels, delegate(int statusCode, string message, LitJson.JsonData data)
         {
-            if( statusCode != 200)
+            if( statusCode != OnlineDefs.RequestStatus.Success)
             {
                 m_CacheExpireTime = 0.0f;
             }
@@ -256,7 +256,7 @@ public class LeaderboardMan2 : MonoBehaviour
 
         ServerMan.instance.GetLeaderboard( PlayerProgressMan.Instance.GetHighestLevelAvailable(), delegate(int statusCode, string message, LitJson.JsonData data2)
             {
-                if( statusCode == 200)
+                if( statusCode == OnlineDefs.RequestStatus.Success)
                 {
                     DecodeLeaderboardData( data2);
                 }

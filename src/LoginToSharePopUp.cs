@@ -33,7 +33,7 @@ public class LoginToSharePopUp : MonoBehaviour
 		SetButtonEnableStates(true);
 		
 		// Check for a response of 200 and we succeeded to login
-		if (responseCode == 200)
+		if (responseCode == OnlineDefs.RequestStatus.Success)
 		{
 			// Close this popup and bring up the postscore popup
 			ClosePopUp();

@@ -135,10 +135,10 @@ public class ServerMan : MonoBehaviour
                 }
 
                 // Inform other systems that we're logged in
-                if( m_LoggedInEvent != null && statusCode == 200 )
+                if( m_LoggedInEvent != null && statusCode == OnlineDefs.RequestStatus.Success )
                     m_LoggedInEvent();
 
-                if (statusCode == 200)
+                if (statusCode == OnlineDefs.RequestStatus.Success)
                 {
                     m_SeenLoginFailedMsg = false;
                     m_FirstLogin = false;
@@ -219,7 +219,7 @@ public class ServerMan : MonoBehaviour
             T17HTTPRequest r = new T17HTTPRequest(HTTPMethods.Get, OnlineDirectoryService.GameURL, urlServerCall,
                 delegate(int statusCode, string message, JsonData data)
                 {
-                    if (statusCode == 200)
+                    if (statusCode == OnlineDefs.RequestStatus.Success)
                     {
                         // If we got a valid response back then parse and cache it.
                         if( m_ScoresReceivedEvent != null )
@@ -324,7 +324,7 @@ public class ServerMan : MonoBehaviour
             T17HTTPRequest r = new T17HTTPRequest(HTTPMethods.Get, OnlineDirectoryService.GameURL, "/mobile/config/"+OnlineAccountMan.instance.player.id,
                 delegate(int statusCode, string message, JsonData data)
                 {
-                    if (statusCode == 200)
+                    if (statusCode == OnlineDefs.RequestStatus.Success)
                     {
                         if( m_AppConfigReceivedEvent != null )
                         {
@@ -351,7 +351,7 @@ public class ServerMan : MonoBehaviour
             T17HTTPRequest r = new T17HTTPRequest(HTTPMethods.Get, OnlineDirectoryService.GameURL, "/mobile/balance/"+OnlineAccountMan.instance.player.id,
                 delegate(int statusCode, string message, JsonData data)
                         {
-                            if (statusCode == 200)
+                            if (statusCode == OnlineDefs.RequestStatus.Success)
                             {
                                 if( m_BalanceReceivedEvent != null )
                                 {
@@ -378,7 +378,7 @@ public class ServerMan : MonoBehaviour
             T17HTTPRequest r = new T17HTTPRequest(HTTPMethods.Get, OnlineDirectoryService.GameURL, "/mobile/inventory/"+OnlineAccountMan.instance.player.id,
                 delegate(int statusCode, string message, JsonData data)
                         {
-                            if (statusCode == 200)
+                            if (statusCode == OnlineDefs.RequestStatus.Success)
                             {
                                 if( m_InventoryReceivedEvent != null )
                                 {
@@ -501,7 +501,7 @@ public class ServerMan : MonoBehaviour
             T17HTTPRequest r = new T17HTTPRequest(HTTPMethods.Get, OnlineDirectoryService.GameURL, url,    
                 delegate(int statusCode, string message, JsonData data)
                         {
-                            if (statusCode == 200)
+                            if (statusCode == OnlineDefs.RequestStatus.Success)
                             {
                                 if( m_PlayerProgressReceivedEvent != null )
                                 {
@@ -542,7 +542,7 @@ public class ServerMan : MonoBehaviour
     {
         if( !OnlineDirectoryService.Reachable )
         {
-            completionCallback( 500, null, null );
+            completionCallback( OnlineDefs.RequestStatus.ServerError, null, null );
             return;
         }
         
@@ -556,7 +556,7 @@ public class ServerMan : MonoBehaviour
         {
             if( completionCallback != null )
             {
-                completionCallback( 500, "SERVER_NOT_REACHABLE", null );
+                completionCallback( OnlineDefs.RequestStatus.ServerError, "SERVER_NOT_REACHABLE", null );
             }
             return false;
         }
@@ -564,7 +564,7 @@ public class ServerMan : MonoBehaviour
         {
             if( completionCallback != null )
             {
-                completionCallback( 400, "NOT_LOGGED_IN", null );
+                completionCallback( OnlineDefs.RequestStatus.BadRequest, "NOT_LOGGED_IN", null );
             }
             return false;
         }
@@ -576,7 +576,7 @@ public class ServerMan : MonoBehaviour
         T17HTTPRequest r = new T17HTTPRequest(HTTPMethods.Put, OnlineDirectoryService.GameURL, "/mobile/inventory/" + OnlineAccountMan.instance.player.id,
             delegate(int statusCode, string SendMessage, JsonData data)
                     {
-                        if (statusCode == 200)
+                        if (statusCode == OnlineDefs.RequestStatus.Success)
                         {
                             // If we got a valid response back then parse and cache it.
                             GetInventory(null);
@@ -766,7 +766,7 @@ public class ServerMan : MonoBehaviour
 
     private void OnRecievedSyncData(int statusCode, string message, JsonData data)
     {
-        if (statusCode == 200)
+        if (statusCode == OnlineDefs.RequestStatus.Success)
         {
             if( m_AppConfigReceivedEvent != null && data != null && data.IsObject && data.Keys.Contains("config") )
             {
