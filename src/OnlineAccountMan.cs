@@ -340,7 +340,7 @@ public class OnlineAccountMan : MonoBehaviour
             // The expiry is set before the fetch so that calls made during it use the cache
             // instead of starting a second fetch.
             m_FriendsCacheExpireTime = Time.realtimeSinceStartup + CacheRefreshInterval;
-            ServerMan.instance.GetFriendsProgress((int status, string SendMessage, JsonData data) =>
+            ServerMan.instance.GetFriendsProgress((int status, string message, JsonData data) =>
             {
 				if(status != OnlineDefs.RequestStatus.Success)
                 {

@@ -574,7 +574,7 @@ public class ServerMan : MonoBehaviour
     private void ConsumeItem(string itemId)
     {
         T17HTTPRequest r = new T17HTTPRequest(HTTPMethods.Put, OnlineDirectoryService.GameURL, "/mobile/inventory/" + OnlineAccountMan.instance.player.id,
-            delegate(int statusCode, string SendMessage, JsonData data)
+            delegate(int statusCode, string message, JsonData data)
                     {
                         if (statusCode == OnlineDefs.RequestStatus.Success)
                         {
