@@ -13,7 +13,7 @@ public class LoginToSharePopUp : MonoBehaviour
 	{
 		// Buttons stay off until the login callback arrives, blocking repeat login requests.
 		SetButtonEnableStates(false);
-		OnlineAccountMan.instance.LoginToFacebook(new System.Action<int, string>(OnFacebookLoginResult));
+		OnlineAccountMan.instance.LoginToFacebook(OnFacebookLoginResult);
 	}
 	
 	public void OnClose()
