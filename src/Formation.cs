@@ -136,12 +136,12 @@ public class Formation : MonoBehaviour
         {
           if (sensor)
           {
-            // -5 is every layer except layer 2; the Sheep layer is removed as well, so sheep never
+            // Every layer but Ignore Raycast (layer 2) and Sheep, so sheep never
             // block a placement.
             int iSheepMask = 1 << LayerMask.NameToLayer("Sheep");
             // The corners are the minimum and maximum of the sensor bounds, so the whole sensor
             // box is tested.
-            Collider2D obj = Physics2D.OverlapArea(sensor.bounds.center - sensor.bounds.extents, sensor.bounds.center + sensor.bounds.extents, -5 & ~iSheepMask);
+            Collider2D obj = Physics2D.OverlapArea(sensor.bounds.center - sensor.bounds.extents, sensor.bounds.center + sensor.bounds.extents, Physics2D.DefaultRaycastLayers & ~iSheepMask);
             if (obj != null)
             {
               bOverlapsExistingFormations = true;
