@@ -209,7 +209,7 @@ public class CameraPanAndZoom : MonoBehaviour
 					if(Input.GetTouch(0).tapCount == 2)
 					{
 						// on touch, we need to move our focal point to that spot
-						TouchPosition = camera.ScreenToWorldPoint((Vector3)Input.GetTouch(0).position);
+						TouchPosition = camera.ScreenToWorldPoint(Input.GetTouch(0).position);
 							
 						// Snap n zoom can't happen while the player is messing with sheep.
 						// Ignore ability bar status.

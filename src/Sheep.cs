@@ -618,7 +618,7 @@ public class Sheep : MonoBehaviour, IBlastable, IDamage
 		}
 		
 		// The impulse size equals the damage in velocity units, added to the current velocity.
-		Vector2 impulse = (Vector2)(vDirection.normalized * fDamage);
+		Vector2 impulse = vDirection.normalized * fDamage;
 		ApplyImpulse( impulse );
 		
 		SetState( State.Blasted );
@@ -1178,7 +1178,7 @@ public class Sheep : MonoBehaviour, IBlastable, IDamage
 		if (DoesHaveAbility( AbilityFlags.Jumper ) && IsTriggerFlagSet( TriggerFlags.Jump ))
 		{
 			// check to see if there is something in front of and below the sheep that we would hit instead of jumping
-			RaycastHit2D rayCheck = CastRay((Vector2)transform.position, GetRelativeOffset(new Vector2( 0.33f, -0.94f)), 2.6f, true);
+			RaycastHit2D rayCheck = CastRay(transform.position, GetRelativeOffset(new Vector2( 0.33f, -0.94f)), 2.6f, true);
 
 			// there is nothing in the way
 			if(!rayCheck || !rayCheck.collider)
