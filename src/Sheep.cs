@@ -933,7 +933,7 @@ public class Sheep : MonoBehaviour, IBlastable, IDamage
 		if (DoesHaveAbility( AbilityFlags.Exploder ) && m_State != State.Exploding)
 		{
 			// m_ExplodeTime == 0 means no countdown has started yet. Once set, it is never cleared
-			// in the code shown, so removing Exploder and giving it again continues the original
+			// afterwards, so removing Exploder and giving it again continues the original
 			// deadline.
 			if (m_ExplodeTime == 0)
 			{
