@@ -223,7 +223,7 @@ public class ResultsScreen : MonoBehaviour, MenuScene.IBackButton
 
 	private void EnterState_InitialDelay()
 	{
-		Log.DebugOut("ResultsScreen::EnterState_InitialDelay", Log.Category.Default, null, false, false, -1);
+		Log.DebugOut("ResultsScreen::EnterState_InitialDelay");
 		this.m_Timer = RealTime.time + this.kInitialDelay;
 	}
 
@@ -241,7 +241,7 @@ public class ResultsScreen : MonoBehaviour, MenuScene.IBackButton
 
 	private void EnterState_ShowResult()
 	{
-		Log.DebugOut("ResultsScreen::EnterState_ShowResult", Log.Category.Default, null, false, false, -1);
+		Log.DebugOut("ResultsScreen::EnterState_ShowResult");
 		// Set before the null check so the timer is valid even when the header is skipped.
 		this.m_Timer = RealTime.time;
 		if (this.m_HeaderPanel == null)
@@ -313,7 +313,7 @@ public class ResultsScreen : MonoBehaviour, MenuScene.IBackButton
 
 	private void EnterState_ShowStars()
 	{
-		Log.DebugOut("ResultsScreen::EnterState_ShowStars", Log.Category.Default, null, false, false, -1);
+		Log.DebugOut("ResultsScreen::EnterState_ShowStars");
 		this.m_Timer = RealTime.time;
 		// Starts at -1 because FindNextStarToShow increments before testing, so index 0 is checked
 		// first.
@@ -347,7 +347,7 @@ public class ResultsScreen : MonoBehaviour, MenuScene.IBackButton
 
 	private void EnterState_ShowGoldStar()
 	{
-		Log.DebugOut("ResultsScreen::EnterState_ShowGoldStar", Log.Category.Default, null, false, false, -1);
+		Log.DebugOut("ResultsScreen::EnterState_ShowGoldStar");
 		this.m_Timer = RealTime.time + this.kGoldenSheepDelay;
 		// Without a sprite or a collected fleece this step is skipped and kGoldenSheepDelay is not
 		// waited.
@@ -384,7 +384,7 @@ public class ResultsScreen : MonoBehaviour, MenuScene.IBackButton
 
 	private void EnterState_TotalScore()
 	{
-		Log.DebugOut("ResultsScreen::EnterState_TotalScore", Log.Category.Default, null, false, false, -1);
+		Log.DebugOut("ResultsScreen::EnterState_TotalScore");
 		this.m_Timer = RealTime.time + this.kTimeTotalScoreDelay;
 		this.m_CurrentScore = 0f;
 		this.m_TargetScore = (float)this.m_LevelResult.GetOverallScore();
@@ -431,7 +431,7 @@ public class ResultsScreen : MonoBehaviour, MenuScene.IBackButton
 
 	private void EnterState_ShowCurrency()
 	{
-		Log.DebugOut("ResultsScreen::EnterState_ShowCurrency", Log.Category.Default, null, false, false, -1);
+		Log.DebugOut("ResultsScreen::EnterState_ShowCurrency");
 		// Text is set now but stays hidden until the currency delay ends; "n0" adds group
 		// separators with no decimals.
 		this.m_CurrencyLabel.text = string.Format("{0:n0}", this.m_LevelResult.m_CurrencyEarned);
@@ -469,7 +469,7 @@ public class ResultsScreen : MonoBehaviour, MenuScene.IBackButton
 
 	private void EnterState_GlowDelay()
 	{
-		Log.DebugOut("ResultsScreen::EnterState_GlowDelay", Log.Category.Default, null, false, false, -1);
+		Log.DebugOut("ResultsScreen::EnterState_GlowDelay");
 		this.m_Timer = RealTime.time + this.kLeaderboardGlowDelay;
 	}
 
@@ -488,7 +488,7 @@ public class ResultsScreen : MonoBehaviour, MenuScene.IBackButton
 
 	private void EnterState_Done()
 	{
-		Log.DebugOut("ResultsScreen::EnterState_Done", Log.Category.Default, null, false, false, -1);
+		Log.DebugOut("ResultsScreen::EnterState_Done");
 	}
 
 	/// <summary>
@@ -603,7 +603,7 @@ public class ResultsScreen : MonoBehaviour, MenuScene.IBackButton
 
 	public void RestartLevel()
 	{
-		Log.DebugOut("ResultsScreen::RestartLevel - re-loading level", Log.Category.Default, null, false, false, -1);
+		Log.DebugOut("ResultsScreen::RestartLevel - re-loading level");
 		if (HudMan.Instance != null)
 		{
 			// Undoes the HUD pause before reloading so the next scene does not start paused.
@@ -625,7 +625,7 @@ public class ResultsScreen : MonoBehaviour, MenuScene.IBackButton
 
 	public void ReturnToMapScreen()
 	{
-		Log.DebugOut("ResultsScreen::ReturnToMapScreen - loading frontend map screen", Log.Category.Default, null, false, false, -1);
+		Log.DebugOut("ResultsScreen::ReturnToMapScreen - loading frontend map screen");
 		if (HudMan.Instance != null)
 		{
 			HudMan.Instance.SoftUnPause();
