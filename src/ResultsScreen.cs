@@ -387,7 +387,7 @@ public class ResultsScreen : MonoBehaviour, MenuScene.IBackButton
 		Log.DebugOut("ResultsScreen::EnterState_TotalScore");
 		this.m_Timer = RealTime.time + this.kTimeTotalScoreDelay;
 		this.m_CurrentScore = 0f;
-		this.m_TargetScore = (float)this.m_LevelResult.GetOverallScore();
+		this.m_TargetScore = this.m_LevelResult.GetOverallScore();
 		// The count-up always lasts kHighScoreCountTimeSecs whatever the score, e.g. 2500 over
 		// 1.25 s gives 2000 per second.
 		this.m_ScoreIncPerSec = (this.m_TargetScore - this.m_CurrentScore) / this.kHighScoreCountTimeSecs;
@@ -422,7 +422,7 @@ public class ResultsScreen : MonoBehaviour, MenuScene.IBackButton
 			}
 			this.SetLabelValue(this.m_TotalScoreLabel, Mathf.RoundToInt(this.m_CurrentScore), TextMan.Instance.GetText("FE.TotalColon") + " ");
 			// The total turns yellow once the running count passes the previous high score.
-			if (this.m_CurrentScore > (float)this.m_LevelResult.m_PreviousHighscore)
+			if (this.m_CurrentScore > this.m_LevelResult.m_PreviousHighscore)
 			{
 				this.SetLabelColour(this.m_TotalScoreLabel, new Color(0.96f, 0.96f, 0f));
 			}
