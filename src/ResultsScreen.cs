@@ -393,7 +393,7 @@ public class ResultsScreen : MonoBehaviour, MenuScene.IBackButton
 		this.m_ScoreIncPerSec = (this.m_TargetScore - this.m_CurrentScore) / this.kHighScoreCountTimeSecs;
 		// A zero score skips counting, which also avoids a rate of zero that would never reach the
 		// target.
-		if ((double)this.m_TargetScore < 1E-45)
+		if (this.m_TargetScore < float.Epsilon)
 		{
 			this.SetState(ResultsScreen.State.ShowCurrency);
 		}
