@@ -94,12 +94,11 @@ public class ResultsScreen : MonoBehaviour, MenuScene.IBackButton
 		this.SetLabelText(this.m_ResultLabel, TextMan.Instance.GetText((!flag) ? "FE.LevelFailed" : "FE.LevelCompleted"));
 		this.SetLabelColour(this.m_ResultLabel, (!flag) ? this.m_HeaderTextFailColour : this.m_HeaderTextSuccessColour);
 		MeshRenderer[] componentsInChildren = this.m_HeaderPanel.GetComponentsInChildren<MeshRenderer>(true);
-		MeshRenderer[] array = componentsInChildren;
 		int i = 0;
-		int num = array.Length;
+		int num = componentsInChildren.Length;
 		while (i < num)
 		{
-			MeshRenderer meshRenderer = array[i];
+			MeshRenderer meshRenderer = componentsInChildren[i];
 			meshRenderer.material.SetColor("_Color", (!flag) ? this.m_HeaderParticleFailColour : this.m_HeaderParticleSuccessColour);
 			i++;
 		}
@@ -583,12 +582,11 @@ public class ResultsScreen : MonoBehaviour, MenuScene.IBackButton
 			UISprite[] componentsInChildren = this.m_ShareButton.GetComponentsInChildren<UISprite>();
 			if (componentsInChildren != null && componentsInChildren.Length > 0)
 			{
-				UISprite[] array = componentsInChildren;
 				int i = 0;
-				int num = array.Length;
+				int num = componentsInChildren.Length;
 				while (i < num)
 				{
-					UISprite uISprite = array[i];
+					UISprite uISprite = componentsInChildren[i];
 					// The button's own sprite is excluded so only child sprites take the disabled
 					// tint.
 					if (uISprite.gameObject != this.m_ShareButton.gameObject)

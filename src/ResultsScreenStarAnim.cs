@@ -20,10 +20,9 @@ public class ResultsScreenStarAnim : MonoBehaviour
 		{
 			return;
 		}
-		Animation[] impactAnims = this.m_ImpactAnims;
-		for (int i = 0; i < impactAnims.Length; i++)
+		for (int i = 0; i < this.m_ImpactAnims.Length; i++)
 		{
-			Animation animation = impactAnims[i];
+			Animation animation = this.m_ImpactAnims[i];
 			if (animation != null && !animation.isPlaying)
 			{
 				// Runs one frame after PlayImpact, rewinding only animations that have already
@@ -36,10 +35,9 @@ public class ResultsScreenStarAnim : MonoBehaviour
 
 	public void PlayImpact()
 	{
-		Animation[] impactAnims = this.m_ImpactAnims;
-		for (int i = 0; i < impactAnims.Length; i++)
+		for (int i = 0; i < this.m_ImpactAnims.Length; i++)
 		{
-			Animation animation = impactAnims[i];
+			Animation animation = this.m_ImpactAnims[i];
 			if (animation != null)
 			{
 				animation.Play();
