@@ -90,16 +90,16 @@ public class ResultsScreen : MonoBehaviour, MenuScene.IBackButton
 		// Star 0 doubles as the pass flag: the level counts as completed only when the first star
 		// was achieved.
 		this.m_LevelResult = PlayerProgressMan.Instance.LastLevelResult;
-		bool flag = this.m_LevelResult.m_AchievedStars[0];
-		this.SetLabelText(this.m_ResultLabel, TextMan.Instance.GetText((!flag) ? "FE.LevelFailed" : "FE.LevelCompleted"));
-		this.SetLabelColour(this.m_ResultLabel, (!flag) ? this.m_HeaderTextFailColour : this.m_HeaderTextSuccessColour);
-		MeshRenderer[] componentsInChildren = this.m_HeaderPanel.GetComponentsInChildren<MeshRenderer>(true);
+		bool levelPassed = this.m_LevelResult.m_AchievedStars[0];
+		this.SetLabelText(this.m_ResultLabel, TextMan.Instance.GetText((!levelPassed) ? "FE.LevelFailed" : "FE.LevelCompleted"));
+		this.SetLabelColour(this.m_ResultLabel, (!levelPassed) ? this.m_HeaderTextFailColour : this.m_HeaderTextSuccessColour);
+		MeshRenderer[] headerRenderers = this.m_HeaderPanel.GetComponentsInChildren<MeshRenderer>(true);
 		int i = 0;
-		int num = componentsInChildren.Length;
-		while (i < num)
+		int count = headerRenderers.Length;
+		while (i < count)
 		{
-			MeshRenderer meshRenderer = componentsInChildren[i];
-			meshRenderer.material.SetColor("_Color", (!flag) ? this.m_HeaderParticleFailColour : this.m_HeaderParticleSuccessColour);
+			MeshRenderer meshRenderer = headerRenderers[i];
+			meshRenderer.material.SetColor("_Color", (!levelPassed) ? this.m_HeaderParticleFailColour : this.m_HeaderParticleSuccessColour);
 			i++;
 		}
 		this.SetLabelValue(this.m_SheepScoreLabel, this.m_LevelResult.GetSheepScore(), string.Empty);
@@ -140,11 +140,11 @@ public class ResultsScreen : MonoBehaviour, MenuScene.IBackButton
 			// with the pending results loop.
 			MusicPlayerMan.Instance.Pause(false);
 		}
-		LeaderboardViewer componentInChildren = base.GetComponentInChildren<LeaderboardViewer>();
-		if (componentInChildren != null)
+		LeaderboardViewer leaderboardViewer = base.GetComponentInChildren<LeaderboardViewer>();
+		if (leaderboardViewer != null)
 		{
 			// Falls back to -1 when no current level has been saved.
-			componentInChildren.levelNumber = SaveData.GetInt("CurrentLevel", -1);
+			leaderboardViewer.levelNumber = SaveData.GetInt("CurrentLevel", -1);
 		}
 	}
 
@@ -250,12 +250,12 @@ public class ResultsScreen : MonoBehaviour, MenuScene.IBackButton
 		}
 		this.m_HeaderPanel.gameObject.SetActive(true);
 		this.m_Timer = RealTime.time + this.kHeaderFinishDelay;
-		UITweener component = this.m_HeaderPanel.gameObject.GetComponent<UITweener>();
-		if (component)
+		UITweener tween = this.m_HeaderPanel.gameObject.GetComponent<UITweener>();
+		if (tween)
 		{
 			// The wait covers the header tween's full duration plus kHeaderFinishDelay, e.g. a 0.5
 			// s tween gives 0.55 s.
-			this.m_Timer += component.duration;
+			this.m_Timer += tween.duration;
 		}
 		if (MusicPlayerMan.Instance != null)
 		{
@@ -278,18 +278,18 @@ public class ResultsScreen : MonoBehaviour, MenuScene.IBackButton
 				{
 					// The loop index is the star count, so m_loopingSounds[1..3] map to one to
 					// three stars; a failed level always uses index 0.
-					int num = 0;
+					int starCount = 0;
 					for (int i = 0; i < 3; i++)
 					{
 						if (this.m_LevelResult.m_AchievedStars[i])
 						{
-							num++;
+							starCount++;
 						}
 					}
 					// A star count beyond the array leaves the pending music unchanged.
-					if (num < this.m_loopingSounds.Length)
+					if (starCount < this.m_loopingSounds.Length)
 					{
-						MusicPlayerMan.SetPendingMusic(this.m_loopingSounds[num], 0f);
+						MusicPlayerMan.SetPendingMusic(this.m_loopingSounds[starCount], 0f);
 					}
 				}
 				else if (0 < this.m_loopingSounds.Length)
@@ -331,10 +331,10 @@ public class ResultsScreen : MonoBehaviour, MenuScene.IBackButton
 		{
 			// Each star's spacing is kTimeBetweenStars plus its lit sprite tween's duration.
 			this.m_Timer = RealTime.time + this.kTimeBetweenStars;
-			UITweener component = (this.m_StarSprites != null && this.m_StarShowIndex < this.m_StarSprites.Length) ? this.m_StarSprites[this.m_StarShowIndex].m_LitSprite.gameObject.GetComponent<UITweener>() : null;
-			if (component)
+			UITweener tween = (this.m_StarSprites != null && this.m_StarShowIndex < this.m_StarSprites.Length) ? this.m_StarSprites[this.m_StarShowIndex].m_LitSprite.gameObject.GetComponent<UITweener>() : null;
+			if (tween)
 			{
-				this.m_Timer += component.duration;
+				this.m_Timer += tween.duration;
 			}
 			this.LightUpStar(this.m_StarShowIndex);
 			if (!this.FindNextStarToShow())
@@ -370,11 +370,11 @@ public class ResultsScreen : MonoBehaviour, MenuScene.IBackButton
 			}
 			if (this.m_BackgroundPanel != null)
 			{
-				UITweener component = this.m_BackgroundPanel.gameObject.GetComponent<UITweener>();
-				if (component)
+				UITweener tween = this.m_BackgroundPanel.gameObject.GetComponent<UITweener>();
+				if (tween)
 				{
-					component.ResetToBeginning();
-					component.PlayForward();
+					tween.ResetToBeginning();
+					tween.PlayForward();
 				}
 			}
 			this.SetState(ResultsScreen.State.TotalScore);
@@ -455,11 +455,11 @@ public class ResultsScreen : MonoBehaviour, MenuScene.IBackButton
 			}
 			if (this.m_BackgroundPanel != null)
 			{
-				UITweener component = this.m_BackgroundPanel.gameObject.GetComponent<UITweener>();
-				if (component)
+				UITweener tween = this.m_BackgroundPanel.gameObject.GetComponent<UITweener>();
+				if (tween)
 				{
-					component.ResetToBeginning();
-					component.PlayForward();
+					tween.ResetToBeginning();
+					tween.PlayForward();
 				}
 			}
 			this.SetState(ResultsScreen.State.GlowDelay);
@@ -579,19 +579,19 @@ public class ResultsScreen : MonoBehaviour, MenuScene.IBackButton
 		{
 			this.m_ShareButton.isEnabled = false;
 			this.m_ShareCurrencyIcon.SetActive(false);
-			UISprite[] componentsInChildren = this.m_ShareButton.GetComponentsInChildren<UISprite>();
-			if (componentsInChildren != null && componentsInChildren.Length > 0)
+			UISprite[] sprites = this.m_ShareButton.GetComponentsInChildren<UISprite>();
+			if (sprites != null && sprites.Length > 0)
 			{
 				int i = 0;
-				int num = componentsInChildren.Length;
-				while (i < num)
+				int count = sprites.Length;
+				while (i < count)
 				{
-					UISprite uISprite = componentsInChildren[i];
+					UISprite sprite = sprites[i];
 					// The button's own sprite is excluded so only child sprites take the disabled
 					// tint.
-					if (uISprite.gameObject != this.m_ShareButton.gameObject)
+					if (sprite.gameObject != this.m_ShareButton.gameObject)
 					{
-						uISprite.color = this.m_ShareButton.disabledColor;
+						sprite.color = this.m_ShareButton.disabledColor;
 					}
 					i++;
 				}
