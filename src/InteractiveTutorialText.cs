@@ -76,14 +76,14 @@ public class InteractiveTutorialText : MonoBehaviour
 
 				EnableTextMesh(true);
 
-				foreach (TextStage T in m_Stages)
+				foreach (TextStage stage in m_Stages)
 				{
 					// Set the text.
-					m_TextMesh.text = TextMan.Instance.GetText(T.m_Text);
+					m_TextMesh.text = TextMan.Instance.GetText(stage.m_Text);
 
 					// Wait
 					float timer = 0.0f;
-					while (timer < T.m_Duration)
+					while (timer < stage.m_Duration)
 					{
 						yield return null;
 						timer += RealTime.deltaTime;
