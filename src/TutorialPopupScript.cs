@@ -54,8 +54,7 @@ public class TutorialPopupScript : MonoBehaviour, MenuScene.IBackButton
 		// Add the animation, if there is one
 		if(animationPrefabName.Length > 0)
 		{
-			Object obj = Resources.Load(animationPrefabName, typeof(GameObject));
-			GameObject prefab = obj as GameObject;
+			GameObject prefab = Resources.Load(animationPrefabName, typeof(GameObject)) as GameObject;
 			if (prefab == null)
 			{
 				Log.ErrorOut("ERROR: CreatePrefab - could not create prefab (" + animationPrefabName + ")");
