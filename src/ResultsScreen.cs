@@ -279,7 +279,7 @@ public class ResultsScreen : MonoBehaviour, MenuScene.IBackButton
 					// The loop index is the star count, so m_loopingSounds[1..3] map to one to
 					// three stars; a failed level always uses index 0.
 					int starCount = 0;
-					for (int i = 0; i < 3; i++)
+					for (int i = 0; i < (int)PlayerProgressMan.LevelStarTypes.kTotalStarTypes; i++)
 					{
 						if (this.m_LevelResult.m_AchievedStars[i])
 						{
@@ -503,7 +503,7 @@ public class ResultsScreen : MonoBehaviour, MenuScene.IBackButton
 		{
 			this.m_StarShowIndex++;
 			// Only three star slots are checked, matching m_AchievedStars indices 0 to 2.
-			if (this.m_StarShowIndex >= 3)
+			if (this.m_StarShowIndex >= (int)PlayerProgressMan.LevelStarTypes.kTotalStarTypes)
 			{
 				return false;
 			}
