@@ -90,17 +90,16 @@ public class ResultsScreen : MonoBehaviour, MenuScene.IBackButton
 		// Star 0 doubles as the pass flag: the level counts as completed only when the first star
 		// was achieved.
 		this.m_LevelResult = PlayerProgressMan.Instance.LastLevelResult;
-		bool flag = this.m_LevelResult.m_AchievedStars[0];
-		this.SetLabelText(this.m_ResultLabel, TextMan.Instance.GetText((!flag) ? "FE.LevelFailed" : "FE.LevelCompleted"));
-		this.SetLabelColour(this.m_ResultLabel, (!flag) ? this.m_HeaderTextFailColour : this.m_HeaderTextSuccessColour);
-		MeshRenderer[] componentsInChildren = this.m_HeaderPanel.GetComponentsInChildren<MeshRenderer>(true);
-		MeshRenderer[] array = componentsInChildren;
+		bool levelPassed = this.m_LevelResult.m_AchievedStars[0];
+		this.SetLabelText(this.m_ResultLabel, TextMan.Instance.GetText((!levelPassed) ? "FE.LevelFailed" : "FE.LevelCompleted"));
+		this.SetLabelColour(this.m_ResultLabel, (!levelPassed) ? this.m_HeaderTextFailColour : this.m_HeaderTextSuccessColour);
+		MeshRenderer[] headerRenderers = this.m_HeaderPanel.GetComponentsInChildren<MeshRenderer>(true);
 		int i = 0;
-		int num = array.Length;
-		while (i < num)
+		int count = headerRenderers.Length;
+		while (i < count)
 		{
-			MeshRenderer meshRenderer = array[i];
-			meshRenderer.material.SetColor("_Color", (!flag) ? this.m_HeaderParticleFailColour : this.m_HeaderParticleSuccessColour);
+			MeshRenderer meshRenderer = headerRenderers[i];
+			meshRenderer.material.SetColor("_Color", (!levelPassed) ? this.m_HeaderParticleFailColour : this.m_HeaderParticleSuccessColour);
 			i++;
 		}
 		this.SetLabelValue(this.m_SheepScoreLabel, this.m_LevelResult.GetSheepScore(), string.Empty);
@@ -141,11 +140,11 @@ public class ResultsScreen : MonoBehaviour, MenuScene.IBackButton
 			// with the pending results loop.
 			MusicPlayerMan.Instance.Pause(false);
 		}
-		LeaderboardViewer componentInChildren = base.GetComponentInChildren<LeaderboardViewer>();
-		if (componentInChildren != null)
+		LeaderboardViewer leaderboardViewer = base.GetComponentInChildren<LeaderboardViewer>();
+		if (leaderboardViewer != null)
 		{
 			// Falls back to -1 when no current level has been saved.
-			componentInChildren.levelNumber = SaveData.GetInt("CurrentLevel", -1);
+			leaderboardViewer.levelNumber = SaveData.GetInt("CurrentLevel", -1);
 		}
 	}
 
@@ -223,7 +222,7 @@ public class ResultsScreen : MonoBehaviour, MenuScene.IBackButton
 
 	private void EnterState_InitialDelay()
 	{
-		Log.DebugOut("ResultsScreen::EnterState_InitialDelay", Log.Category.Default, null, false, false, -1);
+		Log.DebugOut("ResultsScreen::EnterState_InitialDelay");
 		this.m_Timer = RealTime.time + this.kInitialDelay;
 	}
 
@@ -241,7 +240,7 @@ public class ResultsScreen : MonoBehaviour, MenuScene.IBackButton
 
 	private void EnterState_ShowResult()
 	{
-		Log.DebugOut("ResultsScreen::EnterState_ShowResult", Log.Category.Default, null, false, false, -1);
+		Log.DebugOut("ResultsScreen::EnterState_ShowResult");
 		// Set before the null check so the timer is valid even when the header is skipped.
 		this.m_Timer = RealTime.time;
 		if (this.m_HeaderPanel == null)
@@ -251,12 +250,12 @@ public class ResultsScreen : MonoBehaviour, MenuScene.IBackButton
 		}
 		this.m_HeaderPanel.gameObject.SetActive(true);
 		this.m_Timer = RealTime.time + this.kHeaderFinishDelay;
-		UITweener component = this.m_HeaderPanel.gameObject.GetComponent<UITweener>();
-		if (component)
+		UITweener tween = this.m_HeaderPanel.gameObject.GetComponent<UITweener>();
+		if (tween)
 		{
 			// The wait covers the header tween's full duration plus kHeaderFinishDelay, e.g. a 0.5
 			// s tween gives 0.55 s.
-			this.m_Timer += component.duration;
+			this.m_Timer += tween.duration;
 		}
 		if (MusicPlayerMan.Instance != null)
 		{
@@ -279,18 +278,18 @@ public class ResultsScreen : MonoBehaviour, MenuScene.IBackButton
 				{
 					// The loop index is the star count, so m_loopingSounds[1..3] map to one to
 					// three stars; a failed level always uses index 0.
-					int num = 0;
-					for (int i = 0; i < 3; i++)
+					int starCount = 0;
+					for (int i = 0; i < (int)PlayerProgressMan.LevelStarTypes.kTotalStarTypes; i++)
 					{
 						if (this.m_LevelResult.m_AchievedStars[i])
 						{
-							num++;
+							starCount++;
 						}
 					}
 					// A star count beyond the array leaves the pending music unchanged.
-					if (num < this.m_loopingSounds.Length)
+					if (starCount < this.m_loopingSounds.Length)
 					{
-						MusicPlayerMan.SetPendingMusic(this.m_loopingSounds[num], 0f);
+						MusicPlayerMan.SetPendingMusic(this.m_loopingSounds[starCount], 0f);
 					}
 				}
 				else if (0 < this.m_loopingSounds.Length)
@@ -313,7 +312,7 @@ public class ResultsScreen : MonoBehaviour, MenuScene.IBackButton
 
 	private void EnterState_ShowStars()
 	{
-		Log.DebugOut("ResultsScreen::EnterState_ShowStars", Log.Category.Default, null, false, false, -1);
+		Log.DebugOut("ResultsScreen::EnterState_ShowStars");
 		this.m_Timer = RealTime.time;
 		// Starts at -1 because FindNextStarToShow increments before testing, so index 0 is checked
 		// first.
@@ -332,10 +331,10 @@ public class ResultsScreen : MonoBehaviour, MenuScene.IBackButton
 		{
 			// Each star's spacing is kTimeBetweenStars plus its lit sprite tween's duration.
 			this.m_Timer = RealTime.time + this.kTimeBetweenStars;
-			UITweener component = (this.m_StarSprites != null && this.m_StarShowIndex < this.m_StarSprites.Length) ? this.m_StarSprites[this.m_StarShowIndex].m_LitSprite.gameObject.GetComponent<UITweener>() : null;
-			if (component)
+			UITweener tween = (this.m_StarSprites != null && this.m_StarShowIndex < this.m_StarSprites.Length) ? this.m_StarSprites[this.m_StarShowIndex].m_LitSprite.gameObject.GetComponent<UITweener>() : null;
+			if (tween)
 			{
-				this.m_Timer += component.duration;
+				this.m_Timer += tween.duration;
 			}
 			this.LightUpStar(this.m_StarShowIndex);
 			if (!this.FindNextStarToShow())
@@ -347,7 +346,7 @@ public class ResultsScreen : MonoBehaviour, MenuScene.IBackButton
 
 	private void EnterState_ShowGoldStar()
 	{
-		Log.DebugOut("ResultsScreen::EnterState_ShowGoldStar", Log.Category.Default, null, false, false, -1);
+		Log.DebugOut("ResultsScreen::EnterState_ShowGoldStar");
 		this.m_Timer = RealTime.time + this.kGoldenSheepDelay;
 		// Without a sprite or a collected fleece this step is skipped and kGoldenSheepDelay is not
 		// waited.
@@ -371,11 +370,11 @@ public class ResultsScreen : MonoBehaviour, MenuScene.IBackButton
 			}
 			if (this.m_BackgroundPanel != null)
 			{
-				UITweener component = this.m_BackgroundPanel.gameObject.GetComponent<UITweener>();
-				if (component)
+				UITweener tween = this.m_BackgroundPanel.gameObject.GetComponent<UITweener>();
+				if (tween)
 				{
-					component.ResetToBeginning();
-					component.PlayForward();
+					tween.ResetToBeginning();
+					tween.PlayForward();
 				}
 			}
 			this.SetState(ResultsScreen.State.TotalScore);
@@ -384,16 +383,16 @@ public class ResultsScreen : MonoBehaviour, MenuScene.IBackButton
 
 	private void EnterState_TotalScore()
 	{
-		Log.DebugOut("ResultsScreen::EnterState_TotalScore", Log.Category.Default, null, false, false, -1);
+		Log.DebugOut("ResultsScreen::EnterState_TotalScore");
 		this.m_Timer = RealTime.time + this.kTimeTotalScoreDelay;
 		this.m_CurrentScore = 0f;
-		this.m_TargetScore = (float)this.m_LevelResult.GetOverallScore();
+		this.m_TargetScore = this.m_LevelResult.GetOverallScore();
 		// The count-up always lasts kHighScoreCountTimeSecs whatever the score, e.g. 2500 over
 		// 1.25 s gives 2000 per second.
 		this.m_ScoreIncPerSec = (this.m_TargetScore - this.m_CurrentScore) / this.kHighScoreCountTimeSecs;
 		// A zero score skips counting, which also avoids a rate of zero that would never reach the
 		// target.
-		if ((double)this.m_TargetScore < 1E-45)
+		if (this.m_TargetScore < float.Epsilon)
 		{
 			this.SetState(ResultsScreen.State.ShowCurrency);
 		}
@@ -422,7 +421,7 @@ public class ResultsScreen : MonoBehaviour, MenuScene.IBackButton
 			}
 			this.SetLabelValue(this.m_TotalScoreLabel, Mathf.RoundToInt(this.m_CurrentScore), TextMan.Instance.GetText("FE.TotalColon") + " ");
 			// The total turns yellow once the running count passes the previous high score.
-			if (this.m_CurrentScore > (float)this.m_LevelResult.m_PreviousHighscore)
+			if (this.m_CurrentScore > this.m_LevelResult.m_PreviousHighscore)
 			{
 				this.SetLabelColour(this.m_TotalScoreLabel, new Color(0.96f, 0.96f, 0f));
 			}
@@ -431,7 +430,7 @@ public class ResultsScreen : MonoBehaviour, MenuScene.IBackButton
 
 	private void EnterState_ShowCurrency()
 	{
-		Log.DebugOut("ResultsScreen::EnterState_ShowCurrency", Log.Category.Default, null, false, false, -1);
+		Log.DebugOut("ResultsScreen::EnterState_ShowCurrency");
 		// Text is set now but stays hidden until the currency delay ends; "n0" adds group
 		// separators with no decimals.
 		this.m_CurrencyLabel.text = string.Format("{0:n0}", this.m_LevelResult.m_CurrencyEarned);
@@ -456,11 +455,11 @@ public class ResultsScreen : MonoBehaviour, MenuScene.IBackButton
 			}
 			if (this.m_BackgroundPanel != null)
 			{
-				UITweener component = this.m_BackgroundPanel.gameObject.GetComponent<UITweener>();
-				if (component)
+				UITweener tween = this.m_BackgroundPanel.gameObject.GetComponent<UITweener>();
+				if (tween)
 				{
-					component.ResetToBeginning();
-					component.PlayForward();
+					tween.ResetToBeginning();
+					tween.PlayForward();
 				}
 			}
 			this.SetState(ResultsScreen.State.GlowDelay);
@@ -469,7 +468,7 @@ public class ResultsScreen : MonoBehaviour, MenuScene.IBackButton
 
 	private void EnterState_GlowDelay()
 	{
-		Log.DebugOut("ResultsScreen::EnterState_GlowDelay", Log.Category.Default, null, false, false, -1);
+		Log.DebugOut("ResultsScreen::EnterState_GlowDelay");
 		this.m_Timer = RealTime.time + this.kLeaderboardGlowDelay;
 	}
 
@@ -488,7 +487,7 @@ public class ResultsScreen : MonoBehaviour, MenuScene.IBackButton
 
 	private void EnterState_Done()
 	{
-		Log.DebugOut("ResultsScreen::EnterState_Done", Log.Category.Default, null, false, false, -1);
+		Log.DebugOut("ResultsScreen::EnterState_Done");
 	}
 
 	/// <summary>
@@ -504,7 +503,7 @@ public class ResultsScreen : MonoBehaviour, MenuScene.IBackButton
 		{
 			this.m_StarShowIndex++;
 			// Only three star slots are checked, matching m_AchievedStars indices 0 to 2.
-			if (this.m_StarShowIndex >= 3)
+			if (this.m_StarShowIndex >= (int)PlayerProgressMan.LevelStarTypes.kTotalStarTypes)
 			{
 				return false;
 			}
@@ -580,20 +579,19 @@ public class ResultsScreen : MonoBehaviour, MenuScene.IBackButton
 		{
 			this.m_ShareButton.isEnabled = false;
 			this.m_ShareCurrencyIcon.SetActive(false);
-			UISprite[] componentsInChildren = this.m_ShareButton.GetComponentsInChildren<UISprite>();
-			if (componentsInChildren != null && componentsInChildren.Length > 0)
+			UISprite[] sprites = this.m_ShareButton.GetComponentsInChildren<UISprite>();
+			if (sprites != null && sprites.Length > 0)
 			{
-				UISprite[] array = componentsInChildren;
 				int i = 0;
-				int num = array.Length;
-				while (i < num)
+				int count = sprites.Length;
+				while (i < count)
 				{
-					UISprite uISprite = array[i];
+					UISprite sprite = sprites[i];
 					// The button's own sprite is excluded so only child sprites take the disabled
 					// tint.
-					if (uISprite.gameObject != this.m_ShareButton.gameObject)
+					if (sprite.gameObject != this.m_ShareButton.gameObject)
 					{
-						uISprite.color = this.m_ShareButton.disabledColor;
+						sprite.color = this.m_ShareButton.disabledColor;
 					}
 					i++;
 				}
@@ -603,7 +601,7 @@ public class ResultsScreen : MonoBehaviour, MenuScene.IBackButton
 
 	public void RestartLevel()
 	{
-		Log.DebugOut("ResultsScreen::RestartLevel - re-loading level", Log.Category.Default, null, false, false, -1);
+		Log.DebugOut("ResultsScreen::RestartLevel - re-loading level");
 		if (HudMan.Instance != null)
 		{
 			// Undoes the HUD pause before reloading so the next scene does not start paused.
@@ -625,7 +623,7 @@ public class ResultsScreen : MonoBehaviour, MenuScene.IBackButton
 
 	public void ReturnToMapScreen()
 	{
-		Log.DebugOut("ResultsScreen::ReturnToMapScreen - loading frontend map screen", Log.Category.Default, null, false, false, -1);
+		Log.DebugOut("ResultsScreen::ReturnToMapScreen - loading frontend map screen");
 		if (HudMan.Instance != null)
 		{
 			HudMan.Instance.SoftUnPause();
