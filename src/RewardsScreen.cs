@@ -81,7 +81,7 @@ public class RewardsScreen : ShopScreen
 				{
 					// If there's an internet connection, the game will have force flushed the queue,
 					// so wait for it empty before continuing
-					if (statusCode == 200) 
+					if (statusCode == OnlineDefs.RequestStatus.Success) 
 					{
 						Log.DebugLorveza("RewardsScreen:: Request queue not empty. Waiting for it to empty...");
 						// Switching the state and the deadline here lets Update poll the queue for
