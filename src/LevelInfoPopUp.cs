@@ -163,7 +163,7 @@ public class LevelInfoPopUp : MonoBehaviour, MenuScene.IBackButton
                 {
                     // Show the hint.
                     ShowPrelevelTutorialHint(hintName);
-                    Log.DebugOut("Showing PrelevelHint - " + hintName.ToString());
+                    Log.DebugOut("Showing PrelevelHint - " + hintName);
 
                     // Store that we have shown this hint
                     SaveData.SetInt("PrelevelTutorialHint_" + m_LevelNumber.ToString() + "_Shown", 1, true);
@@ -385,13 +385,13 @@ public class LevelInfoPopUp : MonoBehaviour, MenuScene.IBackButton
         // the price falls back to 1500 when the config has no "prices.skip_level_3.cost".
         m_SkipCount = PlayerProgressMan.Instance.GetTotalSkipsUsed() + 1;
         m_SkipCount = (m_SkipCount > m_MaxSkipCostThreshold) ? m_MaxSkipCostThreshold : m_SkipCount;
-        m_SkipCost = AppConfigData.Instance.GetFloat("prices.skip_level_" + m_SkipCount + ".cost", 500.0f * (float)m_SkipCount);
+        m_SkipCost = AppConfigData.Instance.GetFloat("prices.skip_level_" + m_SkipCount + ".cost", 500.0f * m_SkipCount);
 
         m_BossNumber = LevelMan.GetBossNumber(m_LevelNumber);
         // Same clamping for bosses. Example: boss 7 with a cap of 4 is priced as boss 4, falling
         // back to 2000.
         m_BossNumber = (m_BossNumber > m_MaxBossCostThreshold) ? m_MaxBossCostThreshold : m_BossNumber;
-        m_BossCost = AppConfigData.Instance.GetFloat("prices.unlock_boss_" + m_BossNumber + ".cost", 500.0f * (float) m_BossNumber);
+        m_BossCost = AppConfigData.Instance.GetFloat("prices.unlock_boss_" + m_BossNumber + ".cost", 500.0f * m_BossNumber);
     }
 
     public void SetLevel(int levelNumber, string levelToLoadName)

@@ -632,7 +632,7 @@ public class MapController : MonoBehaviour
 			distance += m_DistanceSwiped[i];
 		}
 			
-		return (distance/(float)numberOfSamples);
+		return (distance/numberOfSamples);
 	}
 	
 	float ForceIntoVolume(float fForce, float fVolume)

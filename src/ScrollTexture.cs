@@ -34,7 +34,7 @@ public class ScrollTexture : MonoBehaviour
 		{
 			// Converts pixels to UV by dividing by the widget width, so 150 on a 100-pixel-wide
 			// texture gives 1.5.
-			fNewValueX/=(float)m_MyTexture.width;
+			fNewValueX/=m_MyTexture.width;
 			Rect tempRect = m_MyTexture.uvRect;
 			tempRect.x = fNewValueX;
 			tempRect.y = fNewValueY;
