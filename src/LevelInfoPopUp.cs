@@ -139,7 +139,7 @@ public class LevelInfoPopUp : MonoBehaviour, MenuScene.IBackButton
 
         // Capped at three star types even if more sprites are assigned; unachieved stars keep
         // their default unlit state.
-        for (int i = 0; i < 3 && i < m_StarSprites.Length; ++i)
+        for (int i = 0; i < (int)PlayerProgressMan.LevelStarTypes.kTotalStarTypes && i < m_StarSprites.Length; ++i)
         {
             if (levelData.HasAchievedStar((PlayerProgressMan.LevelStarTypes)i))
             {
@@ -557,7 +557,7 @@ public class LevelInfoPopUp : MonoBehaviour, MenuScene.IBackButton
             m_ServerConnectingPopupID = -1;
         }
 
-        if (statusCode != 200)
+        if (statusCode != OnlineDefs.RequestStatus.Success)
         {
             ShowErrorPopup(data);
         }
@@ -695,7 +695,7 @@ public class LevelInfoPopUp : MonoBehaviour, MenuScene.IBackButton
         // Update balance so the UI will show the change
         ServerMan.instance.GetBalance(null);
 
-        if (statusCode != 200)
+        if (statusCode != OnlineDefs.RequestStatus.Success)
         {
             OnCompleteSkip(false);
             ShowErrorPopup(data);
@@ -839,7 +839,7 @@ public class LevelInfoPopUp : MonoBehaviour, MenuScene.IBackButton
             m_ServerConnectingPopupID = -1;
         }
 
-        if (statusCode != 200)
+        if (statusCode != OnlineDefs.RequestStatus.Success)
         {
             ShowErrorPopup(data);
         }
