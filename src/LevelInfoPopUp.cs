@@ -745,7 +745,7 @@ public class LevelInfoPopUp : MonoBehaviour, MenuScene.IBackButton
             bool skipConsumed = InventoryMan.instance.ConsumeItem("skip_level_" + skipNumber);
             if (skipConsumed)
             {
-                ServerMan.instance.ConsumeLevelSkip(m_LevelNumber, skipNumber, false, (statusCode, SendMessage, HostData) => {
+                ServerMan.instance.ConsumeLevelSkip(m_LevelNumber, skipNumber, false, (statusCode, message, data) => {
                     //Invalidate our local cache of the leaderboard data for this level
                     LeaderboardMan2.instance.Invalidate(m_LevelNumber, () => 
                     {
