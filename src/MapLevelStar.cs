@@ -86,7 +86,7 @@ public class MapLevelStar : MapNodeAward
 	
 	public override void ResetState()
 	{
-		// Clearing HasBeenShown here, then ShowStartingState, marks stars that are already
+		// Clearing Shown here, then ShowStartingState, marks stars that are already
 		// unlocked as shown again.
 		m_AwardStatus.ResetFlags();		
 		PlayerProgressMan.LevelData myLevelData = PlayerProgressMan.Instance.GetLevelData(m_MyLevelNumber);
