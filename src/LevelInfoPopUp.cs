@@ -139,7 +139,7 @@ public class LevelInfoPopUp : MonoBehaviour, MenuScene.IBackButton
 
         // Capped at three star types even if more sprites are assigned; unachieved stars keep
         // their default unlit state.
-        for (int i = 0; i < 3 && i < m_StarSprites.Length; ++i)
+        for (int i = 0; i < (int)PlayerProgressMan.LevelStarTypes.kTotalStarTypes && i < m_StarSprites.Length; ++i)
         {
             if (levelData.HasAchievedStar((PlayerProgressMan.LevelStarTypes)i))
             {
@@ -163,7 +163,7 @@ public class LevelInfoPopUp : MonoBehaviour, MenuScene.IBackButton
                 {
                     // Show the hint.
                     ShowPrelevelTutorialHint(hintName);
-                    Log.DebugOut("Showing PrelevelHint - " + hintName.ToString());
+                    Log.DebugOut("Showing PrelevelHint - " + hintName);
 
                     // Store that we have shown this hint
                     SaveData.SetInt("PrelevelTutorialHint_" + m_LevelNumber.ToString() + "_Shown", 1, true);
@@ -385,13 +385,13 @@ public class LevelInfoPopUp : MonoBehaviour, MenuScene.IBackButton
         // the price falls back to 1500 when the config has no "prices.skip_level_3.cost".
         m_SkipCount = PlayerProgressMan.Instance.GetTotalSkipsUsed() + 1;
         m_SkipCount = (m_SkipCount > m_MaxSkipCostThreshold) ? m_MaxSkipCostThreshold : m_SkipCount;
-        m_SkipCost = AppConfigData.Instance.GetFloat("prices.skip_level_" + m_SkipCount + ".cost", 500.0f * (float)m_SkipCount);
+        m_SkipCost = AppConfigData.Instance.GetFloat("prices.skip_level_" + m_SkipCount + ".cost", 500.0f * m_SkipCount);
 
         m_BossNumber = LevelMan.GetBossNumber(m_LevelNumber);
         // Same clamping for bosses. Example: boss 7 with a cap of 4 is priced as boss 4, falling
         // back to 2000.
         m_BossNumber = (m_BossNumber > m_MaxBossCostThreshold) ? m_MaxBossCostThreshold : m_BossNumber;
-        m_BossCost = AppConfigData.Instance.GetFloat("prices.unlock_boss_" + m_BossNumber + ".cost", 500.0f * (float) m_BossNumber);
+        m_BossCost = AppConfigData.Instance.GetFloat("prices.unlock_boss_" + m_BossNumber + ".cost", 500.0f * m_BossNumber);
     }
 
     public void SetLevel(int levelNumber, string levelToLoadName)
@@ -557,7 +557,7 @@ public class LevelInfoPopUp : MonoBehaviour, MenuScene.IBackButton
             m_ServerConnectingPopupID = -1;
         }
 
-        if (statusCode != 200)
+        if (statusCode != OnlineDefs.RequestStatus.Success)
         {
             ShowErrorPopup(data);
         }
@@ -695,7 +695,7 @@ public class LevelInfoPopUp : MonoBehaviour, MenuScene.IBackButton
         // Update balance so the UI will show the change
         ServerMan.instance.GetBalance(null);
 
-        if (statusCode != 200)
+        if (statusCode != OnlineDefs.RequestStatus.Success)
         {
             OnCompleteSkip(false);
             ShowErrorPopup(data);
@@ -745,7 +745,7 @@ public class LevelInfoPopUp : MonoBehaviour, MenuScene.IBackButton
             bool skipConsumed = InventoryMan.instance.ConsumeItem("skip_level_" + skipNumber);
             if (skipConsumed)
             {
-                ServerMan.instance.ConsumeLevelSkip(m_LevelNumber, skipNumber, false, (statusCode, SendMessage, HostData) => {
+                ServerMan.instance.ConsumeLevelSkip(m_LevelNumber, skipNumber, false, (statusCode, message, data) => {
                     //Invalidate our local cache of the leaderboard data for this level
                     LeaderboardMan2.instance.Invalidate(m_LevelNumber, () => 
                     {
@@ -839,7 +839,7 @@ public class LevelInfoPopUp : MonoBehaviour, MenuScene.IBackButton
             m_ServerConnectingPopupID = -1;
         }
 
-        if (statusCode != 200)
+        if (statusCode != OnlineDefs.RequestStatus.Success)
         {
             ShowErrorPopup(data);
         }
