@@ -69,7 +69,7 @@ public class HowToPlayImageHandler : MonoBehaviour
             return;
         }
    
-        Sprite s = (Sprite)Resources.Load<Sprite>("HowToPlay/" + HowToPlayImages[currentImage]);
+        Sprite s = Resources.Load<Sprite>("HowToPlay/" + HowToPlayImages[currentImage]);
         spriteComp.sprite2D = s;
         // Unloads the sprite being replaced so only the shown image stays in memory.
         Resources.UnloadAsset(currentSprite);
