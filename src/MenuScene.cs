@@ -447,7 +447,7 @@ public class MenuScene : MonoBehaviour {
 			} else {
 				// Adds the shared darkening backdrop only when the popup prefab has no "Darken"
 				// child of its own.
-				GameObject addedDarken = NGUITools.AddChild(popupListItem.PrefabObject, objDarken);
+				NGUITools.AddChild(popupListItem.PrefabObject, objDarken);
 			}
 		}
 
