@@ -9,10 +9,7 @@ public class GenericPopupScript : MonoBehaviour, MenuScene.IBackButton
 		YesNo = 0,
 		Okay,
 	}
-	/// <summary>
-	/// 0 is YesNo.
-	/// </summary>
-	private PopupStyle m_Style = 0;
+	private PopupStyle m_Style = PopupStyle.YesNo;
 	public UILabel m_TitleLabel;
 	public UILabel m_BodyLabel;
 	public UIGrid m_ButtonGrid;
