@@ -22,12 +22,12 @@ public class SubScene : MonoBehaviour {
 		// Leaves a 50-unit margin on each side, e.g. 1080 wide gives 980.
 		float width = Screen.width - xscale * 2;
 		float height = 100f;
-		float piety = 25f;
+		float yspacing = 25f;
 
 		
 		GUI.Label( new Rect( xscale, yscale, width, height ), "GCM can be received even when Application.LoadLevel is called" );
 		// The Back button starts at y 75, 25 below the label.
-		yscale += piety;
+		yscale += yspacing;
 		
 		if( GUI.Button(new Rect( xscale, yscale, width, height ), "Back" ) )
 		{
