@@ -231,10 +231,9 @@ namespace UnityEngine
             {
                 if (touching.Contains(pair) || !InPlay(pair.a) || !InPlay(pair.b))
                     continue;
-                Pair p = pair;
-                string kind = p.a.isTrigger || p.b.isTrigger ? "Trigger" : "Collision";
-                messages.Add(() => Send(p.a, "On" + kind + "Exit2D", kind == "Trigger" ? (object)p.b : new Collision2D { m_Collider = p.b, m_Contacts = new ContactPoint2D[0] }));
-                messages.Add(() => Send(p.b, "On" + kind + "Exit2D", kind == "Trigger" ? (object)p.a : new Collision2D { m_Collider = p.a, m_Contacts = new ContactPoint2D[0] }));
+                string kind = pair.a.isTrigger || pair.b.isTrigger ? "Trigger" : "Collision";
+                messages.Add(() => Send(pair.a, "On" + kind + "Exit2D", kind == "Trigger" ? (object)pair.b : new Collision2D { m_Collider = pair.b, m_Contacts = new ContactPoint2D[0] }));
+                messages.Add(() => Send(pair.b, "On" + kind + "Exit2D", kind == "Trigger" ? (object)pair.a : new Collision2D { m_Collider = pair.a, m_Contacts = new ContactPoint2D[0] }));
             }
             s_Touching = touching;
 
