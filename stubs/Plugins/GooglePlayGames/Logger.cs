@@ -1,5 +1,5 @@
 // Stands in for Google Play Games' GooglePlayGames.OurUtils namespace (imported by
-// src/GooglePlayGames/BasicApi/MultiplayerEvent.cs): the plugin's log, which PlayGamesPlatform
+// src/GooglePlayGames/BasicApi/BufferEncrypter.cs): the plugin's log, which PlayGamesPlatform
 // writes to.
 namespace GooglePlayGames.OurUtils
 {
