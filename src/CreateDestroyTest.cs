@@ -13,11 +13,11 @@ public class CreateDestroyTest : MonoBehaviour
 	
 	void Awake()
 	{
-		Log.DebugOut("Awakened - " + gameObject.name, Log.Category.Default, null, false, false, -1);
+		Log.DebugOut("Awakened - " + gameObject.name);
 	}
 	
 	void OnDestroy()
 	{
-		Log.DebugOut("Destroyed - " + gameObject.name, Log.Category.Default, null, false, false, -1);
+		Log.DebugOut("Destroyed - " + gameObject.name);
 	}
 }
