@@ -31,7 +31,7 @@ public class BuyHintsPanel : MonoBehaviour
 	/// </summary>
 	public void OnAccept()
 	{
-		Log.DebugOut("BuyHintsPanel::OnAccept clicked. Buy a hint.", Log.Category.Default, null, false, false, -1);
+		Log.DebugOut("BuyHintsPanel::OnAccept clicked. Buy a hint.");
 		
 		// Wool is only deducted after both the balance and the level info pass their checks, so a
 		// failed check never costs the player.
